@@ -1,0 +1,10 @@
+/// <summary>
+/// Character lifecycle states.
+/// </summary>
+public enum CharacterState
+{
+    Idle,
+    Walking,
+    Dead,
+    Assigned
+}

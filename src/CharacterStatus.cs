@@ -1,0 +1,14 @@
+/// <summary>
+/// Activity a character is currently doing.
+/// </summary>
+public enum CharacterStatus
+{
+    PRODUCING,
+    SELLING,
+    RESTING,
+    HEALING,
+    FIGHTING,
+    TRAINING,
+    RESEARCHING,
+    IDLE
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Integer faction ids compared with CharacterData.fraction.
+/// </summary>
+public static class FRACTIONS
+{
+	public const int NEUTRAL = 0;
+
+	public const int PLAYER = 1;
+
+	public const int AI_1 = 2;
+
+	public const int AI_2 = 3;
+
+	public const int AI_3 = 4;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Combat states of a fighter.
+/// </summary>
+public enum FighterState
+{
+    Idle,
+    ReachingTarget,
+    Fighting
+}

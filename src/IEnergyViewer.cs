@@ -1,0 +1,9 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// Gives access to the image that shows energy.
+/// </summary>
+public interface IEnergyViewer
+{
+	Image GetEnergyLabel();
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Spawn callback and access to the spawned object.
+/// </summary>
+public interface ISpawnable
+{
+    void OnBeingSpawned();
+
+    GameObject GetGameObject();
+}

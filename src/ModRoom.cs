@@ -1,0 +1,12 @@
+using Torretix.Utility;
+using UnityEngine;
+
+public class ModRoom : RoomBehaviour {
+
+	bool unlocked = false;
+
+	protected override void OnRoomBuild()
+    {
+        base.OnRoomBuild();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Newtonsoft.Json.Converters
+{
+    /// <summary>
+    /// XML element node used by the XML converter.
+    /// </summary>
+    internal interface IXmlElement : IXmlNode
+    {
+        void SetAttributeNode(IXmlNode attribute);
+        string GetPrefixOfNamespace(string namespaceURI);
+    }
+}

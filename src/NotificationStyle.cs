@@ -1,0 +1,9 @@
+/// <summary>
+/// Severity levels of notifications.
+/// </summary>
+public enum NotificationStyle
+{
+    Info,
+    Warning,
+    Alert
+}

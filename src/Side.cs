@@ -1,0 +1,8 @@
+/// <summary>
+/// Left or right direction.
+/// </summary>
+public enum Side
+{
+    Left,
+    Right
+}

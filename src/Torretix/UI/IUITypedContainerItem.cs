@@ -1,0 +1,12 @@
+using System;
+
+namespace Torretix.UI
+{
+	/// <summary>
+	/// Container item that reports the data type it accepts.
+	/// </summary>
+	public interface IUITypedContainerItem : IUIContainerItem
+	{
+		Type GetDataType();
+	}
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Kinds of trucks.
+/// </summary>
+public enum TruckType
+{
+    DELIVERY,
+    POLICE,
+    OFFENDER,
+    GANG
+}

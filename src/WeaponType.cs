@@ -1,0 +1,10 @@
+/// <summary>
+/// Weapon classes.
+/// </summary>
+public enum WeaponType
+{
+    Default,
+    Melee,
+    OneHanded,
+    TwoHanded
+}
