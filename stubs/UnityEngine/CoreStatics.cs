@@ -10,6 +10,7 @@ namespace UnityEngine
         public static float deltaTime { get { return EngineLoop.deltaTime; } }
         public static float realtimeSinceStartup { get { return (float)EngineLoop.realTime; } }
         public static float timeSinceLevelLoad { get { return (float)(EngineLoop.time - EngineLoop.levelLoadTime); } }
+        public static int frameCount { get { return EngineLoop.FrameCount; } }
 
         public static float timeScale
         {
