@@ -66,7 +66,7 @@ public class AIController
         GetAttackBuilding() :
         targetAttackBuilding;
 
-        if (!targetAttackBuilding)
+        if (targetAttackBuilding == null)
             return false;
 
         // Waits for a full raid party unless the planned attack time has already passed.

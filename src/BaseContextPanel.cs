@@ -4,7 +4,7 @@ public class BaseContextPanel : UnityEngine.MonoBehaviour, Torretix.Input.IActio
     [UnityEngine.SerializeField]
     protected UnityEngine.GameObject view;
     protected System.Collections.Generic.Dictionary<int, Torretix.Input.ActionSetup> actions;
-    protected Torretix.Input.ActionSetup tipAction = new Torretix.Input.ActionSetup();
+    protected Torretix.Input.ActionSetup tipAction = new Torretix.Input.ActionSetup { name = 16 };
     public virtual Torretix.Input.ActionSetup GetActionSetup(int actionName) {
         // Unknown action names give null rather than throwing.
         return actions.ContainsKey(actionName) ? actions[actionName] : null;

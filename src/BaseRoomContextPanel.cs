@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Torretix.Input.Interfaces;
 using Torretix.UI;
 using Torretix.Input;
 
@@ -11,8 +10,8 @@ public class BaseRoomContextPanel : BaseContextPanel {
 	[SerializeField] protected Button assignedEmployee;
 
 	protected Room room;
-	protected ActionSetup upgradeAction = new ActionSetup();
-	protected ActionSetup deleteAction = new ActionSetup();
+	protected ActionSetup upgradeAction = new ActionSetup { name = GameActions.UPGRADE };
+	protected ActionSetup deleteAction = new ActionSetup { name = GameActions.DELETE };
 
 	/// <summary>
 	/// room must be set before Localize and base.Show, since both read it.

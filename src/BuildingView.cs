@@ -1,5 +1,4 @@
 using Torretix.UI;
-using RandomEvents;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GhostKeeper.Utilities;
 
 /// <summary>
 /// Holds item stock counts for characters and exposes the most recently constructed instance as

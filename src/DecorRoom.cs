@@ -1,4 +1,3 @@
-using Torretix.Utility;
 using Torretix.Input;
 using UnityEngine;
 

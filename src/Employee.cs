@@ -1,5 +1,4 @@
 using DG.Tweening;
-using GhostKeeper.Utilities;
 using Torretix.Input;
 using UnityEngine;
 

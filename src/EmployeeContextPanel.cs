@@ -1,7 +1,4 @@
-using Torretix.EntitySystem;
 using Torretix.Input;
-using Torretix.Popup;
-using Torretix.State;
 using Torretix.UI;
 using System;
 using UnityEngine;
@@ -95,8 +92,8 @@ public class EmployeeContextPanel : BaseContextPanel {
 
 	CharacterAvatar ava;
 
-	protected ActionSetup itemsAction = new ActionSetup ();
-	protected ActionSetup fireAction = new ActionSetup ();
+	protected ActionSetup itemsAction = new ActionSetup { name = UIActionNames.OPEN_ADVANCED_INVENTORY };
+	protected ActionSetup fireAction = new ActionSetup { name = UIActionNames.FIRE };
 
 	/// <summary>
 	/// Actions are registered by the name each ActionSetup holds at this point; UpdateActions fills

@@ -1,4 +1,3 @@
-using Torretix.Utility;
 using Torretix.Input;
 
 public class EmployeeRoom : RoomBehaviour

@@ -23,7 +23,7 @@ public class EmptyRoomCell : HollowedCell
 			spriteView.sprite = SpriteBase.GetSprite(settings.baseSpriteName);
 		}
 		action = new ActionSetup();
-		action.name = LocalizationExtensions.Localize("ui_action_build");
+		action.name = RewiredConsts.Action.Submit;
 		action.action = delegate
 		{
 			SingletonMonoBehaviour<Torretix.UI.UIManager>.Instance.ToggleWindow<RoomShopWindow>().SetBuildingCell(this);

@@ -16,7 +16,7 @@ public class EntranceCellContextPanel : BaseContextPanel {
 	
 	EntranceCell entranceCell;
 
-	protected ActionSetup moveAttack = new ActionSetup();
+	protected ActionSetup moveAttack = new ActionSetup { name = UIActionNames.MOVE };
 
 	public override Type GetAssociatedType(){
 		return typeof(EntranceCell);

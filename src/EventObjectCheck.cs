@@ -49,8 +49,8 @@ public class EventObjectCheck : EventObject
                 OnNo();
             return;
         }
-        // More and Less are strict; Equal passes on any value at or above the threshold, so 5
-        // passes for a threshold of 3.
+        // More and Less are strict; Equal (the same value as MoreOrEqual) passes on any value at
+        // or above the threshold, so 5 passes for a threshold of 3.
         var currVal = StatisticsTracker.GetEventOccurancies(trackedEventName);
         Debug.Log("[Track::EventObjectCheck] currVal " + currVal);
         if (tts == TaskTrackingStrategy.More && currVal > trackedEventVal)        

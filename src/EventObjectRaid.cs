@@ -39,7 +39,7 @@ public class EventObjectRaid : EventObject
 	/// Both parameters can be null; carKey is not stored and the car comes from fraction or
 	/// customCarKey.
 	/// </summary>
-	public EventObjectRaid(string buildingKey, string carKey)
+	public EventObjectRaid(string buildingKey = null, string carKey = null)
 	{
 		exitNamesArray = new string[] { "OnRaidEnded" };
 		exitNodes = new EventObject[exitNamesArray.Length];

@@ -1,4 +1,3 @@
-using BreakInfinity;
 using UnityEngine;
 
 /// <summary>

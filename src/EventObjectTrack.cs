@@ -1,5 +1,4 @@
 using System;
-using BreakInfinity;
 using UnityEngine;
 
 /// <summary>

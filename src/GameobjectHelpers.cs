@@ -60,7 +60,7 @@ public static class GameobjectHelpers
         return go;
     }
 
-    public static GameObject AttachFx(this GameObject parent, string name, float time)
+    public static GameObject AttachFx(this GameObject parent, string name, float time = 1f)
     {
         var obj = GameObject.Instantiate(Database<NamedFxGameObject>.GetInstance().GetItem(name).gameObject);
         obj.transform.parent = parent.transform;

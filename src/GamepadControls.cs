@@ -11,6 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public class GamepadControls : SingletonMonoBehaviour<GamepadControls>
 {
+    public static class ActionConstants { public const int ACTION_CODE_INTERACTION = RewiredConsts.Action.Submit; }
     [SerializeField] private GamepadControlsItem[] gamepadControlList;
     [SerializeField] private GamepadControlsItem submitControl;
     [SerializeField] private GamepadControlsItem option1Control;

@@ -53,7 +53,7 @@ public class GroundCell : Cell
 			}
 		}
 		action = new ActionSetup();
-		action.name = LocalizationExtensions.Localize("ui_action_dig_out");
+		action.name = RewiredConsts.Action.Submit;
 	}
 
 	public override void UpdateConnection()

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Torretix.Utility;
 using Torretix.Input;
 
 public class HealRoom : RoomBehaviour

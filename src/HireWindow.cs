@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Torretix.UI;
 using Rewired;
-using Rewired.Data;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -216,7 +215,7 @@ public class HireWindow : BaseManagementWindow<EmployeeData> {
     public void Reroll() {
         // The negative amount is a charge. On failure no list change happens and only the error
         // sound plays.
-        if (Wallet.Instance.TryProcessTransaction(-rerollPrice, isSilent:true /* Silent because the error sound is played below */)) {
+        if (Wallet.Instance.TryProcessTransaction(-rerollPrice, playSound: false /* Silent because the error sound is played below */)) {
 
             StatisticsTracker.TrackEvent("pay_salary", rerollPrice, EventTrackingStrategy.Add);
             // A paid reroll replaces the whole list, and the current sort is reapplied to the new

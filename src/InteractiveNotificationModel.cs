@@ -1,4 +1,3 @@
-using Core.Environment.Districts;
 using System;
 
 /// <summary>

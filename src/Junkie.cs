@@ -425,12 +425,12 @@ public class Junkie : MonoBehaviour, IQueueble, ITouchable
             SetState(JunkieState.Agressive);
 
             NotificationManager.AddInteractiveNotification(new SelfDestroyingNotificationModel(
-                nameKey: "junkie",
-                descKey: "nt_angry_junkie",
-                actionKey: "move_to_district",
-                lifeTime: 0.1f,
-                styl: NotificationStyle.Warning,
-                act: () =>
+                iconName: "junkie",
+                textId: "nt_angry_junkie",
+                interactionTextId: "move_to_district",
+                durationTime: 0.1f, inRealTime: false,
+                style: NotificationStyle.Warning,
+                onInteractionCallback: () =>
                 {
                     SingletonMonoBehaviour<CameraController>.Instance.MoveToBuilding(data.building, null, false);
                 }));

@@ -1,4 +1,3 @@
-using Torretix.Utility;
 using UnityEngine;
 
 public class ModRoom : RoomBehaviour {

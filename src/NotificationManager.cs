@@ -1,13 +1,5 @@
 using UnityEngine;
 
-public enum NotificationStyle
-{
-    Basic = 0,
-    Info,
-    Warning,
-    Danger,
-}
-
 [System.Serializable]
 public class NotificationStyleDesc
 {

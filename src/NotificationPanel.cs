@@ -1,16 +1,8 @@
-using Core.Mission.Levels;
-using Core.Context;
-using Core.Context.Background;
-using Core.Context.BackgroundStrategy;
 using Torretix.Input;
 using Torretix.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Core.Mission.Missions;
-using Core.Flow;
-using Core.Flow.Managers;
-using Core.Environment.Districts.Buildings.Interactables;
 
 /// <summary>
 /// Panel of clickable notices keyed by their model object, with gamepad navigation that wraps

@@ -1,4 +1,4 @@
-using Torretix.Utility;
+using UnityEngine;
 using Torretix.Input;
 
 public class PrisonRoom : RoomBehaviour {

@@ -91,12 +91,12 @@ public class ProductManager {
         }
 
         this.researchesData = new Dictionary<StoragableType, Dictionary<int, ProductResearchData>>();
-        foreach (ProductResearchData data in StreamingAssetManager.Instance.GetSettings<GlobalSettings>().researches) {
-            if (!researchesData.ContainsKey(data.type)) {
-                researchesData.Add(data.type, new Dictionary<int, ProductResearchData>());
+        foreach (ProductResearchData research in StreamingAssetManager.Instance.GetSettings<GlobalSettings>().researches) {
+            if (!researchesData.ContainsKey(research.type)) {
+                researchesData.Add(research.type, new Dictionary<int, ProductResearchData>());
             }
             // Two researches with the same type and level make Add throw.
-            researchesData[data.type].Add(data.researchLevel, data); 
+            researchesData[research.type].Add(research.researchLevel, research); 
         }
         this.productsData = data ?? new ProductManagerPersistantData();
     }

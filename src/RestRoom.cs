@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Torretix.Utility;
 using Torretix.Input;
 
 public class RestRoom : RoomBehaviour {

@@ -4,7 +4,6 @@ using Torretix.Input;
 using Torretix.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Data;
 
 /// <summary>
 /// A room spans `roomData.size` cells. Three per-slot lists track employees, and slot i of each

@@ -3,7 +3,7 @@ using Torretix.Input;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class SelectableCell : VisibleCell, ISelectable {
+public class SelectableCell : VisibleCell, ISelectable, IContextual, ITouchable {
     
     #region fields
 

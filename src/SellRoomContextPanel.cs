@@ -1,4 +1,5 @@
 using Torretix.Input;
+using Torretix.UI;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,7 +35,7 @@ public class SellRoomContextPanel : BaseRoomContextPanel {
 
 	SellRoomData data;
 
-	protected ActionSetup setupAction = new ActionSetup();
+	protected ActionSetup setupAction = new ActionSetup { name = UIActionNames.MOVE };
 
 	protected override void Awake(){
 		base.Awake();

@@ -1,5 +1,3 @@
-using Core.Context.BackgroundStrategy;
-using Core.Mission.Missions;
 using Torretix.Input;
 using Torretix.UI;
 using System.Collections;

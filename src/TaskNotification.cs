@@ -1,5 +1,3 @@
-using Core.Context.BackgroundStrategy;
-using Core.Mission.Missions;
 using Torretix.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,8 +1,5 @@
-using Core.Context.BackgroundStrategy;
 using Torretix.UI;
 using System;
-using Core.Mission.Missions;
-using Core.Localization;
 
 /// <summary>
 /// Timer notification whose text id is the tracked task's name, so eventObjectTrack must not be

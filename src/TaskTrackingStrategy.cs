@@ -5,5 +5,7 @@ public enum TaskTrackingStrategy
 {
 	MoreOrEqual,
 	More,
-	Less
+	Less,
+	// EventObjectCheck's name for MoreOrEqual (index 0 of its dropdown): at or above the threshold.
+	Equal = MoreOrEqual
 }

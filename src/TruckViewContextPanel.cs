@@ -1,4 +1,3 @@
-using Torretix.Popup;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,7 +26,7 @@ public class TruckViewContextPanel : BaseContextPanel {
 	
 	DeliveryTruck truck;
 
-	protected Torretix.Input.ActionSetup fireAction = new Torretix.Input.ActionSetup();
+	protected Torretix.Input.ActionSetup fireAction = new Torretix.Input.ActionSetup { name = UIActionNames.FIRE };
 
 	public override System.Type GetAssociatedType(){
 		return typeof(TruckView);

@@ -567,7 +567,7 @@ public class WorldEditorTopBar : MonoBehaviour
         // The prompt is prefilled with the current key, which must not be null here.
         UIManager.Instance.ToggleWindow<TextInputPromptWindow>().SetupPrompt("Enter location name", delegate(string s)
         {
-            WorldEditor.Instance.layout.SaveLocationData(s, saveTimestamp: false, isPlayTest: false);
+            WorldEditor.Instance.layout.SaveLocationData(s, temp: false, toPersistentData: false);
         }, WorldEditor.Instance.currentLocationSettings.key);
     }
 
@@ -628,10 +628,10 @@ public class WorldEditorTopBar : MonoBehaviour
     {
         Reset();
         StreamedSaves.Set("playTestOrigin", WorldEditor.Instance.currentLocationSettings.key);
-        WorldEditor.Instance.layout.SaveLocationData("playTest", saveTimestamp: false, isPlayTest: true);
+        WorldEditor.Instance.layout.SaveLocationData("playTest", temp: false, toPersistentData: true);
         MusicController.Instance.PlayOnButtonClickSound();
         StreamedSaves.Set("location", WorldEditor.Instance.currentLocationSettings.key);
-        StreamedSaves.Set("FromSave", value: false);
+        StreamedSaves.Set("FromSave", val: false);
         StreamedSaves.Save();
         AudioController.StopAll(0.6f);
         SceneManager.LoadScene("Game");

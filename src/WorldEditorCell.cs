@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// 	Cell that is accessible in world editor.
 /// </summary>
-public class WorldEditorCell : Cell, ISelectable
+public class WorldEditorCell : Cell, ISelectable, IContextual, ITouchable
 {
     /// <summary>
     /// 	Temporary public field for serialization.
@@ -72,7 +72,7 @@ public class WorldEditorCell : Cell, ISelectable
     /// <summary>
     /// T is the storage data type and TM is the preview component that renders it.
     /// </summary>
-    void UpdateStoragePreview<T, TM>(string previewPrefabName) where T : BaseStorageRoomData where TM : IBaseStorageEditorPreview<T>
+    void UpdateStoragePreview<T, TM>(string previewPrefabName) where T : BaseStorageRoomData, IDataChangeEvent where TM : IBaseStorageEditorPreview<T>
     {
         // Generic parameters are used because prefabs can't be spawned by type.
         tempStoragePreview = Instantiate(Database<NamedGameObject>.GetInstance().GetItem(previewPrefabName).gameObject);

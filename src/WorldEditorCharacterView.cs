@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// <remarks>
 /// Has selection logic.
 /// </remarks>
-public class WorldEditorCharacterView : MonoBehaviour, ISelectable
+public class WorldEditorCharacterView : MonoBehaviour, ISelectable, IContextual, ITouchable
 {
     [SerializeField] private SpriteRenderer view;
     /// <summary>

@@ -93,9 +93,9 @@ public class WorldEditorEmployeeContextPanel : WorldEditorBaseContextPanel
                         data.availableLoot.Add(item);
                     }
                 },
-                multiple: true,
-            selected: data.availableLoot,
-            isWeighted: true
+                allowMultiple: true,
+            selection: data.availableLoot,
+            allowWeighted: true
             );
     }
     /// <summary>
@@ -112,8 +112,8 @@ public class WorldEditorEmployeeContextPanel : WorldEditorBaseContextPanel
                     // is used.
                     data.initialItem = (s as List<string>).Count > 0 ? (s as List<string>)[0] : null;
                 },
-            multiple: false,
-            selected: data.initialItem != null ? new List<string>() { data.initialItem } : new List<string>()
+            allowMultiple: false,
+            selection: data.initialItem != null ? new List<string>() { data.initialItem } : new List<string>()
             );
     }
     /// <summary>

@@ -57,8 +57,8 @@ public class WorldEditorGarageRoomContextPanel : WorldEditorBaseRoomContextPanel
                 ApplyDataChange();
 
             },
-            multiple: true,
-            selected: new List<string>(data.truckName)
+            allowMultiple: true,
+            selection: new List<string>(data.truckName)
             );
     }
 }

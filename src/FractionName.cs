@@ -1,0 +1,7 @@
+/// <summary>
+/// Fraction ids as an enum, cast to int where compared (same values as FRACTIONS).
+/// </summary>
+public enum FractionName
+{
+	Player = FRACTIONS.PLAYER
+}

@@ -1,0 +1,67 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The "Editor" scene's root: holds the location being edited (currentLocationSettings, a copy of
+/// the database entry) and its layout, which it builds under its own GameObject. On Start it loads
+/// the play-test origin when coming back from a play-test ("loadPlayTest"), else the default
+/// location. (WorldEditor.cs holds the editor's top bar and pickers; this file the class itself.)
+/// </summary>
+public class WorldEditor : SingletonMonoBehaviour<WorldEditor>
+{
+	private const string defaultLocationKey = "default_location";
+
+	[NonSerialized]
+	public LocationSettings currentLocationSettings;
+
+	[NonSerialized]
+	public WorldEditorLocationLayout layout;
+
+	/// <summary>Raised after a location was loaded, with its key.</summary>
+	public event Action<string> OnLocationLoaded;
+
+	private void Start()
+	{
+		string key = defaultLocationKey;
+		if (StreamedSaves.Get<bool>("loadPlayTest"))
+		{
+			StreamedSaves.Set("loadPlayTest", false);
+			string origin = StreamedSaves.Get<string>("playTestOrigin");
+			if (Database<LocationSettings>.GetInstance().HasItem(origin))
+			{
+				key = origin;
+			}
+		}
+		LoadLocation(key);
+	}
+
+	public void LoadDefaultLocation()
+	{
+		LoadLocation(defaultLocationKey);
+	}
+
+	/// <summary>
+	/// Drops the current layout and builds the location with this key from a copy of its settings,
+	/// so edits stay out of the database until saved.
+	/// </summary>
+	public void LoadLocation(string key)
+	{
+		LocationSettings settings = Database<LocationSettings>.GetInstance().GetItem(key);
+		if (settings == null)
+		{
+			Debug.LogError("[WorldEditor] no location " + key);
+			return;
+		}
+		SelectionManager.ResetCurrentSelection();
+		if (layout != null)
+		{
+			layout.Clear();
+		}
+		currentLocationSettings = settings.Clone() as LocationSettings;
+		layout = new WorldEditorLocationLayout(currentLocationSettings, gameObject);
+		if (OnLocationLoaded != null)
+		{
+			OnLocationLoaded(key);
+		}
+	}
+}
