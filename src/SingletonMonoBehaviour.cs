@@ -11,17 +11,26 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : SingletonMonoBe
 	private static T instance;
 
 	/// <summary>
-	/// The registered instance, or null when none is alive (a destroyed object compares equal to
-	/// null).
+	/// The registered instance; before its Awake has run, the scene's T found by type (a script
+	/// that wakes earlier can reach it); null when none is alive (a destroyed object compares
+	/// equal to null).
 	/// </summary>
 	public static T Instance
 	{
-		get { return instance; }
+		get
+		{
+			if (instance == null)
+			{
+				T[] found = FindObjectsOfType<T>();
+				instance = found.Length > 0 ? found[0] : null;
+			}
+			return instance;
+		}
 	}
 
 	public static bool DoesInstanceExist()
 	{
-		return instance != null;
+		return Instance != null;
 	}
 
 	protected virtual void Awake()

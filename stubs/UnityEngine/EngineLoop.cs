@@ -59,7 +59,7 @@ namespace UnityEngine
             return -1;
         }
 
-        internal static AsyncOperation RequestLoad(int buildIndex, bool async)
+        internal static AsyncOperation RequestLoad(int buildIndex)
         {
             if (!scenes.ContainsKey(buildIndex))
             {
@@ -67,7 +67,7 @@ namespace UnityEngine
                 return null;
             }
             AsyncOperation op = new AsyncOperation(buildIndex);
-            if (!async) op.allowSceneActivation = true;
+            op.allowSceneActivation = true;
             pendingLoads.Add(op);
             return op;
         }

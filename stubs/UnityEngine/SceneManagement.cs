@@ -42,22 +42,22 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(int sceneBuildIndex)
         {
-            EngineLoop.RequestLoad(sceneBuildIndex, false);
+            EngineLoop.RequestLoad(sceneBuildIndex);
         }
 
         public static void LoadScene(string sceneName)
         {
-            EngineLoop.RequestLoad(IndexOf(sceneName), false);
+            EngineLoop.RequestLoad(IndexOf(sceneName));
         }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
-            return EngineLoop.RequestLoad(sceneBuildIndex, true);
+            return EngineLoop.RequestLoad(sceneBuildIndex);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            return EngineLoop.RequestLoad(IndexOf(sceneName), true);
+            return EngineLoop.RequestLoad(IndexOf(sceneName));
         }
 
         private static int IndexOf(string sceneName)

@@ -1,0 +1,71 @@
+using System;
+using Torretix.UI;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Start.Scenes
+{
+    /// <summary>UI pieces shared by the scene builders.</summary>
+    public static class Ui
+    {
+        /// <summary>
+        /// A closed window under the canvas, named after its type: the object is inactive (a
+        /// window opens by activation), widget fields filled.
+        /// </summary>
+        public static T Window<T>(GameObject canvas, string name = null) where T : Component
+        {
+            GameObject go = Kit.Child(canvas, name ?? typeof(T).Name);
+            go.AddComponent<RectTransform>();
+            T w = go.AddComponent<T>();
+            go.SetActive(false);
+            return w;
+        }
+
+        /// <summary>A button child whose onClick the editor wired to `onClick`.</summary>
+        public static Button Button(GameObject parent, string name, UnityAction onClick)
+        {
+            Button b = Kit.Child<Button>(parent, name);
+            Kit.Child<Text>(b.gameObject, "Text").text = name;
+            if (onClick != null) b.onClick.AddListener(onClick);
+            return b;
+        }
+
+        /// <summary>A button that is also a serialized field of the owner.</summary>
+        public static Button Button(Component owner, string field, UnityAction onClick)
+        {
+            Button b = Button(owner.gameObject, field, onClick);
+            Kit.Wire(owner, field, b);
+            return b;
+        }
+
+        /// <summary>A child holding a BaseContainer (IUIContainer), wired into the owner's field.</summary>
+        public static BaseContainer Container(Component owner, string field, GameObject parent = null)
+        {
+            BaseContainer c = Kit.Child<BaseContainer>(parent ?? owner.gameObject, field);
+            Kit.Wire(owner, field, c.gameObject is GameObject && FieldIsGameObject(owner, field) ? (object)c.gameObject : c);
+            return c;
+        }
+
+        private static bool FieldIsGameObject(Component owner, string field)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
+                                          System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null) return f.FieldType == typeof(GameObject);
+            }
+            return false;
+        }
+
+        /// <summary>The canvas root with its UIManager.</summary>
+        public static GameObject Canvas(string name = "Canvas")
+        {
+            GameObject canvas = Kit.Root(name);
+            canvas.AddComponent<RectTransform>();
+            canvas.AddComponent<Canvas>();
+            canvas.AddComponent<CanvasScaler>();
+            return canvas;
+        }
+    }
+}
