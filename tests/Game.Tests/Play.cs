@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using Start;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Boots the start once per test run, in a save folder of its own; each test then loads the
+    /// scene it needs through the start's own builders and drives it with typed commands.
+    /// </summary>
+    public static class Play
+    {
+        public static readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        public static StringWriter Output = new StringWriter();
+        private static bool booted;
+
+        /// <summary>A fresh boot (every object gone, no save on disk), then the scene loaded.</summary>
+        public static void Scene(int buildIndex)
+        {
+            if (!booted)
+            {
+                Boot.Init(SaveDir);
+                booted = true;
+            }
+            Boot.Reset();
+            ClearSave();
+            Output = new StringWriter();
+            Commands.Out = Output;
+            EngineLoop.LoadFirstScene(buildIndex);
+            Commands.RunFrames(2);
+        }
+
+        /// <summary>Deletes save.json and drops StreamedSaves' cached copy.</summary>
+        public static void ClearSave()
+        {
+            string saves = Path.Combine(SaveDir, "Saves");
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+            Start.Scenes.Kit.SetStatic(typeof(StreamedSaves), "internalSave", null);
+        }
+
+        /// <summary>Runs typed commands, one a line; fails the test on an "error:" line.</summary>
+        public static string Run(params string[] lines)
+        {
+            var before = Output.ToString().Length;
+            int errors = Commands.Errors;
+            foreach (string line in lines) Commands.Run(line);
+            string said = Output.ToString().Substring(before);
+            Assert.True(Commands.Errors == errors, said);
+            return said;
+        }
+
+        public static T Get<T>(string path) where T : Component
+        {
+            GameObject go = Commands.Find(path);
+            Assert.True(go != null, "no object at " + path);
+            return go.GetComponent<T>();
+        }
+
+        public static string Text(string path)
+        {
+            return Get<UnityEngine.UI.Text>(path).text;
+        }
+    }
+}
