@@ -389,9 +389,9 @@ public class MenuOptionsWindow : Window
         SetSoundsVolume(soundsVolume.value);
         SetMusicVolume(musicVolume.value);       
 
-        // Volumes and resolution are written before the locale changes and the window closes.
-        StreamedSaves.Save();
+        // The locale is set before the disk write, so the chosen language is kept too.
         LocalizationManager.Instance.SetLocale(language.text);
+        StreamedSaves.Save();
         UIManager.Instance.CloseActiveWindow(true);
     }
 

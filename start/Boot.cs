@@ -77,6 +77,10 @@ namespace Start
             // Plain statics of the level that outlive its objects.
             Location.Instance = null;
             TimeManager.Instance = null;
+            // What a new process would not have: input delegates of windows destroyed after the
+            // InputManager, and error handlers of gone menus.
+            ((System.Collections.IList)Scenes.Kit.Read(Rewired.ReInput.players.GetPlayer(0), "listeners")).Clear();
+            Scenes.Kit.SetStatic(typeof(ExceptionHandler), "OnError", null);
             Commands.Reset();
         }
 

@@ -55,8 +55,14 @@ namespace Start.Scenes
             canvas.AddComponent<Canvas>();
             Login login = Kit.Child<Login>(canvas, "Login");
             Kit.Wire(login, "serverURL", url);
+            // The form top to bottom: mail, pass, start button (Tab walks down it).
+            InputField mail = Kit.Child<InputField>(login.gameObject, "mail");
+            mail.transform.localPosition = new Vector3(0, 60, 0);
+            Kit.Wire(login, "mail", mail);
+            Kit.Wire(login, "pass", Kit.Child<InputField>(login.gameObject, "pass"));
             // The editor wired the start button to TryToLogin.
             Button start = Kit.Child<Button>(login.gameObject, "startButton");
+            start.transform.localPosition = new Vector3(0, -60, 0);
             start.onClick.AddListener(login.TryToLogin);
             Kit.Wire(login, "startButton", start);
 

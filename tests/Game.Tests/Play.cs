@@ -34,11 +34,12 @@ namespace Game.Tests
             Commands.RunFrames(2);
         }
 
-        /// <summary>Deletes save.json and drops StreamedSaves' cached copy.</summary>
+        /// <summary>Deletes save.json and drops StreamedSaves' cached copy and folder state.</summary>
         public static void ClearSave()
         {
             string saves = Path.Combine(SaveDir, "Saves");
             if (Directory.Exists(saves)) Directory.Delete(saves, true);
+            Start.Scenes.Kit.SetStatic(typeof(StreamedSaves), "directoryInfo", new DirectoryInfo(saves));
             Start.Scenes.Kit.SetStatic(typeof(StreamedSaves), "internalSave", null);
         }
 
