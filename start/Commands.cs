@@ -77,7 +77,13 @@ namespace Start
                         Touch(rest);
                         break;
                     case "key":
-                        Rewired.ReInput.PressAction(rest);
+                        // A name that is no Rewired action but a keyboard key (Z, X, F...) presses that key.
+                        KeyCode code;
+                        if (typeof(RewiredConsts.Action).GetField(rest) == null && Enum.TryParse(rest, out code)) EngineLoop.PressKey(code);
+                        else Rewired.ReInput.PressAction(rest);
+                        break;
+                    case "mouse":
+                        Mouse(rest);
                         break;
                     case "set":
                         Set(rest);
@@ -156,20 +162,33 @@ namespace Start
         /// <summary>
         /// The object at a slash-separated path of names from a scene root (roots of every loaded
         /// scene, DontDestroyOnLoad ones included). Active objects win over inactive ones of the
-        /// same name. Null when nothing matches.
+        /// same name. A name ending in [N] takes the N-th (from 0) of the objects of that name under
+        /// one parent (list rows and cells that share a name). Null when nothing matches.
         /// </summary>
         public static GameObject Find(string path)
         {
             if (string.IsNullOrEmpty(path)) return null;
             string[] names = path.Trim('/').Split('/');
-            IEnumerable<GameObject> candidates = EngineLoop.AllRoots().Where(r => r != null && r.name == names[0]);
+            IEnumerable<GameObject> candidates = Named(EngineLoop.AllRoots().Where(r => r != null), names[0]);
             for (int i = 1; i < names.Length; i++)
             {
                 string name = names[i];
-                candidates = candidates.SelectMany(c => Children(c).Where(x => x.name == name)).ToList();
+                candidates = candidates.SelectMany(c => Named(Children(c), name)).ToList();
             }
             List<GameObject> found = candidates.ToList();
             return found.FirstOrDefault(g => g.activeInHierarchy) ?? found.FirstOrDefault();
+        }
+
+        private static IEnumerable<GameObject> Named(IEnumerable<GameObject> objects, string name)
+        {
+            int open = name.LastIndexOf('[');
+            int n;
+            if (name.EndsWith("]") && open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n))
+            {
+                string baseName = name.Substring(0, open);
+                return objects.Where(x => x.name == baseName).Skip(n).Take(1);
+            }
+            return objects.Where(x => x.name == name);
         }
 
         /// <summary>The path of an object from its root, as Find takes it.</summary>
@@ -302,6 +321,23 @@ namespace Start
             ITouchable touchable = ComponentsOf(go).OfType<ITouchable>().FirstOrDefault();
             if (touchable == null) throw new CommandException("nothing touchable at " + path);
             touchable.ProcessTouch(go.transform.position);
+        }
+
+        /// <summary>
+        /// `mouse X Y [BUTTON]`: the pointer over the world point (X, Y) as the main camera shows it,
+        /// and a click of BUTTON (0 left, 1 right): pressed during the next frame, released the frame after.
+        /// </summary>
+        private static void Mouse(string text)
+        {
+            string[] a = text.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length < 2) throw new CommandException("mouse needs X Y [BUTTON]");
+            CultureInfo inv = CultureInfo.InvariantCulture;
+            int button = a.Length > 2 ? int.Parse(a[2], inv) : 0;
+            if (Camera.main == null) throw new CommandException("no main camera");
+            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(float.Parse(a[0], inv), float.Parse(a[1], inv), 0f));
+            EngineLoop.SetMouse(screen, button, true, false);
+            RunFrames(1);
+            EngineLoop.SetMouse(screen, button, false, true);
         }
 
         private static void Set(string text)

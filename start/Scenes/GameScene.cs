@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Torretix.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -69,6 +70,28 @@ namespace Start.Scenes
 
             Kit.Finish(roots);
 
+            // The sell panel's toggles and move-up buttons call its slot methods, and the truck panel's
+            // toggles its OnToggleClicked, on the copies the controller makes when it wakes (after this
+            // builder; listeners do not survive Instantiate).
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> wireSell = null;
+            wireSell = (scene, mode) =>
+            {
+                UnityEngine.SceneManagement.SceneManager.sceneLoaded -= wireSell;
+                SellRoomContextPanel sellPanel = canvas.GetComponentsInChildren<SellRoomContextPanel>(true)[0];
+                for (int i = 0; i < 4; i++)
+                {
+                    int slot = i;
+                    sellPanel.transform.Find("productActivation" + i).GetComponent<Toggle>().onValueChanged.AddListener(on => sellPanel.ToggleSell(slot));
+                    if (i > 0) sellPanel.transform.Find("moveUp" + i).GetComponent<Button>().onClick.AddListener(() => sellPanel.MoveUp(slot));
+                }
+                TruckViewContextPanel truckPanel = canvas.GetComponentsInChildren<TruckViewContextPanel>(true)[0];
+                for (int i = 0; i < 4; i++)
+                {
+                    truckPanel.transform.Find("item" + i).GetComponent<Toggle>().onValueChanged.AddListener(on => truckPanel.OnToggleClicked());
+                }
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += wireSell;
+
             // PlacingPreview shows only while something is being placed.
             preview.SetActive(false);
         }
@@ -135,14 +158,17 @@ namespace Start.Scenes
             Kit.Wire(top, "prodLabels", prodLabels);
             Ui.Button(top.gameObject, "pauseButton", pause.TogglePause);
             Ui.Button(top.gameObject, "researchButton", top.OpenResearchWindow);
-            Ui.Button(top.gameObject, "moneyButton", () => UIManager.Instance.OpenWindow(UIManager.Instance.GetWindow<MoneyWindow>(), true));
+            Ui.Button(top.gameObject, "moneyButton", () => UIManager.Instance.GetWindow<MoneyWindow>().Show());
             Ui.Button(top.gameObject, "buildingsButton", () => UIManager.Instance.GetWindow<BuildingManagementWindow>().Toggle());
             Ui.Button(top.gameObject, "staffButton", () => UIManager.Instance.GetWindow<StaffManagementWindow>().Toggle());
             Ui.Button(top.gameObject, "trucksButton", () => UIManager.Instance.GetWindow<TruckManagementWindow>().Toggle());
             Ui.Button(top, "backToEdior", top.BackToEditorClicked);
+            // The free-employee button shows while the UITopbarFreeEmployees lock is open.
+            Ui.Button(top, "freeEmployeeSelectionButton", top.SelectCurrentlyUnassignedEmployee).gameObject.AddComponent<LockStateUpdater>().lockKeyString = "UITopbarFreeEmployees";
 
             NavigationBar nav = Kit.Child<NavigationBar>(canvas, "NavigationBar");
-            nav.gameObject.AddComponent<Scrollbar>();
+            // Moving the map's selector moves the camera.
+            nav.gameObject.AddComponent<Scrollbar>().onValueChanged.AddListener(v => nav.MoveCameraToBuilding());
             nav.gameObject.AddComponent<Image>();
             Kit.Wire(nav, "buildingCellPrefab", Prefabs.Make<NavigationBarBuildingView>("NavigationBarBuildingView"));
             NavigationBarTruckView truck = Prefabs.Make<NavigationBarTruckView>("NavigationBarTruckView");
@@ -229,6 +255,19 @@ namespace Start.Scenes
                 GameObject view = Kit.Child(panel.gameObject, "view");
                 view.SetActive(false);
                 Kit.Wire(panel, "view", view);
+                // Hidden until Show: the controller shows no room panel while the employee one is active.
+                panel.gameObject.SetActive(false);
+                // One button per action the panel offers (upgradeAction, deleteAction, fireAction, ...):
+                // a BaseActionHandler on the panel, its button a child named after the action's field.
+                foreach (System.Reflection.FieldInfo f in typeof(T).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                {
+                    if (f.FieldType != typeof(Torretix.Input.ActionSetup)) continue;
+                    Button button = Kit.Child<Button>(panel.gameObject, f.Name);
+                    Torretix.Input.BaseActionHandler handler = panel.gameObject.AddComponent<Torretix.Input.BaseActionHandler>();
+                    Kit.Wire(handler, "button", button);
+                    Kit.Wire(handler, "buttonLabel", Kit.Child<Text>(button.gameObject, "Text"));
+                    Kit.Wire(handler, "actionName", ((Torretix.Input.ActionSetup)f.GetValue(panel)).name);
+                }
             }
             return panel;
         }
@@ -259,11 +298,58 @@ namespace Start.Scenes
                 Panel<TrainingRoomContextPanel>("TrainingRoomContextPanel"),
                 Panel<UnlockRoomContextPanel>("UnlockRoomContextPanel"),
             };
+            // A room panel's help tip (ShowTip) is its room's description, e.g. room_sell_room_desc;
+            // ShowTip needs the panel's view on (only the junkie panel switches its own on).
+            foreach (BaseContextPanel room in panels.Where(p => p.name.EndsWith("RoomContextPanel") && !(p is ProductionRoomContextPanel)))
+            {
+                Kit.Wire(room, "tipId", "room_" + System.Text.RegularExpressions.Regex.Replace(room.name.Replace("ContextPanel", ""), "(?<=[a-z])([A-Z])", "_$1").ToLowerInvariant() + "_desc");
+                ((GameObject)Kit.Read(room, "view")).SetActive(true);
+            }
             EmployeeContextPanel employee = (EmployeeContextPanel)panels[0];
             if (Kit.Read(employee, "effectsPrefab") == null)
             {
                 Kit.Wire(employee, "effectsPrefab", Prefabs.Make<CharacterEffectContextView>("CharacterEffectContextView").gameObject);
             }
+            // Its stats refresh (Update) while its view is on; Show switches the panel, not the view.
+            ((GameObject)Kit.Read(employee, "view")).SetActive(true);
+            // The sell panel's four slots: price label, icon, on/off toggle, and (below the first) a move-up button.
+            BaseContextPanel sell = panels.Find(p => p is SellRoomContextPanel);
+            if (Kit.Read(sell, "productActivations") == null)
+            {
+                var rates = new List<Text>();
+                var icons = new List<Image>();
+                var toggles = new List<Toggle>();
+                var sprites = new List<Sprite>();
+                for (int i = 0; i < 4; i++)
+                {
+                    rates.Add(Kit.Child<Text>(sell.gameObject, "sellRate" + i));
+                    icons.Add(Kit.Child<Image>(sell.gameObject, "productImage" + i));
+                    toggles.Add(Kit.Child<Toggle>(sell.gameObject, "productActivation" + i));
+                    if (i > 0) Kit.Child<Button>(sell.gameObject, "moveUp" + i);
+                    sprites.Add(new Sprite { name = "product_" + i });
+                }
+                Kit.Wire(sell, "sellRates", rates);
+                Kit.Wire(sell, "sellRatesGamepad", rates);
+                Kit.Wire(sell, "productImages", icons);
+                Kit.Wire(sell, "productImagesGamepad", icons);
+                Kit.Wire(sell, "productActivations", toggles);
+                Kit.Wire(sell, "productSprites", sprites);
+            }
+            // The truck panel's four load-type toggles (a new truck loads every type).
+            BaseContextPanel truck = panels.Find(p => p is TruckViewContextPanel);
+            if (Kit.Read(truck, "items") == null)
+            {
+                var loads = new List<Toggle>();
+                for (int i = 0; i < 4; i++)
+                {
+                    loads.Add(Kit.Child<Toggle>(truck.gameObject, "item" + i));
+                    loads[i].isOn = true;
+                }
+                Kit.Wire(truck, "items", loads);
+            }
+            // The production panel's product picture, one per product type (Green..White).
+            Kit.Wire(panels.Find(p => p is ProductionRoomContextPanel), "productionSprites",
+                new[] { new Sprite { name = "green" }, new Sprite { name = "purple" }, new Sprite { name = "brown" }, new Sprite { name = "white" } });
             return panels;
         }
 
@@ -292,20 +378,32 @@ namespace Start.Scenes
             GameObject property = Prefabs.Make<UpgradedPropertyView>("UpgradedPropertyView").gameObject;
             RoomUpgradesWindow upgrades = Shop<RoomUpgradesWindow>(canvas, Prefabs.Item<RoomUpgradeShopItem>("RoomUpgradeShopItem", typeof(Button)).gameObject);
             Kit.Wire(upgrades, "upgradePropertyView", property);
+            Ui.Button(upgrades, "submitButton", upgrades.OnSubmit);
 
             CharacterItemShopWindow items = Shop<CharacterItemShopWindow>(canvas, Prefabs.Item<CharacterItemShopItem>("CharacterItemShopItem", typeof(Button)).gameObject);
             Kit.Wire(items, "upgradePropertyView", property);
             Kit.Wire(items, "categoryItemPrefab", Prefabs.CategoryItemGrid().gameObject);
             Ui.Button(items, "buyButton", items.OnBuyClick);
             Ui.Button(items, "sellButton", items.OnSellClick);
+            Ui.Button(items, "submitButton", items.OnEquipClick);
 
             HireWindow hire = Management<HireWindow>(canvas, Prefabs.CharacterRow<HireWindowItem>("HireWindowItem"));
             Ui.Button(hire, "rerollButton", hire.Reroll);
-            TruckShopWindow trucks = Management<TruckShopWindow>(canvas, Prefabs.Make<TruckShopWindowItem>("TruckShopWindowItem").gameObject, "salary");
-            Ui.Button(trucks, "hireButton", trucks.HireSelected);
-            Management<BuildingManagementWindow>(canvas, Prefabs.Make<BuildingManagementItem>("BuildingManagementItem").gameObject);
-            Management<StaffManagementWindow>(canvas, Prefabs.CharacterRow<StaffMangementInfoItem>("StaffMangementInfoItem"));
-            Management<TruckManagementWindow>(canvas, Prefabs.Make<TruckManagementItem>("TruckManagementItem").gameObject, "salary");
+            TruckShopWindow trucks = Management<TruckShopWindow>(canvas, Prefabs.TruckRow<TruckShopWindowItem>("TruckShopWindowItem", "salary", "speed", "capacity", "price"), "salary");
+            // It is also the "price" sorting header: its second child is the sort arrow.
+            Kit.Child(Ui.Button(trucks, "hireButton", trucks.HireSelected).gameObject, "arrow");
+            // The building list's row: labels on backings as the truck list's, and one label per product.
+            GameObject buildingRow = Prefabs.TruckRow<BuildingManagementItem>("BuildingManagementItem", "nameLabel", "electricityLabel", "populationLabel", "storageLabel", "staffLabel");
+            if (Kit.Read(buildingRow.GetComponent<BuildingManagementItem>(), "productionLabels") == null)
+            {
+                Kit.Wire(buildingRow.GetComponent<BuildingManagementItem>(), "productionLabels",
+                    Enumerable.Range(1, 4).Select(i => Kit.Child<Text>(Kit.Child<Image>(buildingRow, "prod" + i + "Back").gameObject, "prod" + i)));
+            }
+            Management<BuildingManagementWindow>(canvas, buildingRow);
+            StaffManagementWindow staff = Management<StaffManagementWindow>(canvas, Prefabs.CharacterRow<StaffMangementInfoItem>("StaffMangementInfoItem"));
+            Ui.Button(staff, "selectButton", staff.SelectEmployee);
+            Ui.Button(staff, "fireButton", staff.FireEmployee);
+            Management<TruckManagementWindow>(canvas, Prefabs.TruckRow<TruckManagementItem>("TruckManagementItem", "salaryLabel", "capacityLabel", "speedLabel"), "salary");
             AttackWindow attack = Management<AttackWindow>(canvas, Prefabs.CharacterRow<AttackWindowItem>("AttackWindowItem"));
             Ui.Button(attack, "startTransitionButton", attack.Submit);
             MoveCharactersWindow move = Management<MoveCharactersWindow>(canvas, Prefabs.CharacterRow<MoveCharactersWindowItem>("MoveCharactersWindowItem"));
@@ -314,12 +412,22 @@ namespace Start.Scenes
             ResearchWindow research = Ui.Window<ResearchWindow>(canvas);
             Kit.Wire(research, "researchItemPrefab", Prefabs.Item<ResearchItem>("ResearchItem", typeof(CanvasGroup), typeof(Selectable)));
             MainMenuScene.CloseButton(research);
+            // The mouse buttons live under buttonControls (hidden while there is no research room).
+            GameObject researchButtons = Kit.Child(research.gameObject, "buttonControls");
+            Kit.Wire(research, "buttonControls", researchButtons);
+            Kit.Wire(research, "startResearchButton", Ui.Button(researchButtons, "startResearchButton", research.StartResearch).gameObject);
+            Kit.Wire(research, "cancelResearchButton", Ui.Button(researchButtons, "cancelResearchButton", research.CancelResearch).gameObject);
+            Kit.Wire(research, "applyResearchButton", Ui.Button(researchButtons, "applyResearchButton", research.ApplyResearch).gameObject);
+            Kit.Wire(research, "revertResearchButton", Ui.Button(researchButtons, "revertResearchButton", research.RevertLastResearch).gameObject);
 
             SellRoomPriorityWindow sell = Ui.Window<SellRoomPriorityWindow>(canvas);
+            // The rows live under the container (their sibling order is the sell order).
+            GameObject sellContainer = Kit.Child(sell.gameObject, "container");
+            Kit.Wire(sell, "container", sellContainer.transform);
             var sellItems = new List<SellRoomPriorityItem>();
             for (int i = 0; i < 4; i++)
             {
-                SellRoomPriorityItem item = Kit.Child<SellRoomPriorityItem>(sell.gameObject, "item" + i);
+                SellRoomPriorityItem item = Kit.Child<SellRoomPriorityItem>(sellContainer, "item" + i);
                 Kit.Wire(item, "productType", i);
                 Kit.Wire(item, "sortingIndex", i);
                 sellItems.Add(item);
@@ -337,6 +445,12 @@ namespace Start.Scenes
             Kit.Wire(win, "panelStatsPrefab", Prefabs.PanelStats());
             EndLevelFailWindow fail = Ui.Window<EndLevelFailWindow>(canvas);
             Kit.Wire(fail, "panelStatsPrefab", Prefabs.PanelStats());
+            foreach (EndLevelBaseWindow end in new EndLevelBaseWindow[] { win, fail })
+            {
+                // Restart and back-to-editor show only in a play-test (OnFocusBecome turns them on).
+                Ui.Button(end, "backToEditorButton", null).gameObject.SetActive(false);
+                Ui.Button(end, "restartButton", null).gameObject.SetActive(false);
+            }
 
             Ui.Window<ModalWindow>(canvas);
             Ui.Window<TextInputPromptWindow>(canvas);
@@ -390,6 +504,8 @@ namespace Start.Scenes
             PhoneDialogWindow phone = Ui.Window<PhoneDialogWindow>(canvas);
             Chat(phone, left, right);
             Kit.Wire(phone, "choicePrefab", choice);
+            // Its "next" button shows the next line.
+            Ui.Button(phone, "testButton", phone.Next);
             Kit.Wire(phone, "typingAnimationPrefabLeft", Prefabs.Plain("TypingLeft", typeof(RectTransform)));
             Kit.Wire(phone, "typingAnimationPrefabRight", Prefabs.Plain("TypingRight", typeof(RectTransform)));
 

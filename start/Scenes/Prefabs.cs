@@ -104,9 +104,10 @@ namespace Start.Scenes
                 list.Add(Plain("roomShadow" + size, typeof(SpriteRenderer)));
                 list.Add(Plain("roomLamp" + size, typeof(SpriteRenderer), typeof(Animator)));
             }
-            for (int type = 0; type < 4; type++)
+            // One per product (StoragableType 1..4, as Junkie names them).
+            for (int type = 1; type <= 4; type++)
             {
-                list.Add(Plain("Fx_bubbles_" + type, typeof(ParticleSystem)));
+                list.Add(Plain("Fx_bubbles_" + type, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
             }
             foreach (string weather in DataNames.Of("weatherEffect"))
             {
@@ -244,6 +245,8 @@ namespace Start.Scenes
             if (Kit.HasPrefab(name)) return Kit.Prefab(name);
             GameObject go = Kit.Prefab(name);
             go.AddComponent<Image>();
+            // Selectable like a list row in Unity: a click (`call ROW Select`) selects it (OnSelect).
+            go.AddComponent<Selectable>();
             T row = go.AddComponent<T>();
             Kit.Wire(row, "charAvatar", Kit.Child(Kit.Child<Image>(go, "charAvatarBack").gameObject, "charAvatar").transform);
             foreach (string label in new[] { "nameLabel", "salaryLabel", "healthLabel", "damageLabel", "productivityLabel", "staminaLabel" })
@@ -263,6 +266,25 @@ namespace Start.Scenes
                 effects.Add(icon);
             }
             Kit.Wire(row, "effects", effects);
+            Kit.FillWidgets(row);
+            return go;
+        }
+
+        /// <summary>
+        /// A truck list row: selectable like CharacterRow (`call ROW Select`); each label sits on
+        /// its own backing Image (the row highlights the sorted column's backing).
+        /// </summary>
+        public static GameObject TruckRow<T>(string name, params string[] labels) where T : Component
+        {
+            if (Kit.HasPrefab(name)) return Kit.Prefab(name);
+            GameObject go = Kit.Prefab(name);
+            go.AddComponent<Image>();
+            go.AddComponent<Selectable>();
+            T row = go.AddComponent<T>();
+            foreach (string label in labels)
+            {
+                Kit.Wire(row, label, Kit.Child<Text>(Kit.Child<Image>(go, label + "Back").gameObject, label));
+            }
             Kit.FillWidgets(row);
             return go;
         }
