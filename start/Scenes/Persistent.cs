@@ -21,6 +21,9 @@ namespace Start.Scenes
         {
             var roots = new List<GameObject>();
 
+            // Resources/GamepadIcons: the pictures of the gamepad prompts' buttons (blank art).
+            if (Resources.Load<GamepadIcons>("GamepadIcons") == null) Resources.Register("GamepadIcons", new GamepadIcons());
+
             if (!StreamingAssetManager.DoesInstanceExist() && Kit.FindRoot("StreamingAssetManager") == null)
             {
                 GameObject data = Kit.Root("StreamingAssetManager");
@@ -92,6 +95,13 @@ namespace Start.Scenes
             foreach (string room in DataNames.Of("baseSpriteName"))
             {
                 names.Add(room + "_0");
+            }
+            // A room's upgrade devices: "<baseSpriteName>_<n>" for its n-th available upgrade.
+            foreach (string file in Directory.GetFiles(Path.Combine(Application.streamingAssetsPath, "Data", "RoomData"), "*.json"))
+            {
+                var room = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+                int upgrades = room["availabaleUpgrades"] is Newtonsoft.Json.Linq.JArray list ? list.Count : 0;
+                for (int i = 1; i <= upgrades; i++) names.Add(room["baseSpriteName"] + "_" + i);
             }
             return names.Distinct().Select(n => new AnimatorOverrideController { name = n }).ToList();
         }
