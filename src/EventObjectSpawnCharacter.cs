@@ -102,7 +102,7 @@ public class EventObjectSpawnCharacter : EventObject
 	    }
 
         // Спаунимся в оустановленной цели (автопереход)
-		var characterMovementTransaction = new CharacterMovementTransaction(characterList, building);
+		var characterMovementTransaction = new CharacterMovementTransaction(characterList, building, true);
 		// The transaction is ended at once, which places the characters straight into the target
 		// building without travel.
 		characterMovementTransaction.OnEndTransaction();

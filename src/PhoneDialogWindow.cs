@@ -66,7 +66,7 @@ public class PhoneDialogWindow : ChoiceDialogWindow
             SingletonMonoBehaviour<DialogManager>.Instance.OnDialogEnd((string)story.variablesState["exit"]);
             RemoveChildren(dialogContent);
             RemoveChildren(choicesContent);
-            gameObject.SetActive(false);
+            Hide();
         }
 
         // With no choices the next button stays visible and the method returns here.

@@ -7,7 +7,8 @@
 // fields (field name = action name, value = id). ReInput.PressAction(name): GetButtonDown is true
 // and ButtonJustPressed delegates fire (in EngineLoop.BeforeUpdate) during the next frame, then
 // GetButtonUp is true and ButtonJustReleased delegates fire the frame after. ReInput.SetActionAxis(
-// name, v): GetAxis/GetAxisRaw return v during the next frame. One-frame states are cleared in
+// name, v): GetAxis/GetAxisRaw return v during the next frame. ReInput.SetLastActiveController(type):
+// the device GetLastActiveController reports (a gamepad or the mouse). One-frame states are cleared in
 // EngineLoop.EndOfFrame. Action names compare ignoring case, spaces, '-' and '_' so "D-up" finds a
 // constant named D_up.
 using System;
@@ -181,6 +182,15 @@ namespace Rewired
                 if (field.IsLiteral && field.FieldType == typeof(int))
                     namesById[(int)field.GetRawConstantValue()] = field.Name;
             }
+        }
+
+        /// <summary>
+        /// The device the player used last, as GetLastActiveController reports it (Joystick: a
+        /// gamepad, Mouse: back to the mouse) until the next action press, which is the keyboard's.
+        /// </summary>
+        public static void SetLastActiveController(ControllerType type)
+        {
+            lastActive = new Controller(type);
         }
 
         /// <summary>The action is just pressed during the next frame and just released the frame after.</summary>
