@@ -235,9 +235,8 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 
     public bool SaveDialog(string id, string lang, string content)
     {
-        // GetDialogPath only finds existing files, so saving a dialog whose .ink file is absent
-        // fails.
-        string path = GetDialogPath(id, lang, ".ink");
+        // GetDialogPath only finds existing files; a new dialog goes to the language's folder.
+        string path = GetDialogPath(id, lang, ".ink") ?? dialogsPath + lang + "/" + id + ".ink";
         File.WriteAllText(path, content);
         return true;
     }

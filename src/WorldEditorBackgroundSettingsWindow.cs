@@ -106,12 +106,13 @@ public class WorldEditorBackgroundSettingsWindow : BlockInteractionWindow {
 	}
 
 	public void OnNewBackgroundClicked() {
-		// The new preset is saved at once but not added to the list until ReloadBackgroundList
-		// runs again.
+		// The new preset is saved at once and opened for editing, but not added to the list until
+		// ReloadBackgroundList runs again.
 		SingletonMonoBehaviour<UIManager>.Instance.ToggleWindow<TextInputPromptWindow> ().SetupPrompt ("Enter background name", s =>{
 			settings = new LocationBackgroundSettings ();
 			settings.key = s;
 			StreamingAssetManager.Instance.SaveData (settings);
+			UpdateEditSettingsView ();
 		});
 	}
 

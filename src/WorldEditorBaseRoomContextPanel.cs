@@ -119,6 +119,9 @@ public class WorldEditorBaseRoomContextPanel : WorldEditorBaseContextPanel
         if (brush != null && !(brush.GetAssociatedData() as StreamedSettings).isDefault)
         {
             StreamingAssetManager.Instance.RemoveAsset(brush.GetAssociatedData() as StreamedSettings);
+            // The brush stays selected; dropping it here keeps its deselection from writing the
+            // removed preset back.
+            brush = null;
         }
         else if (cell != null)
         {

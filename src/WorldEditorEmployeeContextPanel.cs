@@ -170,6 +170,8 @@ public class WorldEditorEmployeeContextPanel : WorldEditorBaseContextPanel
         if (brush != null && !(data.isDefault))
         {
             StreamingAssetManager.Instance.RemoveAsset(data);
+            // Dropped so Hide (and the brush's later deselection) does not write it back.
+            brush = null;
         }
         else if (characterView != null)
         {

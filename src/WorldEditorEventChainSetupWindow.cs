@@ -154,7 +154,8 @@ public class WorldEditorEventChainSetupWindow : BlockInteractionWindow
 
     public void OnNewEventChainClicked()
     {
-        // The new chain is saved but not selected, and the chain list is not reloaded here.
+        // The new chain is saved and opened as if clicked in the list (a later Save must not
+        // write it under the main quest key); the chain list is not reloaded here.
         UIManager.Instance.ToggleWindow<TextInputPromptWindow>().SetupPrompt("Enter event chain name", (s) =>
             {
                 
@@ -163,6 +164,7 @@ public class WorldEditorEventChainSetupWindow : BlockInteractionWindow
                 eventChain.key = s;
 
                 StreamingAssetManager.Instance.SaveData( eventChain, null, false, true );
+                OnEventChainItemClicked(eventChain);
             }, string.Empty);
     }
 

@@ -39,6 +39,7 @@ namespace Start.Scenes
             GameObject preview = Kit.Root("PlacingPreview");
             PlacingPreview placing = preview.AddComponent<PlacingPreview>();
             Kit.Wire(placing, "gameCamera", camera.GetComponent<Camera>());
+            Kit.Wire(placing, "gridSize", 1);
             roots.Add(preview);
 
             GameObject canvas = Ui.Canvas();
@@ -56,24 +57,24 @@ namespace Start.Scenes
             ContextPanelController context = Kit.Child<ContextPanelController>(canvas, "ContextPanelController");
             Kit.Wire(context, "contextViews", new List<BaseContextPanel>
             {
-                Prefabs.Make<WorldEditorDecorRoomContextPanel>("WorldEditorDecorRoomContextPanel"),
-                Prefabs.Make<WorldEditorElectricityRoomContextPanel>("WorldEditorElectricityRoomContextPanel"),
-                Prefabs.Make<WorldEditorEmployeeContextPanel>("WorldEditorEmployeeContextPanel"),
-                Prefabs.Make<WorldEditorEmployeeRoomContextPanel>("WorldEditorEmployeeRoomContextPanel"),
-                Prefabs.Make<WorldEditorGarageRoomContextPanel>("WorldEditorGarageRoomContextPanel"),
-                Prefabs.Make<WorldEditorHealRoomContextPanel>("WorldEditorHealRoomContextPanel"),
-                Prefabs.Make<WorldEditorMoneyStorageRoomContextPanel>("WorldEditorMoneyStorageRoomContextPanel"),
-                Prefabs.Make<WorldEditorPrisonRoomContextPanel>("WorldEditorPrisonRoomContextPanel"),
-                Prefabs.Make<WorldEditorProductionRoomContextPanel>("WorldEditorProductionRoomContextPanel"),
-                Prefabs.Make<WorldEditorResearchRoomContextPanel>("WorldEditorResearchRoomContextPanel"),
-                Prefabs.Make<WorldEditorRestRoomContextPanel>("WorldEditorRestRoomContextPanel"),
-                Prefabs.Make<WorldEditorSellRoomContextPanel>("WorldEditorSellRoomContextPanel"),
-                Prefabs.Make<WorldEditorStorageRoomContextPanel>("WorldEditorStorageRoomContextPanel"),
-                Prefabs.Make<WorldEditorTrainingRoomContextPanel>("WorldEditorTrainingRoomContextPanel"),
-                Prefabs.Make<WorldEditorUnlockRoomContextPanel>("WorldEditorUnlockRoomContextPanel"),
+                Panel<WorldEditorDecorRoomContextPanel>(),
+                Panel<WorldEditorElectricityRoomContextPanel>(),
+                Panel<WorldEditorEmployeeContextPanel>(),
+                Panel<WorldEditorEmployeeRoomContextPanel>(),
+                Panel<WorldEditorGarageRoomContextPanel>(),
+                Panel<WorldEditorHealRoomContextPanel>(),
+                Panel<WorldEditorMoneyStorageRoomContextPanel>(),
+                Panel<WorldEditorPrisonRoomContextPanel>(),
+                Panel<WorldEditorProductionRoomContextPanel>(),
+                Panel<WorldEditorResearchRoomContextPanel>(),
+                Panel<WorldEditorRestRoomContextPanel>(),
+                Panel<WorldEditorSellRoomContextPanel>(),
+                Panel<WorldEditorStorageRoomContextPanel>(),
+                Panel<WorldEditorTrainingRoomContextPanel>(),
+                Panel<WorldEditorUnlockRoomContextPanel>(),
             });
 
-            Windows(canvas);
+            Windows(canvas, bar);
             roots.Add(canvas);
 
             GameObject editor = Kit.Root("WorldEditor");
@@ -85,7 +86,6 @@ namespace Start.Scenes
             roots.Add(utilities);
 
             Kit.Finish(roots);
-            preview.SetActive(false);
         }
 
         /// <summary>Once the scene is awake (the clock reads the global settings).</summary>
@@ -127,7 +127,7 @@ namespace Start.Scenes
             return t;
         }
 
-        private static void Windows(GameObject canvas)
+        private static void Windows(GameObject canvas, WorldEditorTopBar bar)
         {
             WorldEditorSettingSelectionWindow selection = Ui.Window<WorldEditorSettingSelectionWindow>(canvas);
             Kit.Wire(selection, "itemPrefab", Prefabs.Make<WorldEditorSettingSelectionItem>("WorldEditorSettingSelectionItem").gameObject);
@@ -143,7 +143,9 @@ namespace Start.Scenes
             Kit.Wire(background, "backgroundListItemPrefab", Prefabs.Make<WorldEditorBackgroundSettingsItem>("WorldEditorBackgroundSettingsItem").gameObject);
             Kit.Wire(background, "backgroundLayerContainerItem", Prefabs.Make<WorldEditorBackgroundLayerItem>("WorldEditorBackgroundLayerItem").gameObject);
             Ui.Button(background.gameObject, "saveButton", () => background.Save());
-            MainMenuScene.CloseButton(background);
+            Ui.Button(background.gameObject, "closeButton", background.CloseBackgroundSettingsWindow);
+            // Closing switches the top bar's toggle off.
+            Kit.Wire(background, "myToggle", bar.transform.Find("backgroundsToggle").GetComponent<Toggle>());
 
             WorldEditorEventChainSetupWindow events = Ui.Window<WorldEditorEventChainSetupWindow>(canvas);
             Kit.Wire(events, "eventObjectPrefab", Prefabs.Make<WorldEditorEventObject>("WorldEditorEventObject").gameObject);
@@ -156,19 +158,38 @@ namespace Start.Scenes
             Kit.Wire(events, "eventObjectComposers", DetailPanels());
             Ui.Container(events, "eventChainListGo");
             Ui.Button(events.gameObject, "saveButton", () => events.Save());
-            MainMenuScene.CloseButton(events);
+            Ui.Button(events.gameObject, "closeButton", events.CloseEventChainWindow);
+            Kit.Wire(events, "myToggle", bar.transform.Find("eventsToggle").GetComponent<Toggle>());
+            Dropdown picker = Kit.Child<Dropdown>(events.gameObject, "eventDetailsActionPicker");
+            Kit.Wire(events, "eventDetailsActionPicker", picker);
+            picker.onValueChanged.AddListener(events.OnActionChange);
 
             Ui.Window<WorldEditorExperiencedPropertyWindow>(canvas);
-            Ui.Window<TextInputPromptWindow>(canvas);
+            TextInputPromptWindow prompt = Ui.Window<TextInputPromptWindow>(canvas);
+            Ui.Button(prompt.gameObject, "doneButton", prompt.OnCompleteInput);
             Ui.Window<ModalWindow>(canvas);
             Ui.Window<TipWindow>(canvas);
             PauseWindow pause = Ui.Window<PauseWindow>(canvas);
             GameObject controller = Kit.Child(canvas, "PauseWindowController");
             Kit.Wire(pause, "pauseController", controller.AddComponent<PauseWindowController>());
 
+            // The dialog editor reads and writes the dialog files through DialogManager; a top bar
+            // button shows it, its close button hides it.
+            Kit.Child<DialogManager>(canvas, "DialogManager");
             GameObject dialogEditor = Kit.Child(canvas, "DialogEditorWindow");
-            dialogEditor.AddComponent<DialogEditorWindow>();
+            DialogEditorWindow dialogs = dialogEditor.AddComponent<DialogEditorWindow>();
+            Ui.Button(dialogs, "_closeButton", () => dialogEditor.SetActive(false));
+            Ui.Button(bar.gameObject, "dialogEditorButton", () => dialogEditor.SetActive(!dialogEditor.activeSelf));
             dialogEditor.SetActive(false);
+        }
+
+        /// <summary>A context panel prefab, hidden until ContextPanelController shows its copy.</summary>
+        private static T Panel<T>() where T : BaseContextPanel
+        {
+            bool made = Kit.HasPrefab(typeof(T).Name);
+            T panel = Prefabs.Make<T>(typeof(T).Name);
+            if (!made) panel.gameObject.SetActive(false);
+            return panel;
         }
 
         /// <summary>One detail panel prefab per event node type, found by their GetAssociatedType.</summary>
