@@ -23,14 +23,14 @@ public class Database<T> : ISettingsDatabase where T : Settings
 	}
 
 	/// <summary>
-	/// The entry with this key, or null (with a warning) when there is none.
+	/// The entry with this key, or null when there is none (callers read a series of keys until
+	/// the first missing one).
 	/// </summary>
 	public T GetItem(string key)
 	{
 		T item;
 		if (key == null || !byKey.TryGetValue(key, out item))
 		{
-			Debug.LogWarning("[Database<" + typeof(T).Name + ">] no item with key " + (key ?? "null"));
 			return null;
 		}
 		return item;

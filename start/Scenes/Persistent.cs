@@ -125,7 +125,9 @@ namespace Start.Scenes
                 names.Add("brush_" + (b.Contains("_") ? b.Substring(0, b.IndexOf('_')) : b));
             }
             foreach (string g in DataNames.Of("groupSpriteName")) names.Add("brush_" + g);
-            names.AddRange(DataNames.Of("iconName", "imageName", "viewName", "Preview"));
+            // Notifications of the event chains show their text id as their icon.
+            names.AddRange(DataNames.Of("iconName", "imageName", "viewName", "Preview", "text"));
+            foreach (string skin in DataNames.Of("characterSkin")) names.Add(skin + "_idle_0");
             foreach (string t in DataNames.Of("spriteName", "truckSkins"))
             {
                 names.Add(t + "_move_0");
