@@ -5,7 +5,7 @@ using System;
 /// Moves a truck along X toward a target, with acceleration near a start and braking within minDist
 /// of the target.
 /// </summary>
-public class TruckView : MonoBehaviour, ITouchable, ISelectable
+public class TruckView : MonoBehaviour, ITouchable, ISelectable, IContextual
 {
     Truck truck;
 
@@ -101,6 +101,7 @@ public class TruckView : MonoBehaviour, ITouchable, ISelectable
         {
             selection.gameObject.SetActive(false);
         }
+        ContextPanelController.Instance.Hide(this);
     }
 
     public void OnSelect()
@@ -109,6 +110,13 @@ public class TruckView : MonoBehaviour, ITouchable, ISelectable
         {
             selection.gameObject.SetActive(true);
         }
+        // The truck's panel (TruckViewContextPanel): load types and firing.
+        ContextPanelController.Instance.Show(this);
+    }
+
+    public Type GetAssociatedType()
+    {
+        return typeof(TruckView);
     }
 
     public void ProcessTouch(Vector3 pos)

@@ -121,6 +121,11 @@ namespace UnityEngine
     {
     }
 
+    // The renderer every particle system object carries.
+    public class ParticleSystemRenderer : Renderer
+    {
+    }
+
     // Type only: the audio toolkit stand-in (stubs/AudioController) returns it from Play.
     public class AudioSource : Behaviour
     {
