@@ -96,8 +96,10 @@ namespace Game.Tests
             Assert.Contains("Well dug!", said);
             Assert.Contains("0 / 3", said);
 
-            for (int i = 0; i < 3; i++) StatisticsTracker.TrackEvent("sell_any", 1);
-            Play.Run("frames 2");
+            // A seller sent to make Green: the sell room sells it to the junkies.
+            Play.Run("touch Location/BuildingView(Clone)/CharacterView(Clone)[1]",
+                "touch Location/BuildingView(Clone)/production_green", "seconds 300");
+            Assert.True(StatisticsTracker.GetEventOccurancies("sell_any") >= 3);
             Assert.True(IsOpen<EndLevelWinWindow>());
             Assert.Empty(EventManager.Instance.data.activeEventObjects);
         }
