@@ -13,32 +13,13 @@ namespace Game.Tests
     /// The player's building in the default location: dig cells, build rooms from the shop,
     /// upgrade, sell and demolish them, electricity, and the feature locks.
     /// </summary>
-    public class BuildingTests : System.IDisposable
+    public class BuildingTests : FailsOnThrow
     {
         private const string DigView = "Location/BuildingView(Clone)/GroundCell/groundCell(Clone)";
         private const string Action = "Canvas/RoomActionButton";
         private const string Panels = "Canvas/ContextPanelController/view/";
         private const string Build = "click Canvas/RoomShopWindow/buildButton";
         private const string Submit = "click Canvas/RoomUpgradesWindow/submitButton";
-
-        // An exception in a frame is only logged by the engine (as in Unity): each test fails on one.
-        private readonly List<string> thrown = new List<string>();
-
-        public BuildingTests()
-        {
-            EngineLoop.UnhandledException += OnThrown;
-        }
-
-        private void OnThrown(string message, string stack)
-        {
-            thrown.Add(message + "\n" + stack);
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.UnhandledException -= OnThrown;
-            Assert.True(thrown.Count == 0, string.Join("\n", thrown));
-        }
 
         private static Building Home()
         {

@@ -9,27 +9,8 @@ namespace Game.Tests
     /// The economy of a level (default_location): produce, store, sell, trucks, research, money,
     /// statistics. The player's building holds the two workers (both start in the shop).
     /// </summary>
-    public class EconomyTests : System.IDisposable
+    public class EconomyTests : FailsOnThrow
     {
-        // An exception in a frame is only logged by the engine (as in Unity): each test fails on one.
-        private readonly System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
-
-        public EconomyTests()
-        {
-            EngineLoop.UnhandledException += OnThrown;
-        }
-
-        private void OnThrown(string message, string stack)
-        {
-            thrown.Add(message + "\n" + stack);
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.UnhandledException -= OnThrown;
-            Assert.True(thrown.Count == 0, string.Join("\n", thrown));
-        }
-
         private const string Hideout = "Location/BuildingView(Clone)[0]/";
 
         private static Building Player => Location.Instance.layout.GetBuildings()[0];

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The rules of the game's own base classes that every job rests on.</summary>
-    public class FoundationTests
+    public class FoundationTests : FailsOnThrow
     {
         [Fact]
         public void SecondSingletonDoesNotReplaceTheFirst()

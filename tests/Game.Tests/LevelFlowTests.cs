@@ -11,27 +11,8 @@ namespace Game.Tests
     /// The level's flow: event chains, dialogs, notifications, win and fail, save and load, pause
     /// and time, navigation.
     /// </summary>
-    public class LevelFlowTests : System.IDisposable
+    public class LevelFlowTests : FailsOnThrow
     {
-        // An exception in a frame is only logged by the engine (as in Unity): each test fails on one.
-        private readonly List<string> thrown = new List<string>();
-
-        public LevelFlowTests()
-        {
-            EngineLoop.UnhandledException += OnThrown;
-        }
-
-        private void OnThrown(string message, string stack)
-        {
-            thrown.Add(message + "\n" + stack);
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.UnhandledException -= OnThrown;
-            Assert.True(thrown.Count == 0, string.Join("\n", thrown));
-        }
-
         /// <summary>A fresh boot, then the main menu starts the location as the level list does.</summary>
         private static void Level(string key)
         {

@@ -66,4 +66,28 @@ namespace Game.Tests
             return Get<UnityEngine.UI.Text>(path).text;
         }
     }
+
+    /// <summary>
+    /// Fails each test in which a frame threw: the engine only logs such an exception, as Unity does.
+    /// </summary>
+    public abstract class FailsOnThrow : IDisposable
+    {
+        private readonly System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
+
+        protected FailsOnThrow()
+        {
+            EngineLoop.UnhandledException += OnThrown;
+        }
+
+        private void OnThrown(string message, string stack)
+        {
+            thrown.Add(message + "\n" + stack);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.UnhandledException -= OnThrown;
+            Assert.True(thrown.Count == 0, string.Join("\n", thrown));
+        }
+    }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Staff jobs of the level: hire, assign and move, rest, heal, train, fire, the item shop and loot.</summary>
-    public class StaffTests
+    public class StaffTests : FailsOnThrow
     {
         private const string Bld = "Location/BuildingView(Clone)[0]/";
         // The player's building holds a citizen, then its two workers, both selling at the start.
