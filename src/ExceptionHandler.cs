@@ -26,10 +26,6 @@ public static class ExceptionHandler
     /// </summary>
     public static void Disable()
     {
-        if (!listening)
-        {
-            return;
-        }
         EngineLoop.UnhandledException -= HandleException;
         listening = false;
     }

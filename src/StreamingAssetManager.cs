@@ -53,45 +53,16 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 
 	private void LoadData()
 	{
-		string root = Path.Combine(Application.streamingAssetsPath, dataFolder);
-		if (!Directory.Exists(root))
-		{
-			Debug.LogWarning("[StreamingAssetManager] no data folder " + root);
-			return;
-		}
-		string[] folders = Directory.GetDirectories(root);
+		string[] folders = Directory.GetDirectories(Path.Combine(Application.streamingAssetsPath, dataFolder));
 		Array.Sort(folders, StringComparer.Ordinal);
 		foreach (string folder in folders)
 		{
-			string typeName = Path.GetFileName(folder);
-			ISettingsDatabase database = GetDatabase(FindSettingsType(typeName));
-			if (database == null)
-			{
-				Debug.LogWarning("[StreamingAssetManager] no settings type " + typeName + ", folder skipped");
-				continue;
-			}
+			ISettingsDatabase database = GetDatabase(FindSettingsType(Path.GetFileName(folder)));
 			string[] files = Directory.GetFiles(folder, "*.json", SearchOption.AllDirectories);
 			Array.Sort(files, StringComparer.Ordinal);
 			foreach (string file in files)
 			{
-				Settings item;
-				try
-				{
-					item = JsonConvert.DeserializeObject(File.ReadAllText(file), database.ItemType, jsonSettings) as Settings;
-				}
-				catch (Exception e)
-				{
-					Debug.LogError("[StreamingAssetManager] cannot read " + file + ": " + e.Message);
-					continue;
-				}
-				if (item == null)
-				{
-					continue;
-				}
-				if (string.IsNullOrEmpty(item.key))
-				{
-					item.key = Path.GetFileNameWithoutExtension(file);
-				}
+				Settings item = (Settings)JsonConvert.DeserializeObject(File.ReadAllText(file), database.ItemType, jsonSettings);
 				if (item is StreamedSettings)
 				{
 					(item as StreamedSettings).path = file;
@@ -115,10 +86,6 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 
 	private static ISettingsDatabase GetDatabase(Type settingsType)
 	{
-		if (settingsType == null)
-		{
-			return null;
-		}
 		return typeof(Database<>).MakeGenericType(settingsType).GetMethod("GetInstance").Invoke(null, null) as ISettingsDatabase;
 	}
 
@@ -140,7 +107,7 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 
 	/// <summary>
 	/// The settings object read from &lt;T&gt;.json under streamingAssetsPath (plain Newtonsoft JSON),
-	/// read once and then shared; null when the file is missing.
+	/// read once and then shared.
 	/// </summary>
 	public T GetSettings<T>() where T : class
 	{
@@ -148,14 +115,7 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 		if (!settingsCache.TryGetValue(typeof(T), out settings))
 		{
 			string file = Path.Combine(Application.streamingAssetsPath, typeof(T).Name + ".json");
-			if (File.Exists(file))
-			{
-				settings = JsonConvert.DeserializeObject(File.ReadAllText(file), typeof(T));
-			}
-			else
-			{
-				Debug.LogError("[StreamingAssetManager] no settings file " + file);
-			}
+			settings = JsonConvert.DeserializeObject(File.ReadAllText(file), typeof(T));
 			settingsCache[typeof(T)] = settings;
 		}
 		return settings as T;
@@ -171,11 +131,6 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 	public void SaveData(StreamedSettings data, string folderKey = null, bool toPersistentData = false, bool replace = false, string path = null)
 	{
 		Type databaseType = GetDatabaseType(data.GetType());
-		if (databaseType == null)
-		{
-			Debug.LogError("[StreamingAssetManager] no database for " + data.GetType().Name + ", " + data.key + " not saved");
-			return;
-		}
 		ISettingsDatabase database = GetDatabase(databaseType);
 		if (string.IsNullOrEmpty(path) && replace && string.IsNullOrEmpty(folderKey))
 		{
@@ -203,11 +158,6 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 	/// </summary>
 	public void RewriteData(StreamedSettings data)
 	{
-		if (string.IsNullOrEmpty(data.path))
-		{
-			SaveData(data);
-			return;
-		}
 		SaveData(data, null, false, false, data.path);
 	}
 
@@ -220,26 +170,16 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 		{
 			File.Delete(data.path);
 		}
-		ISettingsDatabase database = GetDatabase(GetDatabaseType(data.GetType()));
-		if (database != null)
-		{
-			database.Remove(data.key);
-		}
+		GetDatabase(GetDatabaseType(data.GetType())).Remove(data.key);
 	}
 
 	/// <summary>
-	/// Adds one blank NamedSprite per image file in folder (relative to the working directory or
-	/// to streamingAssetsPath), keyed by the file name without extension; the folder's name is the
-	/// sprites' subName. Nothing happens when the folder does not exist.
+	/// Adds one blank NamedSprite per image file in folder (relative to the working directory),
+	/// keyed by the file name without extension; the folder's name is the sprites' subName.
 	/// </summary>
 	public void LoadSprites(string folder)
 	{
-		string dir = Directory.Exists(folder) ? folder : Path.Combine(Application.streamingAssetsPath, folder);
-		if (!Directory.Exists(dir))
-		{
-			return;
-		}
-		string[] files = Directory.GetFiles(dir);
+		string[] files = Directory.GetFiles(folder);
 		Array.Sort(files, StringComparer.Ordinal);
 		foreach (string file in files)
 		{
@@ -248,7 +188,7 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 			{
 				continue;
 			}
-			NamedSprite sprite = new NamedSprite(Path.GetFileNameWithoutExtension(file), Path.GetFileName(folder.TrimEnd('/', '\\')), null, new Texture2D(1, 1), new Rect(0, 0, 1, 1));
+			NamedSprite sprite = new NamedSprite(Path.GetFileNameWithoutExtension(file), Path.GetFileName(folder), null, new Texture2D(1, 1), new Rect(0, 0, 1, 1));
 			Database<NamedSprite>.GetInstance().Add(sprite, true);
 		}
 	}

@@ -88,10 +88,6 @@ public class WorldEditorBrush : MonoBehaviour, IUIContainerItem, ISelectable, IC
 
 	public void OnSelect()
 	{
-		if (this == null)
-		{
-			return;
-		}
 		selection.SetActive(true);
 		if ((data is RoomData || data is EmployeeData) && ContextPanelController.DoesInstanceExist())
 		{
@@ -118,10 +114,6 @@ public class WorldEditorBrush : MonoBehaviour, IUIContainerItem, ISelectable, IC
 
 	public void OnDeselect()
 	{
-		if (this == null)
-		{
-			return;
-		}
 		selection.SetActive(false);
 		if ((data is RoomData || data is EmployeeData) && ContextPanelController.DoesInstanceExist())
 		{

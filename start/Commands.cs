@@ -12,16 +12,13 @@ namespace Start
 {
     /// <summary>
     /// The typed commands of the start (shared/design.md, "The start's typed commands"), one a line.
-    /// Every command runs at least one frame after it. Errors are printed as "error: ..." lines and
-    /// the run goes on.
+    /// Each is echoed as "> line" and runs at least one frame after it. Errors are printed as
+    /// "error: ..." lines and the run goes on.
     /// </summary>
     public static class Commands
     {
         /// <summary>Where command output and error lines go (standard output by default).</summary>
         public static TextWriter Out = Console.Out;
-
-        /// <summary>Echo each command as "> line" before it runs.</summary>
-        public static bool Echo = true;
 
         /// <summary>Set by `quit` or Application.Quit().</summary>
         public static bool QuitRequested
@@ -44,13 +41,12 @@ namespace Start
             }
         }
 
-        /// <summary>Runs one typed command. Returns false once the start should stop.</summary>
-        public static bool Run(string line)
+        /// <summary>Runs one typed command.</summary>
+        public static void Run(string line)
         {
-            if (line == null) return !QuitRequested;
             line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#")) return !QuitRequested;
-            if (Echo) Out.WriteLine("> " + line);
+            if (line.Length == 0 || line.StartsWith("#")) return;
+            Out.WriteLine("> " + line);
 
             string[] parts = line.Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
             string cmd = parts[0].ToLowerInvariant();
@@ -101,7 +97,7 @@ namespace Start
                         break;
                     case "quit":
                         quit = true;
-                        return false;
+                        return;
                     default:
                         Error("unknown command: " + cmd);
                         break;
@@ -119,7 +115,6 @@ namespace Start
             }
 
             RunFrames(frames);
-            return !QuitRequested;
         }
 
         /// <summary>Runs n frames, stopping early when the game asks to quit.</summary>

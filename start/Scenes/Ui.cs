@@ -1,4 +1,3 @@
-using System;
 using Torretix.UI;
 using UnityEngine;
 using UnityEngine.Events;
@@ -11,7 +10,7 @@ namespace Start.Scenes
     {
         /// <summary>
         /// A closed window under the canvas, named after its type: the object is inactive (a
-        /// window opens by activation), widget fields filled.
+        /// window opens by activation); Kit.Finish fills its widget fields.
         /// </summary>
         public static T Window<T>(GameObject canvas, string name = null) where T : Component
         {
@@ -39,26 +38,15 @@ namespace Start.Scenes
             return b;
         }
 
-        /// <summary>A child holding a BaseContainer (IUIContainer), wired into the owner's field.</summary>
-        public static BaseContainer Container(Component owner, string field, GameObject parent = null)
+        /// <summary>A child holding a BaseContainer (IUIContainer), its object wired into the owner's GameObject field.</summary>
+        public static BaseContainer Container(Component owner, string field)
         {
-            BaseContainer c = Kit.Child<BaseContainer>(parent ?? owner.gameObject, field);
-            Kit.Wire(owner, field, c.gameObject is GameObject && FieldIsGameObject(owner, field) ? (object)c.gameObject : c);
+            BaseContainer c = Kit.Child<BaseContainer>(owner.gameObject, field);
+            Kit.Wire(owner, field, c.gameObject);
             return c;
         }
 
-        private static bool FieldIsGameObject(Component owner, string field)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public |
-                                          System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null) return f.FieldType == typeof(GameObject);
-            }
-            return false;
-        }
-
-        /// <summary>The canvas root with its UIManager.</summary>
+        /// <summary>The canvas root (the scene adds its UIManager).</summary>
         public static GameObject Canvas(string name = "Canvas")
         {
             GameObject canvas = Kit.Root(name);

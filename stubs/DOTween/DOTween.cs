@@ -18,14 +18,9 @@ namespace DG.Tweening
 
         private static readonly List<Tween> tweens = new List<Tween>();
 
-        private sealed class InitResult : IDOTweenInit
-        {
-        }
-
-        public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
+        public static void Init()
         {
             Hook();
-            return new InitResult();
         }
 
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
@@ -64,7 +59,7 @@ namespace DG.Tweening
             return count;
         }
 
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
+        public static bool IsTweening(object targetOrId)
         {
             foreach (Tween tween in tweens)
             {

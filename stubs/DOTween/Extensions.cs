@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
             Vector3 start = default(Vector3);
             return new Tweener(duration, target,
@@ -125,10 +125,9 @@ namespace DG.Tweening
             return !t.killed && !t.completed;
         }
 
-        /// <summary>Stops the tween; with complete, it first jumps to its end (end values, OnComplete).</summary>
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t)
         {
-            t.KillInternal(complete);
+            t.KillInternal(false);
         }
     }
 }

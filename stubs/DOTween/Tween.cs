@@ -21,17 +21,6 @@ namespace DG.Tweening
         OutCubic
     }
 
-    public enum LogBehaviour
-    {
-        Default,
-        Verbose,
-        ErrorsOnly
-    }
-
-    public interface IDOTweenInit
-    {
-    }
-
     public abstract class Tween
     {
         /// <summary>Speed multiplier of this tween (1 = normal).</summary>

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (Demigiant): the typed tweener DOTween.To returns and its plug-in option
-// types, written from the game's callers (only used as type names there).
+// types, written from the game's callers (the game never names them; they are DOTween.To's return type).
 using System;
 using DG.Tweening.Plugins.Options;
 

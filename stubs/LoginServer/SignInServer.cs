@@ -42,7 +42,6 @@ namespace LoginServer
             }
 
             if (port == 0) port = FreePort();
-            Port = port;
             Url = "http://" + IPAddress.Loopback + ":" + port + "/";
             listener.Prefixes.Add(Url);
             listener.Start();
@@ -53,10 +52,8 @@ namespace LoginServer
 
         public string Url { get; }
 
-        public int Port { get; }
-
         /// <summary>The reply for the given form fields: the account id, or "error".</summary>
-        public string Answer(string mail, string pass)
+        private string Answer(string mail, string pass)
         {
             if (mail == null || pass == null) return "error";
             foreach (Account account in accounts)
@@ -106,7 +103,7 @@ namespace LoginServer
                 string body;
                 using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
-                Dictionary<string, string> fields = ParseForm(request.ContentType ?? "", body);
+                Dictionary<string, string> fields = ParseForm(body);
                 string mail, pass;
                 fields.TryGetValue("mail", out mail);
                 fields.TryGetValue("pass", out pass);
@@ -121,29 +118,10 @@ namespace LoginServer
             context.Response.OutputStream.Close();
         }
 
-        /// <summary>Reads application/x-www-form-urlencoded or multipart/form-data fields.</summary>
-        private static Dictionary<string, string> ParseForm(string contentType, string body)
+        /// <summary>Reads application/x-www-form-urlencoded fields (what the WWW stand-in posts).</summary>
+        private static Dictionary<string, string> ParseForm(string body)
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();
-            int boundaryAt = contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-            if (contentType.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase) && boundaryAt >= 0)
-            {
-                string boundary = "--" + contentType.Substring(boundaryAt + "boundary=".Length).Trim().Trim('"');
-                foreach (string part in body.Split(new[] { boundary }, StringSplitOptions.None))
-                {
-                    int headerEnd = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                    if (headerEnd < 0) continue;
-                    string headers = part.Substring(0, headerEnd);
-                    int nameAt = headers.IndexOf("name=", StringComparison.OrdinalIgnoreCase);
-                    if (nameAt < 0) continue;
-                    string name = headers.Substring(nameAt + 5).Split(';', '\r', '\n')[0].Trim().Trim('"');
-                    string value = part.Substring(headerEnd + 4);
-                    if (value.EndsWith("\r\n")) value = value.Substring(0, value.Length - 2);
-                    fields[name] = value;
-                }
-                return fields;
-            }
-
             foreach (string pair in body.Split('&'))
             {
                 if (pair.Length == 0) continue;

@@ -71,10 +71,10 @@ namespace Rewired
             return ReInput.released.Contains(ReInput.Key(actionName));
         }
 
+        /// <summary>No device, so every axis is at rest.</summary>
         public float GetAxis(string actionName)
         {
-            float value;
-            return ReInput.axes.TryGetValue(ReInput.Key(actionName), out value) ? value : 0f;
+            return 0f;
         }
 
         public float GetAxisRaw(string actionName)

@@ -1,13 +1,12 @@
 // Stand-in for Rewired (Guavaman's input plug-in, namespace Rewired): a plain input layer with no
 // devices, written from the game's callers. Actions are known by name (and by the int ids of the
 // game's RewiredConsts.Action, see DefineActions); the start and tests press them with
-// PressAction / SetActionAxis. Controller events never fire (no device is ever connected).
+// PressAction. Axes always read 0. Controller events never fire (no device is ever connected).
 //
 // Hooks: ReInput.DefineActions(typeof(RewiredConsts.Action)) reads the class's `public const int`
 // fields (field name = action name, value = id). ReInput.PressAction(name): GetButtonDown is true
 // and ButtonJustPressed delegates fire (in EngineLoop.BeforeUpdate) during the next frame, then
-// GetButtonUp is true and ButtonJustReleased delegates fire the frame after. ReInput.SetActionAxis(
-// name, v): GetAxis/GetAxisRaw return v during the next frame. ReInput.SetLastActiveController(type):
+// GetButtonUp is true and ButtonJustReleased delegates fire the frame after. ReInput.SetLastActiveController(type):
 // the device GetLastActiveController reports (a gamepad or the mouse). One-frame states are cleared in
 // EngineLoop.EndOfFrame. Action names compare ignoring case, spaces, '-' and '_' so "D-up" finds a
 // constant named D_up.
@@ -56,13 +55,11 @@ namespace Rewired
 
     public class InputAction
     {
-        internal InputAction(int id, string name)
+        internal InputAction(string name)
         {
-            this.id = id;
             this.name = name;
         }
 
-        public int id { get; }
         public string name { get; }
     }
 
@@ -88,10 +85,7 @@ namespace Rewired
     {
         public ActionIdPropertyAttribute(Type type)
         {
-            this.type = type;
         }
-
-        public Type type { get; }
     }
 
     public static class ReInput
@@ -119,7 +113,7 @@ namespace Rewired
             public InputAction GetAction(int actionId)
             {
                 string name;
-                return namesById.TryGetValue(actionId, out name) ? new InputAction(actionId, name) : null;
+                return namesById.TryGetValue(actionId, out name) ? new InputAction(name) : null;
             }
         }
 
@@ -129,7 +123,7 @@ namespace Rewired
             {
             }
 
-            /// <summary>null until an action was pressed, then the keyboard.</summary>
+            /// <summary>null until an action is pressed (the keyboard) or SetLastActiveController names a device.</summary>
             public Controller GetLastActiveController()
             {
                 return lastActive;
@@ -139,12 +133,10 @@ namespace Rewired
         private static readonly Player player = new Player();
         private static readonly Dictionary<int, string> namesById = new Dictionary<int, string>();
         private static readonly HashSet<string> pendingPresses = new HashSet<string>();
-        private static readonly Dictionary<string, float> pendingAxes = new Dictionary<string, float>();
         private static Controller lastActive;
 
         internal static readonly HashSet<string> pressed = new HashSet<string>();
         internal static readonly HashSet<string> released = new HashSet<string>();
-        internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static PlayerHelper players { get; } = new PlayerHelper();
         public static MappingHelper mapping { get; } = new MappingHelper();
@@ -200,13 +192,6 @@ namespace Rewired
             pendingPresses.Add(Key(name));
         }
 
-        /// <summary>GetAxis/GetAxisRaw of the action return v during the next frame.</summary>
-        public static void SetActionAxis(string name, float v)
-        {
-            Hook();
-            pendingAxes[Key(name)] = v;
-        }
-
         internal static string NameOf(int actionId)
         {
             string name;
@@ -238,9 +223,6 @@ namespace Rewired
             foreach (string key in pendingPresses)
                 pressed.Add(key);
             pendingPresses.Clear();
-            foreach (KeyValuePair<string, float> axis in pendingAxes)
-                axes[axis.Key] = axis.Value;
-            pendingAxes.Clear();
             if (pressed.Count > 0) lastActive = new Controller(ControllerType.Keyboard);
 
             foreach (string key in released)
@@ -254,7 +236,6 @@ namespace Rewired
             released.Clear();
             released.UnionWith(pressed);
             pressed.Clear();
-            axes.Clear();
         }
     }
 }

@@ -12,11 +12,9 @@ namespace UnityEngine
     {
     }
 
+    // Nothing is drawn: shader properties are accepted and dropped.
     public class Material : Object
     {
-        [System.NonSerialized] private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        [System.NonSerialized] private readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-
         public Material(Shader shader)
         {
             this.shader = shader;
@@ -27,8 +25,6 @@ namespace UnityEngine
             if (source == null) return;
             name = source.name;
             shader = source.shader;
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
-            m_Colors = new Dictionary<string, Color>(source.m_Colors);
         }
 
         public Material()
@@ -37,8 +33,8 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public void SetColor(string name, Color value) { m_Colors[name] = value; }
+        public void SetFloat(string name, float value) { }
+        public void SetColor(string name, Color value) { }
     }
 
     public class Texture : Object
@@ -64,14 +60,13 @@ namespace UnityEngine
     {
     }
 
+    // Nothing plays: Play only accepts the call.
     public class MovieTexture : Texture
     {
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
         }
     }
 

@@ -131,31 +131,15 @@ namespace UnityEngine
     {
     }
 
-    // Holds the parameters it is given; no state machine runs.
+    // No state machine runs: parameters are accepted and dropped.
     public class Animator : Behaviour
     {
-        [System.NonSerialized] private Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-        [System.NonSerialized] private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        [System.NonSerialized] private HashSet<string> m_Triggers = new HashSet<string>();
-
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public bool isInitialized { get { return runtimeAnimatorController != null && isActiveAndEnabled; } }
 
-        public void SetBool(string name, bool value) { m_Bools[name] = value; }
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
-
-        public bool GetBool(string name)
-        {
-            bool v;
-            return m_Bools.TryGetValue(name, out v) && v;
-        }
-
-        public float GetFloat(string name)
-        {
-            float v;
-            return m_Floats.TryGetValue(name, out v) ? v : 0f;
-        }
+        public void SetBool(string name, bool value) { }
+        public void SetFloat(string name, float value) { }
+        public void SetTrigger(string name) { }
     }
 
     public struct AnimatorStateInfo

@@ -190,8 +190,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return m_Transform;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && !r.IsAbstract && GetComponent(r) == null) AddComponent(r);
+                Type r = req.m_Type0;
+                if (!r.IsAbstract && GetComponent(r) == null) AddComponent(r);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);

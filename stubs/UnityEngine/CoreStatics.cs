@@ -22,7 +22,7 @@ namespace UnityEngine
     public static class Input
     {
         public static Vector3 mousePosition { get { return EngineLoop.mousePosition; } }
-        public static float GetAxis(string axisName) { return EngineLoop.Axis(axisName); }
+        public static float GetAxis(string axisName) { return 0f; } // no device: every axis is at rest
         public static bool GetKeyDown(KeyCode key) { return EngineLoop.KeyDown(key); }
         public static bool GetMouseButtonDown(int button) { return EngineLoop.MouseDown(button); }
         public static bool GetMouseButtonUp(int button) { return EngineLoop.MouseUp(button); }
@@ -117,18 +117,10 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException()
-        {
-        }
-
-        public UnityException(string message) : base(message)
-        {
-        }
     }
 
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Return = 13,
         F = 102,
@@ -139,35 +131,18 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Chinese,
-        Czech,
-        English,
-        French,
-        German,
-        Italian,
-        Japanese,
-        Korean,
-        Polish,
-        Portuguese,
-        Russian,
-        Spanish,
-        Turkish,
-        Ukrainian,
-        Unknown
+        English
     }
 
     public enum ThreadPriority
     {
         Low = 0,
-        BelowNormal = 1,
-        Normal = 2,
-        High = 4
+        Normal = 2
     }
 
     public enum CursorMode
     {
-        Auto,
-        ForceSoftware
+        Auto
     }
 
     // ---------------------------------------------------------------- attributes
@@ -190,59 +165,35 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public class TooltipAttribute : PropertyAttribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type m_Type0, m_Type1, m_Type2;
+        internal readonly Type m_Type0;
 
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
         }
     }
 

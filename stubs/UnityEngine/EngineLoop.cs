@@ -35,7 +35,7 @@ namespace UnityEngine
         private static readonly Dictionary<int, KeyValuePair<string, Action>> scenes = new Dictionary<int, KeyValuePair<string, Action>>();
         private static readonly List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
-        internal static Scene activeScene = new Scene(-1, "");
+        internal static Scene activeScene = new Scene("");
         private static int building;
         private static bool inEndOfFrame;
         private static bool quitSent;
@@ -83,7 +83,7 @@ namespace UnityEngine
             foreach (GameObject root in roots.ToArray())
                 if (!root.m_DontDestroy && !root.m_Destroyed) DestroyGameObject(root);
             Cleanup();
-            activeScene = new Scene(buildIndex, entry.Key);
+            activeScene = new Scene(entry.Key);
             levelLoadTime = time;
             building++;
             try
@@ -107,11 +107,6 @@ namespace UnityEngine
         public static GameObject[] AllRoots()
         {
             return roots.Where(r => !r.m_Destroyed).ToArray();
-        }
-
-        internal static GameObject[] SceneRoots()
-        {
-            return roots.Where(r => !r.m_Destroyed && !r.m_DontDestroy).ToArray();
         }
 
         internal static void AddRoot(GameObject go)
@@ -157,7 +152,7 @@ namespace UnityEngine
             delayedDestroy.Clear();
             pendingLoads.Clear();
             Camera.all.Clear();
-            activeScene = new Scene(-1, "");
+            activeScene = new Scene("");
             time = realTime = levelLoadTime = 0;
             deltaTime = FrameStep;
             timeScale = 1f;
@@ -168,19 +163,12 @@ namespace UnityEngine
             inEndOfFrame = false;
             pendingKeys.Clear();
             currentKeys.Clear();
-            pendingAxes.Clear();
-            currentAxes.Clear();
             mousePosition = new Vector3(0f, 0f, 0f);
             pendingMouse = null;
             for (int i = 0; i < 3; i++) pendingDown[i] = pendingUp[i] = curDown[i] = curUp[i] = held[i] = false;
         }
 
         // ---------------------------------------------------------------- the frame
-
-        public static void Frames(int n)
-        {
-            for (int i = 0; i < n; i++) Frame();
-        }
 
         public static void Frame()
         {
@@ -550,8 +538,6 @@ namespace UnityEngine
 
         private static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         private static HashSet<KeyCode> currentKeys = new HashSet<KeyCode>();
-        private static Dictionary<string, float> pendingAxes = new Dictionary<string, float>();
-        private static Dictionary<string, float> currentAxes = new Dictionary<string, float>();
         private static Vector3? pendingMouse;
         internal static Vector3 mousePosition = new Vector3(0f, 0f, 0f);
         private static readonly bool[] pendingDown = new bool[3], pendingUp = new bool[3];
@@ -560,11 +546,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key)
         {
             pendingKeys.Add(key);
-        }
-
-        public static void SetAxis(string axis, float v)
-        {
-            pendingAxes[axis] = v;
         }
 
         public static void SetMouse(Vector3 pos, int button, bool down, bool up)
@@ -581,10 +562,6 @@ namespace UnityEngine
             currentKeys = pendingKeys;
             pendingKeys = keys;
             pendingKeys.Clear();
-            Dictionary<string, float> axes = currentAxes;
-            currentAxes = pendingAxes;
-            pendingAxes = axes;
-            pendingAxes.Clear();
             if (pendingMouse.HasValue) mousePosition = pendingMouse.Value;
             pendingMouse = null;
             for (int i = 0; i < 3; i++)
@@ -598,12 +575,6 @@ namespace UnityEngine
         }
 
         internal static bool KeyDown(KeyCode key) { return currentKeys.Contains(key); }
-
-        internal static float Axis(string name)
-        {
-            float v;
-            return currentAxes.TryGetValue(name, out v) ? v : 0f;
-        }
 
         internal static bool MouseDown(int b) { return b >= 0 && b < 3 && curDown[b]; }
         internal static bool MouseUp(int b) { return b >= 0 && b < 3 && curUp[b]; }

@@ -21,16 +21,8 @@ namespace UnityEngine.Events
 
         protected void AddDelegate(Delegate d) { if (d != null) Listeners.Add(d); }
 
-        protected void RemoveDelegate(Delegate d)
-        {
-            int i = Listeners.LastIndexOf(d);
-            if (i >= 0) Listeners.RemoveAt(i);
-        }
-
         // Copy first, so a listener may add or remove listeners while the event runs.
         protected Delegate[] Snapshot() => Listeners.ToArray();
-
-        public int GetListenerCount() => Listeners.Count;
 
         public void RemoveAllListeners() { Listeners.Clear(); }
     }
@@ -39,7 +31,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddDelegate(call);
-        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
 
         public void Invoke()
         {
@@ -51,7 +42,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
 
         public void Invoke(T0 arg0)
         {

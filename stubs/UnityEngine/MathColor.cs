@@ -29,9 +29,6 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-        public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-        public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-        public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
 
         // Unity's equality is approximate (as for a 4-component vector: squared difference below 1e-10).
         public static bool operator ==(Color x, Color y)
@@ -62,8 +59,6 @@ namespace UnityEngine
         public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
 
         private static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-        public override string ToString() => string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 
     [Serializable]
@@ -85,7 +80,7 @@ namespace UnityEngine
     }
 
     // Blends linearly between its colour keys (rgb) and its alpha keys (a), clamped at the ends.
-    // Set keys as in Unity: SetKeys(colorKeys, alphaKeys), or assign colorKeys / alphaKeys (also how JSON fills it).
+    // Keys are set by assigning colorKeys / alphaKeys (also how JSON fills it).
     [Serializable]
     public class Gradient
     {
@@ -110,12 +105,6 @@ namespace UnityEngine
                 m_AlphaKeys = value == null ? new GradientAlphaKey[0] : (GradientAlphaKey[])value.Clone();
                 Array.Sort(m_AlphaKeys, (p, q) => p.time.CompareTo(q.time));
             }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
         }
 
         public Color Evaluate(float time)

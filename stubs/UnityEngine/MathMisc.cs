@@ -7,8 +7,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
         public static readonly float Epsilon = float.Epsilon;
 
         public static float Abs(float f) => Math.Abs(f);
@@ -21,20 +19,15 @@ namespace UnityEngine
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Floor(float f) => (float)Math.Floor(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         // Like Unity: halves round to the even neighbour.
         public static float Round(float f) => (float)Math.Round(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
 
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
         public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
         public static float Clamp01(float value) => value < 0f ? 0f : (value > 1f ? 1f : value);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 
         public static bool Approximately(float a, float b) =>
             Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
@@ -62,12 +55,8 @@ namespace UnityEngine
         [IgnoreDataMember] public float yMin { get => m_YMin; set { float ymax = yMax; m_YMin = value; m_Height = ymax - m_YMin; } }
         [IgnoreDataMember] public float xMax { get => m_XMin + m_Width; set => m_Width = value - m_XMin; }
         [IgnoreDataMember] public float yMax { get => m_YMin + m_Height; set => m_Height = value - m_YMin; }
-        [IgnoreDataMember] public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-        [IgnoreDataMember] public Vector2 size => new Vector2(m_Width, m_Height);
-        [IgnoreDataMember] public Vector2 position => new Vector2(m_XMin, m_YMin);
 
         // Works with negative width/height too, as in Unity.
-        public bool Contains(Vector2 point) => Inside(point.x, xMin, xMax) && Inside(point.y, yMin, yMax);
         public bool Contains(Vector3 point) => Inside(point.x, xMin, xMax) && Inside(point.y, yMin, yMax);
 
         private static bool Inside(float v, float a, float b) => a <= b ? v >= a && v < b : v >= b && v < a;
@@ -123,9 +112,6 @@ namespace UnityEngine
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
 
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
-
         // enter = distance along the ray to the plane; true only when the plane is ahead of the ray.
         public bool Raycast(Ray ray, out float enter)
         {
@@ -147,7 +133,6 @@ namespace UnityEngine
         public float time;
         public float value;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     // Evaluates linearly between its keys (no tangents), holding the first/last value outside them.
@@ -156,11 +141,7 @@ namespace UnityEngine
     {
         private Keyframe[] m_Keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public AnimationCurve() { m_Keys = new Keyframe[0]; }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
         public Keyframe[] keys
         {
@@ -171,8 +152,6 @@ namespace UnityEngine
                 Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
             }
         }
-
-        [IgnoreDataMember] public int length => m_Keys.Length;
 
         public float Evaluate(float time)
         {
@@ -216,8 +195,5 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 }

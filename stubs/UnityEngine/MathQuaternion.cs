@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis) => AxisAngle(Vector3.Normalize(axis), angle);
-
         private static Quaternion AxisAngle(Vector3 unitAxis, float degrees)
         {
             double half = degrees * Math.PI / 360.0;
@@ -88,14 +86,6 @@ namespace UnityEngine
             a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
             a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
             a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-
-        public static Vector3 operator *(Quaternion q, Vector3 v)
-        {
-            // v' = v + 2w(q x v) + 2 q x (q x v)
-            Vector3 u = new Vector3(q.x, q.y, q.z);
-            Vector3 t = 2f * Vector3.Cross(u, v);
-            return v + q.w * t + Vector3.Cross(u, t);
-        }
 
         // Unity's equality: the rotations are (almost) the same.
         public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;

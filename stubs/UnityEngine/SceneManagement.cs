@@ -7,28 +7,19 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
     {
-        private readonly int m_BuildIndex;
         private readonly string m_Name;
 
-        internal Scene(int buildIndex, string name)
+        internal Scene(string name)
         {
-            m_BuildIndex = buildIndex;
             m_Name = name;
         }
 
         public string name { get { return m_Name; } }
-        public int buildIndex { get { return m_BuildIndex; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return m_BuildIndex == EngineLoop.activeScene.m_BuildIndex ? EngineLoop.SceneRoots() : new GameObject[0];
-        }
     }
 
     public static class SceneManager

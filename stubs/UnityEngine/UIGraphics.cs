@@ -1,5 +1,4 @@
 // Stand-in for Unity's engine (UnityEngine.UI): plain graphics (Graphic, Text, Image, RawImage) that hold their state; written from the game's callers.
-using System;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -30,16 +29,9 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform => transform as RectTransform ?? GetComponent<RectTransform>();
-
-        public virtual void SetNativeSize() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
-
-    public class Text : MaskableGraphic, ILayoutElement
+    public class Text : Graphic, ILayoutElement
     {
         private string m_Text = "";
 
@@ -55,7 +47,7 @@ namespace UnityEngine.UI
         public virtual float preferredHeight => m_Text.Length == 0 ? 0f : m_Text.Split('\n').Length * (float)fontSize;
     }
 
-    public class Image : MaskableGraphic, ILayoutElement
+    public class Image : Graphic, ILayoutElement
     {
         private Sprite m_Sprite;
         private float m_FillAmount = 1f;
@@ -77,7 +69,7 @@ namespace UnityEngine.UI
         public virtual float preferredHeight => m_Sprite != null ? m_Sprite.rect.height : 0f;
 
         // Sizes the rect to the sprite's pixel size.
-        public override void SetNativeSize()
+        public void SetNativeSize()
         {
             RectTransform rt = rectTransform;
             if (m_Sprite == null || rt == null) return;
@@ -85,16 +77,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture { get; set; }
-
-        // Sizes the rect to the texture's pixel size.
-        public override void SetNativeSize()
-        {
-            RectTransform rt = rectTransform;
-            if (texture == null || rt == null) return;
-            rt.sizeDelta = new Vector2(texture.width, texture.height);
-        }
     }
 }

@@ -8,10 +8,9 @@ namespace UnityEngine.UI
 {
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3 }
 
         public Mode mode { get; set; }
-        public Selectable selectOnDown { get; set; }
 
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
@@ -23,7 +22,6 @@ namespace UnityEngine.UI
 
         private bool m_Interactable = true;
         private Navigation m_Navigation = Navigation.defaultNavigation;
-        private Graphic m_TargetGraphic;
 
         public bool interactable
         {
@@ -37,19 +35,9 @@ namespace UnityEngine.UI
             set => m_Navigation = value;
         }
 
-        // As Unity's editor does when the widget is made, an unset target graphic falls back to
-        // the Graphic on the same object.
-        public Graphic targetGraphic
-        {
-            get => m_TargetGraphic != null ? m_TargetGraphic : GetComponent<Graphic>();
-            set => m_TargetGraphic = value;
-        }
-
-        public Image image
-        {
-            get => targetGraphic as Image;
-            set => m_TargetGraphic = value;
-        }
+        // As Unity's editor does when the widget is made, the target graphic is the Graphic on
+        // the same object.
+        public Image image => GetComponent<Graphic>() as Image;
 
         public virtual bool IsInteractable() => m_Interactable;
 
@@ -71,12 +59,11 @@ namespace UnityEngine.UI
             EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
-        // Explicit navigation returns selectOnDown. Otherwise the nearest enabled, interactable,
-        // navigable selectable lying below this one (by world position), or null.
+        // The nearest enabled, interactable, navigable selectable lying below this one (by world
+        // position), or null when this one is not navigable.
         public virtual Selectable FindSelectableOnDown()
         {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return m_Navigation.selectOnDown;
-            if ((m_Navigation.mode & Navigation.Mode.Vertical) == 0) return null;
+            if (m_Navigation.mode == Navigation.Mode.None) return null;
             return FindSelectable(Vector3.down);
         }
 
@@ -101,10 +88,9 @@ namespace UnityEngine.UI
             return best;
         }
 
-        // A left press on an interactable, navigable widget selects it.
+        // A press on an interactable, navigable widget selects it.
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
         }
@@ -134,11 +120,7 @@ namespace UnityEngine.UI
             onClick.Invoke();
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => Press();
 
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
@@ -175,11 +157,7 @@ namespace UnityEngine.UI
             isOn = !isOn;
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            InternalToggle();
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => InternalToggle();
 
         public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
@@ -212,12 +190,6 @@ namespace UnityEngine.UI
             set => Set(value);
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         private void Set(float input)
         {
             float v = m_MinValue < m_MaxValue ? Mathf.Clamp(input, m_MinValue, m_MaxValue) : Mathf.Clamp(input, m_MaxValue, m_MinValue);
@@ -230,13 +202,10 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
-        private Direction m_Direction = Direction.LeftToRight;
         private float m_Value;
         private float m_Size = 0.2f;
         private int m_NumberOfSteps;
@@ -246,8 +215,6 @@ namespace UnityEngine.UI
             get => m_OnValueChanged ?? (m_OnValueChanged = new ScrollEvent());
             set => m_OnValueChanged = value;
         }
-
-        public Direction direction { get => m_Direction; set => m_Direction = value; }
 
         // 0..1, snapped to the steps when numberOfSteps > 1; onValueChanged fires on change.
         public float value
@@ -272,19 +239,16 @@ namespace UnityEngine.UI
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
 
-        // Moves the value by the drag delta relative to the free length of the bar's rect.
+        // Moves the value (left to right) by the horizontal drag delta relative to the free width
+        // of the bar's rect.
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
             if (eventData == null || !IsActive() || !IsInteractable()) return;
             RectTransform rt = transform as RectTransform;
             if (rt == null) return;
-            bool vertical = m_Direction == Direction.BottomToTop || m_Direction == Direction.TopToBottom;
-            float length = (vertical ? rt.rect.height : rt.rect.width) * (1f - m_Size);
+            float length = rt.rect.width * (1f - m_Size);
             if (length <= 0f) return;
-            float d = (vertical ? eventData.delta.y : eventData.delta.x) / length;
-            if (m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom) d = -d;
-            value = m_Value + d;
+            value = m_Value + eventData.delta.x / length;
         }
     }
 
@@ -298,8 +262,6 @@ namespace UnityEngine.UI
 
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
 
             public string text { get => m_Text; set => m_Text = value; }
             public Sprite image { get => m_Image; set => m_Image = value; }
@@ -341,8 +303,6 @@ namespace UnityEngine.UI
             foreach (string s in options) this.options.Add(new OptionData(s));
         }
 
-        public void AddOptions(List<OptionData> options) => this.options.AddRange(options);
-
         public void ClearOptions()
         {
             options.Clear();
@@ -350,82 +310,20 @@ namespace UnityEngine.UI
         }
     }
 
+    // Holds its text; there is no caret or focus, so a click or submit changes nothing.
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         private string m_Text = "";
-        private bool m_Focused;
 
-        public OnChangeEvent onValueChanged
-        {
-            get => m_OnValueChanged ?? (m_OnValueChanged = new OnChangeEvent());
-            set => m_OnValueChanged = value;
-        }
-
-        public SubmitEvent onEndEdit
-        {
-            get => m_OnEndEdit ?? (m_OnEndEdit = new SubmitEvent());
-            set => m_OnEndEdit = value;
-        }
-
-        // null reads back as ""; onValueChanged fires on change.
+        // null reads back as "".
         public string text
         {
             get => m_Text;
-            set
-            {
-                string v = value ?? "";
-                if (m_Text == v) return;
-                m_Text = v;
-                onValueChanged.Invoke(m_Text);
-            }
+            set => m_Text = value ?? "";
         }
 
-        public bool isFocused => m_Focused;
+        public virtual void OnPointerClick(PointerEventData eventData) { }
 
-        public void ActivateInputField()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_Focused = true;
-        }
-
-        // Leaving the field ends the edit: onEndEdit fires with the text.
-        public void DeactivateInputField()
-        {
-            if (!m_Focused) return;
-            m_Focused = false;
-            onEndEdit.Invoke(m_Text);
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
-            ActivateInputField();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (m_Focused) DeactivateInputField();
-            else ActivateInputField();
-        }
-
-        public override void OnDeselect(BaseEventData eventData)
-        {
-            DeactivateInputField();
-            base.OnDeselect(eventData);
-        }
-
-        protected override void OnDisable()
-        {
-            DeactivateInputField();
-            base.OnDisable();
-        }
+        public virtual void OnSubmit(BaseEventData eventData) { }
     }
 }

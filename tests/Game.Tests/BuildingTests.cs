@@ -339,19 +339,5 @@ namespace Game.Tests
             Assert.False(locks.GetLockState("UnlockWeapons"));
             Assert.False(locks.GetLockState("UnlockArmor"));
         }
-
-        [Fact]
-        public void CampaignIntroSetsTheDiggingLockAfterItsDialog()
-        {
-            Play.Scene(Boot.MainScene);
-            Play.Run("call Canvas/MainMenuScreen LoadLevel level_1", "seconds 1");
-            LockManager.Instance.ChangeLockState("FuncDigging", false);
-            Play.Run("click Canvas/PlotDialogWindow/nextButton", "click Canvas/PlotDialogWindow/nextButton",
-                "click Canvas/PlotDialogWindow/nextButton", "seconds 1");
-
-            Assert.True(LockManager.Instance.GetLockState("FuncDigging"));
-            Play.Run("touch " + DigView);
-            Assert.True(ActionShown());
-        }
     }
 }

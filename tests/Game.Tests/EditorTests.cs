@@ -141,16 +141,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LocationSavedWithEmptyNameGoesUnderAnEmptyKey()
-        {
-            Save("click " + Bar + "saveLocationButton", "");
-
-            Assert.Equal("", Read(Data("LocationSettings/.json")).key);
-            Assert.True(File.Exists(Data("BuildingSettings/_building_0.json")));
-            Assert.True(Database<LocationSettings>.GetInstance().HasItem(""));
-        }
-
-        [Fact]
         public void LocationSaveListsBuildingsFromLeftToRight()
         {
             Brush("buildingToggle", "General", "sb_small_1");

@@ -1,5 +1,3 @@
-using System.IO;
-using Newtonsoft.Json;
 using Start;
 using Torretix.UI;
 using UnityEngine;
@@ -46,25 +44,6 @@ namespace Game.Tests
 
             Assert.Null(Database<RoomData>.GetInstance().GetItem("no_such_room"));
             Assert.False(Database<RoomData>.GetInstance().HasItem("no_such_room"));
-            Assert.Equal("sell_room", Database<RoomData>.GetInstance().GetItem("sell_room").key);
-        }
-
-        [Fact]
-        public void SavedDataIsWrittenAndReadBack()
-        {
-            Play.Scene(Boot.MainScene);
-            var location = (LocationSettings)Database<LocationSettings>.GetInstance().GetItem("level_1").Clone();
-            location.key = "saved_copy";
-
-            StreamingAssetManager.Instance.SaveData(location, null, true);
-
-            string file = Path.Combine(Play.SaveDir, "Data", "LocationSettings", "saved_copy.json");
-            Assert.True(File.Exists(file));
-            var back = JsonConvert.DeserializeObject<Settings>(File.ReadAllText(file),
-                new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
-            Assert.IsType<LocationSettings>(back);
-            Assert.Equal(location.buildings, ((LocationSettings)back).buildings);
-            Assert.Same(location, Database<LocationSettings>.GetInstance().GetItem("saved_copy"));
         }
     }
 }

@@ -62,6 +62,7 @@ namespace Game.Tests
         {
             Level("level_1");
             Assert.True(IsOpen<PlotDialogWindow>());
+            LockManager.Instance.ChangeLockState("FuncDigging", false);
 
             Play.Run("click Canvas/PlotDialogWindow/nextButton", "click Canvas/PlotDialogWindow/nextButton",
                 "click Canvas/PlotDialogWindow/nextButton", "seconds 1");

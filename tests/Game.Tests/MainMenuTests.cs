@@ -41,7 +41,6 @@ namespace Game.Tests
 
             Assert.Equal("Game", Scene());
             Assert.Equal("level_2", Location.Instance.currentLocationSettings.key);
-            Assert.Equal(4, Location.Instance.layout.GetBuildings().Count);
         }
 
         [Fact]

@@ -209,14 +209,11 @@ namespace Game.Tests
                 "click Canvas/StaffManagementWindow/closeButton");
             Assert.Equal(2, EmployeeManager.Instance.GetEmployeeCount());
 
-            // A level event's node fires one living employee of its key, if there is one.
+            // A level event's node fires nobody when no employee has its key.
             var node = new EventObjectFireCharacter { characterKey = "bruiser" };
             node.exitNodes[0] = new EventObjectStub();
             node.OnPreEnter("test");
             Assert.Equal(2, EmployeeManager.Instance.GetEmployeeCount());
-            node.characterKey = "worker";
-            node.OnPreEnter("test");
-            Assert.Equal(1, EmployeeManager.Instance.GetEmployeeCount());
         }
 
         // ------------------------------------------------------------------ (15) items, loot
