@@ -14,13 +14,19 @@ namespace Game.Tests
     /// Conflict jobs in the default level (hideout = player, corner shop = neutral, gang house =
     /// AI gang 2): attack and move staff between buildings, fights, the AI gangs, police raids.
     /// </summary>
-    public class ConflictTests : IDisposable
+    public class ConflictTests : FailsOnThrow
     {
         // The level's LocationSettings is the database entry itself, so the gang's wallet outlives
         // a scene: each test starts and ends with the data's empty wallet.
-        public ConflictTests() { Dispose(); }
+        public ConflictTests() { EmptyWallets(); }
 
-        public void Dispose()
+        public override void Dispose()
+        {
+            EmptyWallets();
+            base.Dispose();
+        }
+
+        private static void EmptyWallets()
         {
             LocationSettings level = Database<LocationSettings>.GetInstance().GetItem("default_location");
             if (level != null) foreach (LocationAISettings ai in level.locationAISettings) ai.wallet = 0;

@@ -16,7 +16,7 @@ namespace Game.Tests
     /// beside the program: each test puts back every file it changed there (and the database
     /// entries read from them) and deletes the files it made.
     /// </summary>
-    public class EditorTests : IDisposable
+    public class EditorTests : FailsOnThrow
     {
         private const string Bar = "Canvas/WorldEditorTopBar/";
         private const string Prompt = "Canvas/TextInputPromptWindow/";
@@ -33,7 +33,7 @@ namespace Game.Tests
             folders = Directory.GetDirectories(Assets, "*", SearchOption.AllDirectories);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             foreach (string file in Directory.GetFiles(Assets, "*", SearchOption.AllDirectories))
             {
@@ -61,6 +61,7 @@ namespace Game.Tests
             {
                 Directory.Delete(folder, true);
             }
+            base.Dispose();
         }
 
         private static Settings Read(string file)

@@ -84,7 +84,7 @@ namespace Game.Tests
             thrown.Add(message + "\n" + stack);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             EngineLoop.UnhandledException -= OnThrown;
             Assert.True(thrown.Count == 0, string.Join("\n", thrown));
