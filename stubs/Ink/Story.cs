@@ -8,13 +8,15 @@
 //   "variables": { "exit": "", "first_opponent": "thug", "money": 0 },
 //   "lines": ["thug: Pay up.", "player: Hm."],           // returned one by one by Continue()
 //   "choices": [                                         // offered (currentChoices) once the lines are read
-//     { "text": "Pay", "set": { "exit": "bribe" }, "lines": ["thug: Wise."] },
+//     { "text": "Pay", "set": { "exit": "bribe" }, "lines": ["thug: Wise."],
+//       "if": ["money", ">=", "price"] },                // offered only while this holds
 //     { "text": "Fight", "set": { "exit": "fight" }, "lines": ["thug: Your call."],
 //       "choices": [ ... ] }                             // a choice may offer further choices
 //   ]
 // }
 // All keys are optional. "variables" declares what variablesState.Contains finds; JSON strings
 // become string, whole numbers int, other numbers float, true/false bool, null null.
+// "if" compares a variable with a variable or a number (>=, >, <=, <, ==) when the choices are read.
 // ChooseChoiceIndex(i) applies that choice's "set" to the variables, then the story continues with
 // the choice's own "lines" and "choices". "{name}" in a line is replaced by the variable's value.
 using System.Collections.Generic;
@@ -56,7 +58,7 @@ namespace Ink.Runtime
         private readonly VariablesState variables = new VariablesState();
         private readonly List<string> tags;
         private List<string> lines = new List<string>();
-        private readonly List<Choice> choices = new List<Choice>();
+        private readonly List<JsonElement> choiceSources = new List<JsonElement>();
         private int nextLine;
 
         public Story(string jsonString)
@@ -92,10 +94,29 @@ namespace Ink.Runtime
             get { return nextLine < lines.Count; }
         }
 
-        /// <summary>Choices are offered only once every line before them has been read.</summary>
+        /// <summary>
+        /// Choices are offered only once every line before them has been read, and only those
+        /// whose "if" holds.
+        /// </summary>
         public List<Choice> currentChoices
         {
-            get { return canContinue ? new List<Choice>() : choices; }
+            get
+            {
+                var offered = new List<Choice>();
+                if (canContinue) return offered;
+                foreach (JsonElement choice in choiceSources)
+                {
+                    JsonElement element;
+                    if (choice.TryGetProperty("if", out element) && !Holds(element)) continue;
+                    offered.Add(new Choice
+                    {
+                        text = choice.TryGetProperty("text", out element) ? element.GetString() : "",
+                        index = offered.Count,
+                        source = choice
+                    });
+                }
+                return offered;
+            }
         }
 
         public string Continue()
@@ -120,7 +141,7 @@ namespace Ink.Runtime
         private void Enter(JsonElement node)
         {
             lines = new List<string>();
-            choices.Clear();
+            choiceSources.Clear();
             nextLine = 0;
             JsonElement element;
             if (node.TryGetProperty("lines", out element))
@@ -131,16 +152,29 @@ namespace Ink.Runtime
             if (node.TryGetProperty("choices", out element))
             {
                 foreach (JsonElement choice in element.EnumerateArray())
-                {
-                    JsonElement text;
-                    choices.Add(new Choice
-                    {
-                        text = choice.TryGetProperty("text", out text) ? text.GetString() : "",
-                        index = choices.Count,
-                        source = choice
-                    });
-                }
+                    choiceSources.Add(choice);
             }
+        }
+
+        private bool Holds(JsonElement condition)
+        {
+            float left = Operand(condition[0]);
+            float right = Operand(condition[2]);
+            switch (condition[1].GetString())
+            {
+                case ">=": return left >= right;
+                case ">": return left > right;
+                case "<=": return left <= right;
+                case "<": return left < right;
+                default: return left == right;
+            }
+        }
+
+        /// <summary>A number, or the numeric value of the variable a string names.</summary>
+        private float Operand(JsonElement operand)
+        {
+            if (operand.ValueKind == JsonValueKind.Number) return operand.GetSingle();
+            return System.Convert.ToSingle(variables[operand.GetString()], CultureInfo.InvariantCulture);
         }
 
         private void SetVariables(JsonElement values)

@@ -222,26 +222,28 @@ namespace Game.Tests
             Play.Scene(Boot.GameScene);
             Wallet.Instance.TryProcessTransaction(50 - Wallet.Instance.Money);
 
-            Raid("Pay");
+            // Without the money the dialog offers no bribe: the one choice left is to fight.
+            Raid();
+            Assert.Null(Commands.Find(Choices + "[1]"));
+            Assert.Contains("Fight", Play.Run("print " + Choices));
+            Play.Run("click " + Choices + "[0]/button", "seconds 2");
             Assert.Equal(50, Wallet.Instance.Money);
             Assert.Equal(0, Stat("bribe"));
-            Assert.False(Bld(0).fightingManager.IsFighting());
-
-            Raid("Fight");
             Assert.True(Bld(0).fightingManager.IsFighting());
             Assert.Equal(2, Staff(Bld(0), 0));
             Assert.Equal("BattleTheme", Theme);
         }
 
+        private const string Choices = "Canvas/EncounterDialogWindow/choicesContent/ChatChoice(Clone)";
+
         /// <summary>The level event "Raid" on the hideout: the car comes, the dialog asks for 300.</summary>
-        private static void Raid(string answer)
+        private static void Raid()
         {
             var raid = new EventObjectRaid("bld_hideout") { characters = new[] { "cop_1", "cop_2" }, bribe = 300, dialogId = InspectionManager.DEFAULT_DIALOG_ID };
             raid.UpdateDialogInfo();
             raid.OnPreEnter("raid");
-            Until(() => Commands.Find("Canvas/EncounterDialogWindow/choicesContent/ChatChoice(Clone)") != null);
+            Until(() => Commands.Find(Choices) != null);
             Assert.Contains("300 and we never came here.", Play.Run("print Canvas/EncounterDialogWindow"));
-            Play.Run("click Canvas/EncounterDialogWindow/choicesContent/ChatChoice(Clone)[" + (answer == "Pay" ? 0 : 1) + "]/button", "seconds 2");
         }
     }
 }
