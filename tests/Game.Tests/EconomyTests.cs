@@ -252,6 +252,9 @@ namespace Game.Tests
             Assert.Equal(2000, wallet.Money);
             Assert.True(wallet.TryProcessTransaction(-2500, true));
             Assert.Equal(-500, wallet.Money);
+            // The balance statistic follows the money (Update); its maximum stays (Max).
+            Assert.Equal(-500, StatisticsTracker.GetEventOccurancies("money_balance"));
+            Assert.Equal(2000, StatisticsTracker.GetEventOccurancies("max_money"));
             // Income stops at the cap (the default vault's 10000).
             Assert.True(wallet.TryProcessTransaction(20000));
             Assert.Equal(10000, wallet.Money);
