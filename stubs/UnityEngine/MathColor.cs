@@ -109,46 +109,8 @@ namespace UnityEngine
 
         public Color Evaluate(float time)
         {
-            Color c = Color.white;
-            int n = m_ColorKeys.Length;
-            if (n > 0)
-            {
-                if (time <= m_ColorKeys[0].time) c = m_ColorKeys[0].color;
-                else if (time >= m_ColorKeys[n - 1].time) c = m_ColorKeys[n - 1].color;
-                else
-                {
-                    for (int i = 1; i < n; i++)
-                    {
-                        if (time <= m_ColorKeys[i].time)
-                        {
-                            GradientColorKey k0 = m_ColorKeys[i - 1], k1 = m_ColorKeys[i];
-                            float span = k1.time - k0.time;
-                            c = Color.Lerp(k0.color, k1.color, span > 0f ? (time - k0.time) / span : 1f);
-                            break;
-                        }
-                    }
-                }
-            }
-            float alpha = 1f;
-            int m = m_AlphaKeys.Length;
-            if (m > 0)
-            {
-                if (time <= m_AlphaKeys[0].time) alpha = m_AlphaKeys[0].alpha;
-                else if (time >= m_AlphaKeys[m - 1].time) alpha = m_AlphaKeys[m - 1].alpha;
-                else
-                {
-                    for (int i = 1; i < m; i++)
-                    {
-                        if (time <= m_AlphaKeys[i].time)
-                        {
-                            GradientAlphaKey k0 = m_AlphaKeys[i - 1], k1 = m_AlphaKeys[i];
-                            float span = k1.time - k0.time;
-                            alpha = Mathf.Lerp(k0.alpha, k1.alpha, span > 0f ? (time - k0.time) / span : 1f);
-                            break;
-                        }
-                    }
-                }
-            }
+            Color c = KeyInterpolation.Evaluate(m_ColorKeys, time, k => k.time, (k0, k1, f) => Color.Lerp(k0.color, k1.color, f), Color.white);
+            float alpha = KeyInterpolation.Evaluate(m_AlphaKeys, time, k => k.time, (k0, k1, f) => Mathf.Lerp(k0.alpha, k1.alpha, f), 1f);
             c.a = alpha;
             return c;
         }

@@ -155,20 +155,23 @@ namespace UnityEngine
 
         public float Evaluate(float time)
         {
-            int n = m_Keys.Length;
-            if (n == 0) return 0f;
-            if (time <= m_Keys[0].time) return m_Keys[0].value;
-            if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
-            for (int i = 1; i < n; i++)
-            {
-                if (time <= m_Keys[i].time)
-                {
-                    Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
-                    float span = k1.time - k0.time;
-                    return span > 0f ? k0.value + (k1.value - k0.value) * (time - k0.time) / span : k1.value;
-                }
-            }
-            return m_Keys[n - 1].value;
+            return KeyInterpolation.Evaluate(m_Keys, time, k => k.time, (k0, k1, f) => k0.value + (k1.value - k0.value) * f, 0f);
+        }
+    }
+
+    // Linear between keys sorted by time, holding the first/last key outside them (Gradient, AnimationCurve).
+    internal static class KeyInterpolation
+    {
+        public static TValue Evaluate<TKey, TValue>(TKey[] keys, float time, Func<TKey, float> timeOf, Func<TKey, TKey, float, TValue> lerp, TValue none)
+        {
+            int n = keys.Length;
+            if (n == 0) return none;
+            if (time <= timeOf(keys[0])) return lerp(keys[0], keys[0], 0f);
+            if (time >= timeOf(keys[n - 1])) return lerp(keys[n - 1], keys[n - 1], 0f);
+            int i = 1;
+            while (time > timeOf(keys[i])) i++;
+            float span = timeOf(keys[i]) - timeOf(keys[i - 1]);
+            return lerp(keys[i - 1], keys[i], span > 0f ? (time - timeOf(keys[i - 1])) / span : 1f);
         }
     }
 
