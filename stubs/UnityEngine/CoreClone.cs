@@ -59,33 +59,26 @@ namespace UnityEngine
 
         private static FieldInfo[] SerializedFields(Type type)
         {
-            FieldInfo[] result;
-            if (serializedFields.TryGetValue(type, out result)) return result;
-            List<FieldInfo> list = new List<FieldInfo>();
-            for (Type t = type; t != null && !IsCoreBase(t); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(InstanceFields))
-                    if (IsSerializedField(f)) list.Add(f);
-            result = list.ToArray();
-            serializedFields[type] = result;
-            return result;
+            return Fields(type, serializedFields, (t, f) => IsSerializedField(f));
         }
 
         // game types: what Unity serializes; engine types: every field not marked [NonSerialized]
         private static FieldInfo[] CopyFields(Type type)
         {
+            return Fields(type, copyFields, (t, f) => t.Assembly == engine ? (!f.IsStatic && !f.IsLiteral && !NonSerialized(f)) : IsSerializedField(f));
+        }
+
+        // the fields kept by keep(declaring type, field), from the type up to the core engine bases; cached per type
+        private static FieldInfo[] Fields(Type type, Dictionary<Type, FieldInfo[]> cache, Func<Type, FieldInfo, bool> keep)
+        {
             FieldInfo[] result;
-            if (copyFields.TryGetValue(type, out result)) return result;
+            if (cache.TryGetValue(type, out result)) return result;
             List<FieldInfo> list = new List<FieldInfo>();
             for (Type t = type; t != null && !IsCoreBase(t); t = t.BaseType)
-            {
                 foreach (FieldInfo f in t.GetFields(InstanceFields))
-                {
-                    if (t.Assembly == engine ? (!f.IsStatic && !f.IsLiteral && !NonSerialized(f)) : IsSerializedField(f))
-                        list.Add(f);
-                }
-            }
+                    if (keep(t, f)) list.Add(f);
             result = list.ToArray();
-            copyFields[type] = result;
+            cache[type] = result;
             return result;
         }
 
