@@ -57,7 +57,8 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 		Array.Sort(folders, StringComparer.Ordinal);
 		foreach (string folder in folders)
 		{
-			ISettingsDatabase database = GetDatabase(FindSettingsType(Path.GetFileName(folder)));
+			// Settings types are in the global namespace: the folder name is the full type name.
+			ISettingsDatabase database = GetDatabase(typeof(Settings).Assembly.GetType(Path.GetFileName(folder)));
 			string[] files = Directory.GetFiles(folder, "*.json", SearchOption.AllDirectories);
 			Array.Sort(files, StringComparer.Ordinal);
 			foreach (string file in files)
@@ -70,18 +71,6 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 				database.AddSettings(item, false);
 			}
 		}
-	}
-
-	private static Type FindSettingsType(string typeName)
-	{
-		foreach (Type type in typeof(Settings).Assembly.GetTypes())
-		{
-			if (type.Name == typeName && typeof(Settings).IsAssignableFrom(type) && !type.IsGenericTypeDefinition)
-			{
-				return type;
-			}
-		}
-		return null;
 	}
 
 	private static ISettingsDatabase GetDatabase(Type settingsType)
