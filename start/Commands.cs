@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -229,17 +230,20 @@ namespace Start
 
         // ---------------------------------------------------------------- commands
 
+        /// <summary>
+        /// A pointer click as Unity's EventSystem gives it: the press selects a selectable (OnSelect),
+        /// then every click handler of the object runs (a Button's onClick, a Toggle flips, a list row).
+        /// </summary>
         private static void Click(string path)
         {
             GameObject go = Need(path);
-            Button button = go.GetComponent<Button>();
-            Toggle toggle = button == null ? go.GetComponent<Toggle>() : null;
-            if (button == null && toggle == null) throw new CommandException("no Button at " + path);
-            if (!go.activeInHierarchy) throw new CommandException("button not active: " + path);
-            if (!(button != null ? button.interactable : toggle.interactable)) throw new CommandException("button not interactable: " + path);
-            // A Toggle (the editor's top bar) flips, raising its onValueChanged.
-            if (button != null) button.onClick.Invoke();
-            else toggle.isOn = !toggle.isOn;
+            if (!go.activeInHierarchy) throw new CommandException("not active: " + path);
+            Selectable selectable = go.GetComponent<Selectable>();
+            if (selectable != null && !selectable.interactable) throw new CommandException("button not interactable: " + path);
+            var pointer = new PointerEventData(EventSystem.current) { clickCount = 1 };
+            ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerDownHandler);
+            if (!ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerClickHandler))
+                throw new CommandException("nothing clickable at " + path);
         }
 
         private static void Call(string text)
@@ -315,6 +319,9 @@ namespace Start
             GameObject go = Need(path);
             ITouchable touchable = ComponentsOf(go).OfType<ITouchable>().FirstOrDefault();
             if (touchable == null) throw new CommandException("nothing touchable at " + path);
+            // The pointer goes over the object first (a walk order reads Input.mousePosition).
+            if (Camera.main != null) EngineLoop.SetMouse(Camera.main.WorldToScreenPoint(go.transform.position), -1, false, false);
+            RunFrames(1);
             touchable.ProcessTouch(go.transform.position);
         }
 

@@ -188,12 +188,12 @@ namespace Start.Scenes
         {
 
             NotificationPanel panel = Kit.Child<NotificationPanel>(canvas, "NotificationPanel");
-            Kit.Wire(panel, "basicNotification", Prefabs.Make<BasicNotification>("BasicNotification").gameObject);
-            Kit.Wire(panel, "distrTargetNotification", Prefabs.Make<DistrictTargetNotification>("DistrictTargetNotification").gameObject);
-            Kit.Wire(panel, "taskNotification", Prefabs.Make<TaskNotification>("TaskNotification").gameObject);
-            Kit.Wire(panel, "timerNotification", Prefabs.Make<TimerNotification>("TimerNotification").gameObject);
-            Kit.Wire(panel, "buttonNotification", Prefabs.Make<ButtonNotification>("ButtonNotification").gameObject);
-            Kit.Wire(panel, "taskPanel", Prefabs.Make<TaskListItem>("TaskListItem").gameObject);
+            Kit.Wire(panel, "basicNotification", Prefabs.Notification<BasicNotification>("BasicNotification").gameObject);
+            Kit.Wire(panel, "distrTargetNotification", Prefabs.Notification<DistrictTargetNotification>("DistrictTargetNotification").gameObject);
+            Kit.Wire(panel, "taskNotification", Prefabs.Notification<TaskNotification>("TaskNotification").gameObject);
+            Kit.Wire(panel, "timerNotification", Prefabs.Notification<TimerNotification>("TimerNotification").gameObject);
+            Kit.Wire(panel, "buttonNotification", Prefabs.Notification<ButtonNotification>("ButtonNotification").gameObject);
+            Kit.Wire(panel, "taskPanel", Prefabs.Notification<TaskListItem>("TaskListItem").gameObject);
 
             NotificationManager notifications = managers.AddComponent<NotificationManager>();
             GameObject worldCanvas = Kit.Child(canvas, "WorldUICanvas");
@@ -348,9 +348,21 @@ namespace Start.Scenes
                 Kit.Wire(truck, "items", loads);
             }
             // The production panel's product picture, one per product type (Green..White).
-            Kit.Wire(panels.Find(p => p is ProductionRoomContextPanel), "productionSprites",
-                new[] { new Sprite { name = "green" }, new Sprite { name = "purple" }, new Sprite { name = "brown" }, new Sprite { name = "white" } });
+            Kit.Wire(panels.Find(p => p is ProductionRoomContextPanel), "productionSprites", ProductSprites);
             return panels;
+        }
+
+        private static Sprite[] ProductSprites
+        {
+            get { return new[] { new Sprite { name = "green" }, new Sprite { name = "purple" }, new Sprite { name = "brown" }, new Sprite { name = "white" } }; }
+        }
+
+        /// <summary>The room shop's lab description, with the same product pictures as the lab's panel.</summary>
+        private static GameObject ProductionDescPanel()
+        {
+            ProductionRoomDescPanel desc = Prefabs.Make<ProductionRoomDescPanel>("ProductionRoomDescPanel");
+            Kit.Wire(desc, "productionSprites", ProductSprites);
+            return desc.gameObject;
         }
 
         /// <summary>Every game window, closed, with its item prefabs.</summary>
@@ -366,7 +378,7 @@ namespace Start.Scenes
                 Prefabs.Make<GarageRoomDescPanel>("GarageRoomDescPanel").gameObject,
                 Prefabs.Make<HealRoomDescPanel>("HealRoomDescPanel").gameObject,
                 Prefabs.Make<MoneyStorageRoomDescPanel>("MoneyStorageRoomDescPanel").gameObject,
-                Prefabs.Make<ProductionRoomDescPanel>("ProductionRoomDescPanel").gameObject,
+                ProductionDescPanel(),
                 Prefabs.Make<ResearchRoomDescPanel>("ResearchRoomDescPanel").gameObject,
                 Prefabs.Make<RestRoomDescPanel>("RestRoomDescPanel").gameObject,
                 Prefabs.Make<SellRoomDescPanel>("SellRoomDescPanel").gameObject,

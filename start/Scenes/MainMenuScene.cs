@@ -29,7 +29,8 @@ namespace Start.Scenes
 
             Kit.Child<TechnicalInfo>(canvas, "TechnicalInfo");
 
-            Ui.Window<Disclaimer>(canvas);
+            // The notice's text, localised as the other texts are.
+            Kit.Child<Text>(Ui.Window<Disclaimer>(canvas).gameObject, "noticeText").text = "ui_disclaimer".Localize();
 
             LevelSelectionWindow levels = Ui.Window<LevelSelectionWindow>(canvas);
             Kit.Wire(levels, "itemPrefab", Prefabs.LevelSelectionItem());
@@ -128,9 +129,12 @@ namespace Start.Scenes
             Slider(w, "vsyncSlider", 0, 1).onValueChanged.AddListener(v => w.SetVsync(v > 0.5f));
             Slider sounds = Slider(w, "soundsVolume", 0, 1);
             sounds.wholeNumbers = false;
+            // Full volume, as the scene holds them (a first Apply with no saved volumes keeps it).
+            sounds.value = 1;
             sounds.onValueChanged.AddListener(v => w.UpdateSoundsVolume());
             Slider music = Slider(w, "musicVolume", 0, 1);
             music.wholeNumbers = false;
+            music.value = 1;
             music.onValueChanged.AddListener(v => w.UpdateMusicVolume());
             Ui.Button(w.gameObject, "applyButton", w.ApplyChanges);
             Ui.Button(w, "closeButton", w.Close);

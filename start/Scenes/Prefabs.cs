@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Torretix.UI;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -109,7 +110,8 @@ namespace Start.Scenes
             {
                 list.Add(Plain("Fx_bubbles_" + type, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
             }
-            foreach (string weather in DataNames.Of("weatherEffect"))
+            // The weathers the background editor offers, and any other the data names.
+            foreach (string weather in DataNames.Of("weatherEffect").Union(new[] { "Fx_Rain", "Fx_Snow" }))
             {
                 list.Add(Plain(weather, typeof(ParticleSystem)));
             }
@@ -222,7 +224,25 @@ namespace Start.Scenes
             Toggle toggle = go.AddComponent<Toggle>();
             LevelSelectionItem item = go.AddComponent<LevelSelectionItem>();
             Kit.Wire(item, "toggleComponent", toggle);
+            // A click flips the row's toggle; the prefab wires that to OnClick (two quick ones start the level).
+            UnityEventTools.AddVoidPersistentListener(toggle.onValueChanged, item.OnClick);
             return go;
+        }
+
+        /// <summary>
+        /// A notice: its interactionObject button calls OnInteraction (ButtonNotification's own
+        /// button, OnButtonInteraction), wired as the prefab holds it, so every copy keeps it.
+        /// </summary>
+        public static T Notification<T>(string name) where T : BasicNotification
+        {
+            if (Kit.HasPrefab(name)) return Make<T>(name);
+            T notice = Make<T>(name);
+            Button interaction = Kit.Child<Button>(notice.gameObject, "interactionObject");
+            Kit.Wire(notice, "interactionObject", interaction);
+            UnityEventTools.AddPersistentListener(interaction.onClick, notice.OnInteraction);
+            ButtonNotification withButton = notice as ButtonNotification;
+            if (withButton != null) UnityEventTools.AddPersistentListener(Kit.Child<Button>(notice.gameObject, "button").onClick, withButton.OnButtonInteraction);
+            return notice;
         }
 
         public static CategoryItemGrid CategoryItemGrid(string name = "CategoryItemGrid")

@@ -114,9 +114,12 @@ namespace UnityEngine.EventSystems
         public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown((PointerEventData)d);
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick((PointerEventData)d);
 
         // Calls functor on every component of target (only target itself, not its children) that implements T
-        // and is active and enabled. Returns true when at least one handler ran.
+        // and is active and enabled. Returns true when at least one handler ran. A handler's exception
+        // is reported as one from Update is, and the others still run.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null) return false;
@@ -125,7 +128,8 @@ namespace UnityEngine.EventSystems
             {
                 if (c == null || c.gameObject != target || !(c is T handler)) continue;
                 if (c is Behaviour b && !b.isActiveAndEnabled) continue;
-                functor(handler, eventData);
+                try { functor(handler, eventData); }
+                catch (System.Exception e) { EngineLoop.Report(e); }
                 handled = true;
             }
             return handled;

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine (UnityEngine.Events): UnityAction delegates and UnityEvent listener lists; written from the game's callers.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
@@ -19,10 +20,34 @@ namespace UnityEngine.Events
 
         private List<Delegate> Listeners => s_Listeners.GetValue(this, _ => new List<Delegate>());
 
-        protected void AddDelegate(Delegate d) { if (d != null) Listeners.Add(d); }
+        // Listeners set in Unity's editor (UnityEventTools): serialized with their target, so an
+        // Instantiate copy calls the method on the copy of its target.
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        // Copy first, so a listener may add or remove listeners while the event runs.
-        protected Delegate[] Snapshot() => Listeners.ToArray();
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object target;
+            public MethodInfo method;
+        }
+
+        internal void AddPersistent(Delegate call)
+        {
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method });
+        }
+
+        // Runs the persistent calls on live targets (a method with no parameter takes none of the
+        // event's arguments), then returns the other listeners, copied first, so a listener may add
+        // or remove listeners while the event runs.
+        protected Delegate[] Snapshot(params object[] args)
+        {
+            foreach (PersistentCall p in m_PersistentCalls.ToArray())
+                if (p.target != null)
+                    p.method.Invoke(p.target, BindingFlags.DoNotWrapExceptions, null, p.method.GetParameters().Length == 0 ? null : args, null);
+            return Listeners.ToArray();
+        }
+
+        protected void AddDelegate(Delegate d) { if (d != null) Listeners.Add(d); }
 
         public void RemoveAllListeners() { Listeners.Clear(); }
     }
@@ -45,7 +70,18 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
+            foreach (Delegate d in Snapshot(arg0)) ((UnityAction<T0>)d)(arg0);
         }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    // Unity's editor API that wires a listener into a scene or prefab (the start's builders stand in for the editor).
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent e, UnityEngine.Events.UnityAction call) => e.AddPersistent(call);
+
+        public static void AddVoidPersistentListener(UnityEngine.Events.UnityEventBase e, UnityEngine.Events.UnityAction call) => e.AddPersistent(call);
     }
 }

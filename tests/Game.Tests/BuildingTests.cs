@@ -77,7 +77,7 @@ namespace Game.Tests
         /// <summary>A click on a shop tile (the press selects it).</summary>
         private static void Pick(string room)
         {
-            Play.Run("call " + PathOf(Tile(room)) + " Select");
+            Play.Run("click " + PathOf(Tile(room)));
         }
 
         /// <summary>Leaves that much money in the wallet.</summary>
@@ -148,6 +148,9 @@ namespace Game.Tests
             Assert.Equal(Location.Instance.currentLocationSettings.rooms.Count,
                 UIManager.Instance.GetWindow<RoomShopWindow>().GetComponentsInChildren<RoomShopItem>(false).Length);
 
+            // A lab's description shows its product's picture.
+            Pick("production_purple");
+            Assert.Equal("purple", Commands.Find("Canvas/RoomShopWindow").GetComponentInChildren<ProductionRoomDescPanel>().transform.Find("prodTypeImage").GetComponent<Image>().sprite.name);
             Pick("electricity_room");
             Assert.Equal("Generator", Play.Text("Canvas/RoomShopWindow/itemName"));
             Play.Run(Build);

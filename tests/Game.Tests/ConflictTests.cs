@@ -205,7 +205,7 @@ namespace Game.Tests
 
             Until(() => Commands.Find("Canvas/NotificationPanel/container/TimerNotification(Clone)") != null);
             Assert.Contains("Police at the door Hideout", Play.Run("print Canvas/NotificationPanel"));
-            Play.Run("call Canvas/NotificationPanel/container/TimerNotification(Clone) OnInteraction");
+            Play.Run("click Canvas/NotificationPanel/container/TimerNotification(Clone)/interactionObject");
             Until(() => Commands.Find("Canvas/EncounterDialogWindow/choicesContent/ChatChoice(Clone)") != null);
             Assert.Contains("100 and we never came here.", Play.Run("print Canvas/EncounterDialogWindow"));
             int money = Wallet.Instance.Money;

@@ -139,7 +139,7 @@ namespace Game.Tests
         /// <summary>The garage's action opens the truck shop; the first row is picked and hired.</summary>
         private static string BuyTruck()
         {
-            return Play.Run("touch " + Hideout + "garage_room", "click Canvas/RoomActionButton", "call " + TruckShopRow + " Select",
+            return Play.Run("touch " + Hideout + "garage_room", "click Canvas/RoomActionButton", "click " + TruckShopRow,
                 "click Canvas/TruckShopWindow/hireButton");
         }
 

@@ -285,6 +285,10 @@ namespace Game.Tests
             const string window = "Canvas/WorldEditorBackgroundSettingsWindow";
             string layer = window + "/backgroundLayerContainer/WorldEditorBackgroundLayerItem(Clone)";
             Play.Run("click " + Bar + "backgroundsToggle");
+            // The location's weather, snow, then none again.
+            Play.Run("set " + window + "/weatherDropdown 2", "call " + window + "/citizenCount OnCompleteInput");
+            Assert.NotNull(Camera.main.transform.Find("Fx_Snow(Clone)"));
+            Play.Run("set " + window + "/weatherDropdown 0", "call " + window + "/citizenCount OnCompleteInput");
             // A default background is not removed (no question is asked).
             Play.Run("call " + window + " OnRemoveBackgrounClicked");
             Assert.False(Commands.Find("Canvas/ModalWindow").activeSelf);

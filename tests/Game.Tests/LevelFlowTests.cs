@@ -137,7 +137,7 @@ namespace Game.Tests
         {
             Play.Scene(Boot.GameScene);
             // The level's own notice goes on click.
-            Play.Run("call Canvas/NotificationPanel/container/BasicNotification(Clone) OnInteraction", "frames 2");
+            Play.Run("click Canvas/NotificationPanel/container/BasicNotification(Clone)/interactionObject", "frames 2");
             Assert.DoesNotContain("Build, hire", Notifications());
             int money = Wallet.Instance.Money;
             StatisticsTracker.TrackEvent("lf_count", 3);
@@ -163,7 +163,7 @@ namespace Game.Tests
             Assert.Equal(money + 1, Wallet.Instance.Money);
             Assert.Contains("Dig out a cell", Notifications());
 
-            Play.Run("call Canvas/NotificationPanel/container/BasicNotification(Clone) OnInteraction", "seconds 3");
+            Play.Run("click Canvas/NotificationPanel/container/BasicNotification(Clone)/interactionObject", "seconds 3");
 
             Assert.Equal(money + 111, Wallet.Instance.Money);
             Assert.DoesNotContain("Dig out a cell", Notifications());
@@ -385,14 +385,14 @@ namespace Game.Tests
             Assert.True(car.position.x > 10f);
 
             // Following the car: the camera goes its way (as far as the city's edge).
-            Play.Run("call Canvas/NotificationPanel/container/DistrictTargetNotification(Clone) OnInteraction", "seconds 1");
+            Play.Run("click Canvas/NotificationPanel/container/DistrictTargetNotification(Clone)/interactionObject", "seconds 1");
             Assert.True(camera.position.x > 1f);
             Play.Run("seconds 20");
             Assert.Contains("Police at the door Hideout", Notifications());
             Assert.Equal(money, Wallet.Instance.Money);
 
             // The door notification brings the camera home and opens the "encounter" dialog.
-            Play.Run("call Canvas/NotificationPanel/container/TimerNotification(Clone) OnInteraction", "seconds 3");
+            Play.Run("click Canvas/NotificationPanel/container/TimerNotification(Clone)/interactionObject", "seconds 3");
             Assert.Equal(0f, camera.position.x, 2);
             Assert.True(IsOpen<EncounterDialogWindow>());
             Assert.Contains("100 and we never came here.", Play.Run("print Canvas/EncounterDialogWindow/dialogContent"));
@@ -464,7 +464,7 @@ namespace Game.Tests
             Play.Run("click HUD/TopPanel/buildingsButton", "key ToLeftBuilding", "seconds 1");
             Assert.Equal(right, camera.position.x);
             // The player's one building listed; picking it brings the camera home.
-            Play.Run("call Canvas/BuildingManagementWindow/scroll/container/BuildingManagementItem(Clone) Select",
+            Play.Run("click Canvas/BuildingManagementWindow/scroll/container/BuildingManagementItem(Clone)",
                 "call Canvas/BuildingManagementWindow MoveToSelectedBuilding", "seconds 2");
             Assert.False(IsOpen<BuildingManagementWindow>());
             Assert.Equal(home, camera.position.x);

@@ -33,7 +33,7 @@ namespace Game.Tests
         public void ClickedLevelIsMarkedAndStartLoadsIt()
         {
             Menu();
-            Play.Run("click Canvas/MainMenuScreen/campaignButton", "call " + Levels + "[1] OnClick");
+            Play.Run("click Canvas/MainMenuScreen/campaignButton", "click " + Levels + "[1]");
             Assert.Equal("Two gangs share the street. Take their turf.", Play.Text("Canvas/LevelSelectionWindow/descriptionLabel"));
             Assert.Equal("Main", Scene());
 
@@ -61,11 +61,11 @@ namespace Game.Tests
         public void OnlyASecondClickWithinHalfASecondStartsTheLevel()
         {
             Menu();
-            Play.Run("click Canvas/MainMenuScreen/campaignButton", "call " + Levels + "[1] OnClick", "seconds 1",
-                "call " + Levels + "[1] OnClick");
+            Play.Run("click Canvas/MainMenuScreen/campaignButton", "click " + Levels + "[1]", "seconds 1",
+                "click " + Levels + "[1]");
             Assert.Equal("Main", Scene());
 
-            Play.Run("call " + Levels + "[1] OnClick", "seconds 1");
+            Play.Run("click " + Levels + "[1]", "seconds 1");
 
             Assert.Equal("level_2", Location.Instance.currentLocationSettings.key);
         }
@@ -159,6 +159,8 @@ namespace Game.Tests
                 Assert.Equal("Угол", Play.Text(Levels + "[0]/label"));
                 Assert.Equal(1600, Screen.width);
                 Assert.Equal(0.3f, AudioController.GetCategoryVolume("Music"));
+                // The sounds, never moved, stay at full volume.
+                Assert.Equal(1f, StreamedSaves.Get<float>("sounds_volume"));
 
                 // A new start reads the options back from the save on disk.
                 Boot.Reset();
@@ -215,6 +217,7 @@ namespace Game.Tests
         {
             Play.Scene(Boot.MainScene);
             Assert.True(Commands.Find("Canvas/Disclaimer").activeSelf);
+            Assert.StartsWith("This game is a work of fiction.", Play.Text("Canvas/Disclaimer/noticeText"));
             Assert.Equal("v." + ProjectInfo.Version, Play.Text("Canvas/TechnicalInfo/version"));
 
             Play.Run("key Submit");
@@ -224,20 +227,13 @@ namespace Game.Tests
             Assert.Equal("campaignButton", EventSystem.current.currentSelectedGameObject.name);
         }
 
-        private class FailingPart : MonoBehaviour
-        {
-            private void Update()
-            {
-                throw new InvalidOperationException("test fault");
-            }
-        }
-
+        /// <summary>A fault in a button's click handler, reported as one from Update is.</summary>
         private static void Fail()
         {
-            GameObject bad = new GameObject("bad");
-            bad.AddComponent<FailingPart>();
-            Play.Run("frames 1");
-            UnityEngine.Object.Destroy(bad);
+            Button bad = new GameObject("bad").AddComponent<Button>();
+            bad.onClick.AddListener(() => { throw new InvalidOperationException("test fault"); });
+            Play.Run("click bad");
+            UnityEngine.Object.Destroy(bad.gameObject);
             Play.Run("frames 1");
         }
 

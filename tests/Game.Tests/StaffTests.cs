@@ -91,6 +91,18 @@ namespace Game.Tests
             // ------------------------------------------------------------------ (8) assign, rest, heal, train
 
         [Fact]
+        public void TouchedCellIsWhereTheSelectedEmployeeWalks()
+        {
+            Play.Scene(Boot.GameScene);
+            Transform entrance = Commands.Find(Bld + "EntranceCell").transform;
+
+            Play.Run("touch " + Seller, "touch " + Bld + "production_green", "seconds 10", "touch " + Seller, "touch " + Bld + "EntranceCell", "seconds 10");
+
+            Assert.Null(Play.Get<Employee>(Seller).GetCurrentAssignment());
+            Assert.True(Mathf.Abs(Commands.Find(Seller).transform.position.x - entrance.position.x) < 0.05f);
+        }
+
+        [Fact]
         public void SentEmployeeWorksThereTiresAndRestsInRestRoom()
         {
             Play.Scene(Boot.GameScene);
@@ -186,7 +198,7 @@ namespace Game.Tests
             Assert.Equal(0, Stat("lose_all_employees"));
 
             Play.Run("click HUD/TopPanel/staffButton",
-                "call Canvas/StaffManagementWindow/scroll/container/StaffMangementInfoItem(Clone)[0] Select",
+                "click Canvas/StaffManagementWindow/scroll/container/StaffMangementInfoItem(Clone)[0]",
                 "click Canvas/StaffManagementWindow/fireButton",
                 "click Canvas/StaffManagementWindow/closeButton", "seconds 15");
             Assert.Equal(0, EmployeeManager.Instance.GetEmployeeCount());
@@ -204,7 +216,7 @@ namespace Game.Tests
             Play.Run("touch " + Seller);
             Assert.False(Commands.Find(Panel + "/fireAction").activeInHierarchy);
             Play.Run("click HUD/TopPanel/staffButton",
-                "call Canvas/StaffManagementWindow/scroll/container/StaffMangementInfoItem(Clone)[0] Select",
+                "click Canvas/StaffManagementWindow/scroll/container/StaffMangementInfoItem(Clone)[0]",
                 "click Canvas/StaffManagementWindow/fireButton",
                 "click Canvas/StaffManagementWindow/closeButton");
             Assert.Equal(2, EmployeeManager.Instance.GetEmployeeCount());
@@ -223,7 +235,7 @@ namespace Game.Tests
         {
             Play.Scene(Boot.GameScene);
             EmployeeData data = Data(Seller);
-            Play.Run("touch " + Seller, "click " + Panel + "/itemsAction", "call " + Knife + " Select");
+            Play.Run("touch " + Seller, "click " + Panel + "/itemsAction", "click " + Knife);
             Assert.Equal("Knife", Play.Text(Shop + "itemName"));
 
             Play.Run("click " + Shop + "buyButton", "click " + Shop + "buyButton");
@@ -247,7 +259,7 @@ namespace Game.Tests
         {
             Play.Scene(Boot.GameScene);
             Wallet.Instance.TryProcessTransaction(-(Wallet.Instance.Money - 60));
-            Play.Run("touch " + Seller, "click " + Panel + "/itemsAction", "call " + Knife + " Select",
+            Play.Run("touch " + Seller, "click " + Panel + "/itemsAction", "click " + Knife,
                 "click " + Shop + "buyButton", "click " + Shop + "sellButton");
             Assert.Equal(60, Wallet.Instance.Money);
             Assert.Equal(0, CharacterItemManager.Instance.items["knife"]);
