@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine.Events): UnityAction delegates and UnityEvent listener lists; written from the game's callers.
+// Stand-in for Unity's engine (UnityEngine.Events): UnityAction delegates and UnityEvent listener lists, and the editor's UnityEventTools that the start's scene builders wire prefabs with; written from the game's callers.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
