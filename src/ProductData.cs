@@ -152,8 +152,7 @@ public class ProductManager {
 
 	/// <summary>
 	/// Pulls the last applied product back out as a pending result and makes its research current
-	/// again, so it can be applied again. productUpdated fires before the removal, so handlers
-	/// still see the old list.
+	/// again, so it can be applied again.
 	/// </summary>
 	public void RevertResearch(StoragableType type)
 	{
@@ -162,12 +161,10 @@ public class ProductManager {
         productsData.currentResearchData = researchesData[type][productsData.products[type].Count -1];
         productsData.researchedProductData = products[products.Count - 1];
 
+		products.RemoveAt(products.Count - 1);
+
         if (productUpdated != null)
             productUpdated();
-        
-
-		products.RemoveAt(products.Count - 1);
-		
 	}
 
     /// <summary>

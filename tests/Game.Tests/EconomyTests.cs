@@ -223,6 +223,7 @@ namespace Game.Tests
             // Revert takes it back out as a pending result; cancel drops it (the cost stays paid).
             Play.Run("click " + Research + "revertResearchButton");
             Assert.Equal(20, ProductManager.Instance.GetProductData(StoragableType.Green).productPrice);
+            Assert.Equal("$20", Play.Text("HUD/TopPanel/prodLabel0"));
             Assert.NotNull(ProductManager.Instance.GetResearchedProductData());
             Play.Run("click " + Research + "cancelResearchButton");
             Assert.Null(ProductManager.Instance.GetCurrentResearch());
