@@ -34,7 +34,7 @@ public class Location : MonoBehaviour {
             
         locationSettings = fromSave ?
 			StreamedSaves.Get<LocationSettings>("LocationSettings") :
-			Database<LocationSettings>.GetInstance().GetItem(string.IsNullOrEmpty(StreamedSaves.Get<string>("location")) ? "default_location" : StreamedSaves.Get<string>("location"));
+			Database<LocationSettings>.GetInstance().GetItem(string.IsNullOrEmpty(StreamedSaves.Get<string>("location")) ? "default_location" : StreamedSaves.Get<string>("location")).Clone() as LocationSettings;
         timeManager = new TimeManager(fromSave ? StreamedSaves.Get<TimeManagerData>("TimeManager") : null);
         statisticsTracker = new StatisticsTracker(fromSave ? StreamedSaves.Get<StatisticsTrackerData>("StatisticsTracker") : null);
         truckManager = new TruckManager(fromSave ? StreamedSaves.Get<System.Collections.Generic.List<TruckSaveData>>("TruckManager") : null);

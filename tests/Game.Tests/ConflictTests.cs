@@ -16,22 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class ConflictTests : FailsOnThrow
     {
-        // The level's LocationSettings is the database entry itself, so the gang's wallet outlives
-        // a scene: each test starts and ends with the data's empty wallet.
-        public ConflictTests() { EmptyWallets(); }
-
-        public override void Dispose()
-        {
-            EmptyWallets();
-            base.Dispose();
-        }
-
-        private static void EmptyWallets()
-        {
-            LocationSettings level = Database<LocationSettings>.GetInstance().GetItem("default_location");
-            if (level != null) foreach (LocationAISettings ai in level.locationAISettings) ai.wallet = 0;
-        }
-
         private static Building Bld(int i) { return Location.Instance.layout.GetBuildings()[i]; }
 
         private static int Stat(string key) { return StatisticsTracker.GetEventOccurancies(key); }

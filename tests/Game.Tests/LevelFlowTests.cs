@@ -289,6 +289,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelPlayedAgainStartsWithTheGangWalletsOfItsData()
+        {
+            Level("level_2");
+            Play.Run("seconds 6");
+            Assert.True(Location.Instance.currentLocationSettings.locationAISettings[0].wallet > 0);
+
+            Play.Run("scene Main", "seconds 1", "call Canvas/MainMenuScreen LoadLevel level_2", "frames 2");
+            Assert.Equal(0f, Location.Instance.currentLocationSettings.locationAISettings[0].wallet);
+        }
+
+        [Fact]
         public void NoSaveWithinFiveSecondsDuringARaidOrInThePlayTest()
         {
             Level("level_1");
