@@ -562,16 +562,19 @@ public class BuildingLayout
     /// <summary>
     /// Spawns every saved character. Employees with a valid assignable room go to it. On a fresh
     /// start, auto-assign employees are then spread over sell and production rooms, one per room
-    /// space. Everyone else goes to a random free walkable cell.
+    /// space. Everyone else goes to a random free walkable cell. Those with a saved assignment
+    /// spawn first, so the auto-assignment of the others on spawn finds their slots held.
     /// </summary>
     public void InitCharacters()
     {
         List<Employee> candidates = new List<Employee>();
         List<Character> charsSpawned = new List<Character>();
 
+        for (int pass = 0; pass < 2; pass++)
         for (int i = 0, count = building.characterData.charData.Count; i < count; i++)
         {
             int assignment = building.characterData.charAssignments[i];
+            if ((assignment < 0) == (pass == 0)) continue;
             CharacterData charData = building.characterData.charData[i].Clone() as CharacterData;
 
             GameObject instance = CharacterFactory.SpawnImmediate(building);

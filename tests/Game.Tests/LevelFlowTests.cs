@@ -289,6 +289,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ContinueGivesTheSavedRoomToItsHoldersNotToIdleStaffSavedBeforeThem()
+        {
+            Play.Scene(Boot.GameScene);
+            const string Home = "Location/BuildingView(Clone)[0]/";
+            // Both workers leave the shop idle; the two hired then take production_green.
+            Play.Run("touch " + Home + "CharacterView(Clone)[1]", "touch " + Home + "EmptyRoomCell",
+                "touch " + Home + "CharacterView(Clone)[2]", "touch " + Home + "EmptyRoomCell",
+                "touch " + Home + "employee_room", "click Canvas/RoomActionButton",
+                "call Canvas/HireWindow/scroll/container/HireWindowItem(Clone)[0] TryToHire",
+                "call Canvas/HireWindow/scroll/container/HireWindowItem(Clone)[0] TryToHire",
+                "click Canvas/HireWindow/closeButton", "seconds 10");
+            Room green = Play.Get<Room>(Home + "production_green");
+            List<Employee> holders = green.GetAssignedEmployees().ToList();
+
+            Play.Run("key Start", "frames 2", "click Canvas/PauseWindow/mainMenuButton", "seconds 1", "key Submit",
+                "click Canvas/MainMenuScreen/continueButton", "seconds 15");
+
+            green = Play.Get<Room>(Home + "production_green");
+            Assert.Equal(holders.Select(e => e.GetEmployeeData().Name), green.GetAssignedEmployees().Select(e => e.GetEmployeeData().Name));
+        }
+
+        [Fact]
         public void ALevelPlayedAgainStartsWithTheGangWalletsOfItsData()
         {
             Level("level_2");
