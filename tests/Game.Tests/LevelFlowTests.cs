@@ -62,7 +62,8 @@ namespace Game.Tests
         {
             Level("level_1");
             Assert.True(IsOpen<PlotDialogWindow>());
-            LockManager.Instance.ChangeLockState("FuncDigging", false);
+            // The quest closes digging for the intro.
+            Assert.False(LockManager.Instance.GetLockState("FuncDigging"));
 
             Play.Run("click Canvas/PlotDialogWindow/nextButton", "click Canvas/PlotDialogWindow/nextButton",
                 "click Canvas/PlotDialogWindow/nextButton", "seconds 1");
