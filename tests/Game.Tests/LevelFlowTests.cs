@@ -252,6 +252,27 @@ namespace Game.Tests
             Assert.True(IsOpen<PlotDialogWindow>());
         }
 
+        [Fact]
+        public void Level2SendsThePoliceTwoDaysAfterTheCallAndFailsWhenTheCaptureTaskRunsOut()
+        {
+            Level("level_2");
+            Play.Run("seconds 8", "click Canvas/PhoneDialogWindow/testButton",
+                "click Canvas/PhoneDialogWindow/choicesContent/ChatChoice(Clone)[1]/button",
+                "click Canvas/PhoneDialogWindow/testButton", "click Canvas/PhoneDialogWindow/testButton", "seconds 230");
+            Assert.DoesNotContain("Police", Notifications());
+            Play.Run("seconds 30");
+            Assert.Contains("Police at the door", Notifications());
+            Play.Run("call Canvas/NotificationPanel/container/TimerNotification(Clone) OnInteraction", "seconds 3",
+                "click Canvas/EncounterDialogWindow/choicesContent/ChatChoice(Clone)[0]/button", "seconds 2");
+            Assert.Equal(300, StatisticsTracker.GetEventOccurancies("bribe"));
+            Assert.False(IsOpen<EndLevelFailWindow>());
+
+            // Four days for the capture: then the level ends as failed.
+            Play.Run("seconds 240");
+            Assert.True(IsOpen<EndLevelFailWindow>());
+            Assert.False(StreamedSaves.Get<bool>("level_2"));
+        }
+
         // ------------------------------------------------------------------ (26) save and load
 
         [Fact]
