@@ -129,6 +129,25 @@ namespace Game.Tests
             for (int i = 1; i < 6; i++) Assert.InRange(s.buildingsPos[i] - s.buildingsPos[i - 1], 4f, 6f);
             string file = Path.Combine(Application.streamingAssetsPath, "Data", "LocationSettings", "sandbox.json");
             Assert.Contains("sb_main_2", File.ReadAllText(file));
+            // Random events off: a game day passes with none.
+            Play.Run("seconds 121");
+            Assert.DoesNotContain("TimerNotification", Play.Run("print Canvas/NotificationPanel/container"));
+        }
+
+        [Fact]
+        public void SandboxWithRandomEventsShowsOneEachGameDay()
+        {
+            Menu();
+            Play.Run("click Canvas/MainMenuScreen/sandboxButton", "set " + Sandbox + "sliderAI 0",
+                "set " + Sandbox + "randEvents 1", "click " + Sandbox + "startButton", "seconds 1");
+            Assert.DoesNotContain("TimerNotification", Play.Run("print Canvas/NotificationPanel/container"));
+            for (int day = 1; day <= 2; day++)
+            {
+                // One of the two events each day; its notice stays for half a day.
+                string said = Play.Run("seconds 120", "print Canvas/NotificationPanel/container");
+                Assert.Single(said.Split('\n'), l => l.Contains("TimerNotification(Clone)/notificationDescription"));
+                Assert.Matches("An old debt was paid back|A supplier left", said);
+            }
         }
 
         [Fact]
