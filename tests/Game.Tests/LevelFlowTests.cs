@@ -262,7 +262,7 @@ namespace Game.Tests
             Assert.DoesNotContain("Police", Notifications());
             Play.Run("seconds 30");
             Assert.Contains("Police at the door", Notifications());
-            Play.Run("call Canvas/NotificationPanel/container/TimerNotification(Clone) OnInteraction", "seconds 3",
+            Play.Run("click Canvas/NotificationPanel/container/TimerNotification(Clone)/interactionObject", "seconds 3",
                 "click Canvas/EncounterDialogWindow/choicesContent/ChatChoice(Clone)[0]/button", "seconds 2");
             Assert.Equal(300, StatisticsTracker.GetEventOccurancies("bribe"));
             Assert.False(IsOpen<EndLevelFailWindow>());
