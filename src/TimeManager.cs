@@ -42,8 +42,8 @@ public class TimeManager
             // that case.
             if (value < 100.0f) 
             {
-                // Only one step of history is kept, so freezing twice in a row would lose the real
-                // scale; FreezeTime guards against that.
+                // Only one step of history is kept, so freezing or unfreezing twice in a row would
+                // lose the real scale; FreezeTime and UnfreezeTime guard against that.
                 prevTimeScale = TimeScaleFactor;
                 Time.timeScale = value;
             }
@@ -202,7 +202,7 @@ public class TimeManager
 
     public static void UnfreezeTime()
     {
-        if (Instance == null)
+        if (Instance == null || !Instance.timeFrozen)
         {
             return;
         }

@@ -384,6 +384,20 @@ namespace Game.Tests
             Assert.False(Commands.Find("HUD/TopPanel/backToEdior").activeInHierarchy);
         }
 
+        [Fact]
+        public void PlayTestClockRunsAfterTheChainWindowClosedUnsaved()
+        {
+            // From a level's pause window, so the level's clock is there to freeze; then a new
+            // location, which opens with no dialog.
+            Play.Scene(Boot.GameScene);
+            Play.Run("click HUD/TopPanel/pauseButton", "click Canvas/PauseWindow/editorButton", "seconds 1",
+                "click " + Bar + "newLocationButton", "click Canvas/ModalWindow/firstButton",
+                "click " + Bar + "eventsToggle", "click Canvas/WorldEditorEventChainSetupWindow/closeButton",
+                "click Canvas/ModalWindow/secondButton", "click " + Bar + "playButton", "seconds 3");
+
+            Assert.NotEqual("00", Play.Text("HUD/TopPanel/minutesLabel"));
+        }
+
         // ------------------------------------------------------------------ 38 refresh
 
         [Fact]
