@@ -4,12 +4,14 @@ using UnityEngine;
 /// <summary>
 /// The "Editor" scene's root: holds the location being edited (currentLocationSettings, a copy of
 /// the database entry) and its layout, which it builds under its own GameObject. On Start it loads
-/// the play-test origin when coming back from a play-test ("loadPlayTest"), else the default
-/// location. (WorldEditor.cs holds the editor's top bar and pickers; this file the class itself.)
+/// the play-test location (the edits as played) under its origin key when coming back from a
+/// play-test ("loadPlayTest"), else the default location. (WorldEditor.cs holds the editor's top
+/// bar and pickers; this file the class itself.)
 /// </summary>
 public class WorldEditor : SingletonMonoBehaviour<WorldEditor>
 {
 	private const string defaultLocationKey = "default_location";
+	private const string playTestKey = "playTest";
 
 	[NonSerialized]
 	public LocationSettings currentLocationSettings;
@@ -23,16 +25,17 @@ public class WorldEditor : SingletonMonoBehaviour<WorldEditor>
 	private void Start()
 	{
 		string key = defaultLocationKey;
+		string origin = null;
 		if (StreamedSaves.Get<bool>("loadPlayTest"))
 		{
 			StreamedSaves.Set("loadPlayTest", false);
-			string origin = StreamedSaves.Get<string>("playTestOrigin");
-			if (Database<LocationSettings>.GetInstance().HasItem(origin))
+			if (Database<LocationSettings>.GetInstance().HasItem(playTestKey))
 			{
-				key = origin;
+				key = playTestKey;
+				origin = StreamedSaves.Get<string>("playTestOrigin");
 			}
 		}
-		LoadLocation(key);
+		LoadLocation(key, origin);
 	}
 
 	public void LoadDefaultLocation()
@@ -42,9 +45,10 @@ public class WorldEditor : SingletonMonoBehaviour<WorldEditor>
 
 	/// <summary>
 	/// Drops the current layout and builds the location with this key from a copy of its settings,
-	/// so edits stay out of the database until saved.
+	/// so edits stay out of the database until saved. The copy takes asKey as its own key when
+	/// given.
 	/// </summary>
-	public void LoadLocation(string key)
+	public void LoadLocation(string key, string asKey = null)
 	{
 		LocationSettings settings = Database<LocationSettings>.GetInstance().GetItem(key);
 		if (settings == null)
@@ -58,6 +62,10 @@ public class WorldEditor : SingletonMonoBehaviour<WorldEditor>
 			layout.Clear();
 		}
 		currentLocationSettings = settings.Clone() as LocationSettings;
+		if (asKey != null)
+		{
+			currentLocationSettings.key = asKey;
+		}
 		layout = new WorldEditorLocationLayout(currentLocationSettings, gameObject);
 		if (OnLocationLoaded != null)
 		{

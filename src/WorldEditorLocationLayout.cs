@@ -212,7 +212,9 @@ public class WorldEditorLocationLayout : LocationLayout
         locationSettings.buildings = buildingSequence.Select(x => x.buildingSettings.key).ToList();
 
         // we need to save it in same way we are reading it (according to buildings settings array)
-        StreamingAssetManager.Instance.SaveData(locationSettings, null, toPersistentData);
+        // A copy goes to the database, so a later save under another key (a play-test) does not
+        // rename the entry saved here.
+        StreamingAssetManager.Instance.SaveData(locationSettings.Clone() as LocationSettings, null, toPersistentData);
 
     }
 }

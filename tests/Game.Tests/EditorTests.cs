@@ -370,14 +370,20 @@ namespace Game.Tests
         {
             Play.Run("click " + Bar + "loadLocationButton");
             Choose("level_1");
+            // Saved, then a building removed unsaved: the edit is played and comes back.
+            Save("click " + Bar + "saveLocationButton", "ed_played");
+            Play.Run("call WorldEditor/WorldEditorBuildingView(Clone)[2] OnRemoveClicked", "frames 1");
             Play.Run("click " + Bar + "playButton", "seconds 1");
 
             Assert.Equal("playTest", Location.Instance.currentLocationSettings.key);
-            Assert.Equal(3, Location.Instance.layout.GetBuildingViews().Length);
+            Assert.Equal(2, Location.Instance.layout.GetBuildingViews().Length);
             Assert.True(File.Exists(Path.Combine(Play.SaveDir, "Data", "LocationSettings", "playTest.json")));
 
             Play.Run("click HUD/TopPanel/backToEdior", "seconds 1");
-            Assert.Equal("level_1", WorldEditor.Instance.currentLocationSettings.key);
+            Assert.Equal("ed_played", WorldEditor.Instance.currentLocationSettings.key);
+            Assert.Equal(2, Views().Length);
+            // The location saved before the play-test keeps its key.
+            Assert.Equal("ed_played", Database<LocationSettings>.GetInstance().GetItem("ed_played").key);
 
             // A level not started from the editor has no way back to it.
             Play.Scene(Boot.GameScene);
