@@ -407,6 +407,7 @@ public class WorldEditorEventChainSetupWindow : BlockInteractionWindow
 
 	public void OnMoveDownSelected()
     {
+		MoveSelected(1);
 	}
 
 	public void ZoomIn()
@@ -425,6 +426,28 @@ public class WorldEditorEventChainSetupWindow : BlockInteractionWindow
 
 	public void OnMoveUpSelected()
 	{
+		MoveSelected(-1);
+	}
+
+	/// <summary>
+	/// The selection swaps places with its neighbour step exits away among its parent's exits; the
+	/// root and a node at either end stay where they are.
+	/// </summary>
+	private void MoveSelected(int step)
+	{
+		if (currentEventObject == null || currentEventObject == eventChain.rootNode)
+		{
+			return;
+		}
+		EventObject[] exits = currentEventObject.parent.exitNodes;
+		int i = Array.IndexOf(exits, currentEventObject);
+		if (i + step < 0 || i + step >= exits.Length)
+		{
+			return;
+		}
+		exits[i] = exits[i + step];
+		exits[i + step] = currentEventObject;
+		UpdateTree();
 	}
 	
 	public void OnRemoveSelected()

@@ -363,6 +363,19 @@ namespace Game.Tests
             Assert.Equal(quest, File.ReadAllText(Data("EventChain/default_location/default_location_main_quest.json")));
         }
 
+        [Fact]
+        public void SelectedNodeMovesAmongItsParentsExits()
+        {
+            const string window = "Canvas/WorldEditorEventChainSetupWindow";
+            const string row = window + "/rowsList/EventChainRow(Clone)[1]";
+            Func<string[]> shown = () => Enumerable.Range(0, 2).Select(i => Commands.Find(row).transform.GetChild(i).name).ToArray();
+            Play.Run("click " + Bar + "eventsToggle", "call " + row + "/Stub OnSelect", "call " + window + " OnMoveUpSelected", "frames 1");
+            Assert.Equal(new[] { "Stub", "Track" }, shown());
+
+            Play.Run("call " + window + " OnMoveDownSelected", "frames 1");
+            Assert.Equal(new[] { "Track", "Stub" }, shown());
+        }
+
         // ------------------------------------------------------------------ 37 play-test
 
         [Fact]
