@@ -154,13 +154,13 @@ public class WorldEditorEmployeeContextPanel : WorldEditorBaseContextPanel
     /// </summary>
     public override void OnSavePreset()
     {
-        // Renames the edited object itself, not a copy, and clears its isDefault flag before
-        // saving it, so the brush or character now carries the new key.
+        // A copy is saved, so the brush or character keeps its key and its isDefault flag.
         UIManager.Instance.OpenModalWindow<TextInputPromptWindow>().SetupPrompt("Enter preset name", (s) =>
         {
-            data.key = s;
-            data.isDefault = false;
-            StreamingAssetManager.Instance.SaveData(data);
+            var d = data.Clone() as EmployeeData;
+            d.key = s;
+            d.isDefault = false;
+            StreamingAssetManager.Instance.SaveData(d);
         }, string.Empty);
     }
 

@@ -244,6 +244,19 @@ namespace Game.Tests
             Assert.False(File.Exists(Data("CharacterData/ed_worker.json")));
         }
 
+        [Fact]
+        public void DefaultCharacterBrushIsSavedAsACopy()
+        {
+            string panel = Panels + "WorldEditorEmployeeContextPanel(Clone)";
+            Brush("charactersToggle", "player", "worker");
+            Save("call " + panel + " OnSavePreset", "ed_worker2");
+            Play.Run("click " + Bar + "charactersToggle");
+
+            // The default stays in the palette beside its copy.
+            Brush("charactersToggle", "player", "worker");
+            Assert.Equal("READONLY", Play.Text(panel + "/nameField"));
+        }
+
         // ------------------------------------------------------------------ 34 location settings
 
         [Fact]
