@@ -84,6 +84,18 @@ public class WorldEditorBrush : MonoBehaviour, IUIContainerItem, ISelectable, IC
 		}
 	}
 
+	/// <summary>
+	/// A brush destroyed while selected (its palette cleared) is deselected first, so its context
+	/// panel closes with it: SelectionManager drops a destroyed selection without deselecting it.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (SelectionManager.IsCurrentlySelected(this))
+		{
+			SelectionManager.ResetCurrentSelection();
+		}
+	}
+
 	#region ISelectable implementation
 
 	public void OnSelect()

@@ -257,6 +257,15 @@ namespace Game.Tests
             Assert.Equal("READONLY", Play.Text(panel + "/nameField"));
         }
 
+        [Fact]
+        public void PanelClosesWithItsBrushWhenAnotherGroupIsChosen()
+        {
+            Brush("roomsToggle", "sell", "sell_room");
+            Play.Run("call " + Row(Bar + "sideContainer", "storage") + " OnClick true", "frames 1");
+
+            Assert.False(Commands.Find(Panels + "WorldEditorSellRoomContextPanel(Clone)").activeInHierarchy);
+        }
+
         // ------------------------------------------------------------------ 34 location settings
 
         [Fact]
