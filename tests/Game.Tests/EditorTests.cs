@@ -244,6 +244,28 @@ namespace Game.Tests
             Assert.False(File.Exists(Data("CharacterData/ed_worker.json")));
         }
 
+        [Fact]
+        public void DefaultCharacterBrushIsSavedAsACopy()
+        {
+            string panel = Panels + "WorldEditorEmployeeContextPanel(Clone)";
+            Brush("charactersToggle", "player", "worker");
+            Save("call " + panel + " OnSavePreset", "ed_worker2");
+            Play.Run("click " + Bar + "charactersToggle");
+
+            // The default stays in the palette beside its copy.
+            Brush("charactersToggle", "player", "worker");
+            Assert.Equal("READONLY", Play.Text(panel + "/nameField"));
+        }
+
+        [Fact]
+        public void PanelClosesWithItsBrushWhenAnotherGroupIsChosen()
+        {
+            Brush("roomsToggle", "sell", "sell_room");
+            Play.Run("call " + Row(Bar + "sideContainer", "storage") + " OnClick true", "frames 1");
+
+            Assert.False(Commands.Find(Panels + "WorldEditorSellRoomContextPanel(Clone)").activeInHierarchy);
+        }
+
         // ------------------------------------------------------------------ 34 location settings
 
         [Fact]
@@ -367,6 +389,19 @@ namespace Game.Tests
             Assert.Equal(quest, File.ReadAllText(Data("EventChain/default_location/default_location_main_quest.json")));
         }
 
+        [Fact]
+        public void SelectedNodeMovesAmongItsParentsExits()
+        {
+            const string window = "Canvas/WorldEditorEventChainSetupWindow";
+            const string row = window + "/rowsList/EventChainRow(Clone)[1]";
+            Func<string[]> shown = () => Enumerable.Range(0, 2).Select(i => Commands.Find(row).transform.GetChild(i).name).ToArray();
+            Play.Run("click " + Bar + "eventsToggle", "call " + row + "/Stub OnSelect", "call " + window + " OnMoveUpSelected", "frames 1");
+            Assert.Equal(new[] { "Stub", "Track" }, shown());
+
+            Play.Run("call " + window + " OnMoveDownSelected", "frames 1");
+            Assert.Equal(new[] { "Track", "Stub" }, shown());
+        }
+
         // ------------------------------------------------------------------ 37 play-test
 
         [Fact]
@@ -374,18 +409,38 @@ namespace Game.Tests
         {
             Play.Run("click " + Bar + "loadLocationButton");
             Choose("level_1");
+            // Saved, then a building removed unsaved: the edit is played and comes back.
+            Save("click " + Bar + "saveLocationButton", "ed_played");
+            Play.Run("call WorldEditor/WorldEditorBuildingView(Clone)[2] OnRemoveClicked", "frames 1");
             Play.Run("click " + Bar + "playButton", "seconds 1");
 
             Assert.Equal("playTest", Location.Instance.currentLocationSettings.key);
-            Assert.Equal(3, Location.Instance.layout.GetBuildingViews().Length);
+            Assert.Equal(2, Location.Instance.layout.GetBuildingViews().Length);
             Assert.True(File.Exists(Path.Combine(Play.SaveDir, "Data", "LocationSettings", "playTest.json")));
 
             Play.Run("click HUD/TopPanel/backToEdior", "seconds 1");
-            Assert.Equal("level_1", WorldEditor.Instance.currentLocationSettings.key);
+            Assert.Equal("ed_played", WorldEditor.Instance.currentLocationSettings.key);
+            Assert.Equal(2, Views().Length);
+            // The location saved before the play-test keeps its key.
+            Assert.Equal("ed_played", Database<LocationSettings>.GetInstance().GetItem("ed_played").key);
 
             // A level not started from the editor has no way back to it.
             Play.Scene(Boot.GameScene);
             Assert.False(Commands.Find("HUD/TopPanel/backToEdior").activeInHierarchy);
+        }
+
+        [Fact]
+        public void PlayTestClockRunsAfterTheChainWindowClosedUnsaved()
+        {
+            // From a level's pause window, so the level's clock is there to freeze; then a new
+            // location, which opens with no dialog.
+            Play.Scene(Boot.GameScene);
+            Play.Run("click HUD/TopPanel/pauseButton", "click Canvas/PauseWindow/editorButton", "seconds 1",
+                "click " + Bar + "newLocationButton", "click Canvas/ModalWindow/firstButton",
+                "click " + Bar + "eventsToggle", "click Canvas/WorldEditorEventChainSetupWindow/closeButton",
+                "click Canvas/ModalWindow/secondButton", "click " + Bar + "playButton", "seconds 3");
+
+            Assert.NotEqual("00", Play.Text("HUD/TopPanel/minutesLabel"));
         }
 
         // ------------------------------------------------------------------ 38 refresh
