@@ -347,6 +347,8 @@ namespace Start
             string path, value;
             SplitFirst(text, out path, out value);
             GameObject go = Need(path);
+            // Only what the user sees takes typing.
+            if (!go.activeInHierarchy) throw new CommandException("not active: " + path);
             CultureInfo inv = CultureInfo.InvariantCulture;
             InputField input = go.GetComponent<InputField>();
             if (input != null) { input.text = value; return; }
