@@ -36,16 +36,17 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, method = call.Method });
         }
 
-        // Runs the persistent calls on live targets (a method with no parameter takes none of the
-        // event's arguments), then returns the other listeners, copied first, so a listener may add
-        // or remove listeners while the event runs.
-        protected Delegate[] Snapshot(params object[] args)
+        // Runs the persistent calls on live targets first, as Unity does (a method with no parameter
+        // takes none of the event's arguments).
+        protected void InvokePersistent(params object[] args)
         {
             foreach (PersistentCall p in m_PersistentCalls.ToArray())
                 if (p.target != null)
                     p.method.Invoke(p.target, BindingFlags.DoNotWrapExceptions, null, p.method.GetParameters().Length == 0 ? null : args, null);
-            return Listeners.ToArray();
         }
+
+        // Copy first, so a listener may add or remove listeners while the event runs.
+        protected Delegate[] Snapshot() => Listeners.ToArray();
 
         protected void AddDelegate(Delegate d) { if (d != null) Listeners.Add(d); }
 
@@ -59,6 +60,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate d in Snapshot()) ((UnityAction)d)();
         }
     }
@@ -70,7 +72,8 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (Delegate d in Snapshot(arg0)) ((UnityAction<T0>)d)(arg0);
+            InvokePersistent(arg0);
+            foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
         }
     }
 }
