@@ -32,6 +32,11 @@ namespace Start
 
         private static bool quit;
 
+        // The last click's object, real time and count: a click on that object within 0.3 s counts one more, as Unity's input module counts.
+        private static GameObject lastClicked;
+        private static float lastClickTime;
+        private static int clickCount;
+
         /// <summary>Runs the lines of a reader until its end or quit.</summary>
         public static void RunAll(TextReader reader)
         {
@@ -233,6 +238,7 @@ namespace Start
         /// <summary>
         /// A pointer click as Unity's EventSystem gives it: the press selects a selectable (OnSelect),
         /// then every click handler of the object runs (a Button's onClick, a Toggle flips, a list row).
+        /// A second click on the same object within Unity's double-click time (0.3 s) has clickCount 2.
         /// </summary>
         private static void Click(string path)
         {
@@ -240,7 +246,10 @@ namespace Start
             if (!go.activeInHierarchy) throw new CommandException("not active: " + path);
             Selectable selectable = go.GetComponent<Selectable>();
             if (selectable != null && !selectable.interactable) throw new CommandException("button not interactable: " + path);
-            var pointer = new PointerEventData(EventSystem.current) { clickCount = 1 };
+            clickCount = go == lastClicked && Time.realtimeSinceStartup - lastClickTime < 0.3f ? clickCount + 1 : 1;
+            lastClicked = go;
+            lastClickTime = Time.realtimeSinceStartup;
+            var pointer = new PointerEventData(EventSystem.current) { clickCount = clickCount };
             ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerDownHandler);
             if (!ExecuteEvents.Execute(go, pointer, ExecuteEvents.pointerClickHandler))
                 throw new CommandException("nothing clickable at " + path);

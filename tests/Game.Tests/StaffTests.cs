@@ -49,7 +49,10 @@ namespace Game.Tests
             int cost = candidate.HireCost;
             Assert.NotEqual("", Play.Text(HireRow + "/nameLabelBack/nameLabel"));
 
-            Play.Run("call " + HireRow + " TryToHire");
+            // One click selects the row; a second one on it within the double-click time hires.
+            Play.Run("click " + HireRow);
+            Assert.Equal(2000, Wallet.Instance.Money);
+            Play.Run("click " + HireRow);
             Assert.Equal(2000 - cost, Wallet.Instance.Money);
             Play.Run("click Canvas/HireWindow/rerollButton");
             Assert.Equal(2000 - cost - 50, Wallet.Instance.Money);
