@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Torretix.UI;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -188,7 +189,19 @@ namespace Start.Scenes
         {
             bool made = Kit.HasPrefab(typeof(T).Name);
             T panel = Prefabs.Make<T>(typeof(T).Name);
-            if (!made) panel.gameObject.SetActive(false);
+            if (made) return panel;
+            panel.gameObject.SetActive(false);
+            var editorPanel = panel as WorldEditorBaseContextPanel;
+            if (editorPanel != null)
+            {
+                // The panel's two actions: remove the selected preset or entity, save it as a preset.
+                Button remove = Kit.Child<Button>(panel.gameObject, "removeButton");
+                Button favorite = Kit.Child<Button>(panel.gameObject, "favoriteButton");
+                Kit.Wire(editorPanel, "removeButton", remove);
+                Kit.Wire(editorPanel, "favoriteButton", favorite);
+                UnityEventTools.AddPersistentListener(remove.onClick, editorPanel.OnRemove);
+                UnityEventTools.AddPersistentListener(favorite.onClick, editorPanel.OnSavePreset);
+            }
             return panel;
         }
 

@@ -206,12 +206,11 @@ namespace Game.Tests
             string panel = Panels + "WorldEditorSellRoomContextPanel(Clone)";
             Brush("roomsToggle", "sell", "sell_room");
             Assert.Equal("READONLY", Play.Text(panel + "/nameField"));
+            Save("click " + panel + "/favoriteButton", "ed_sell");
             // A default preset is not removed.
             Play.Run("call " + panel + " OnRemove");
             Assert.True(File.Exists(Data("RoomData/sell_room.json")));
 
-            Play.Run("call " + Row(Bar + "subtypeContainer", "sell_room") + " OnClick");
-            Save("call " + panel + " OnSavePreset", "ed_sell");
             Play.Run("click " + Bar + "roomsToggle");
             Brush("roomsToggle", "sell", "ed_sell");
             Play.Run("set " + panel + "/priceField/inputField 777", "call " + panel + "/priceField OnCompleteInput");
@@ -219,7 +218,7 @@ namespace Game.Tests
             Play.Run("call " + Row(Bar + "subtypeContainer", "ed_sell") + " OnClick");
             Assert.Equal(777, ((RoomData)Read(Data("RoomData/ed_sell.json"))).price);
 
-            Play.Run("call " + Row(Bar + "subtypeContainer", "ed_sell") + " OnClick", "call " + panel + " OnRemove", "click " + Bar + "roomsToggle");
+            Play.Run("call " + Row(Bar + "subtypeContainer", "ed_sell") + " OnClick", "click " + panel + "/removeButton", "click " + Bar + "roomsToggle");
 
             Assert.False(File.Exists(Data("RoomData/ed_sell.json")));
             Assert.False(Database<RoomData>.GetInstance().HasItem("ed_sell"));
@@ -234,12 +233,12 @@ namespace Game.Tests
             int placed = Views()[0].GetComponentsInChildren<WorldEditorCharacterView>(false).Length - 1;
             Play.Run("touch WorldEditor/WorldEditorBuildingView(Clone)[0]/WorldEditorCharacterView(Clone)[" + placed + "]");
             Play.Run("set " + panel + "/hireValue/inputField 1234", "call " + panel + "/hireValue OnCompleteInput");
-            Save("call " + panel + " OnSavePreset", "ed_worker");
+            Save("click " + panel + "/favoriteButton", "ed_worker");
             Assert.Equal(1234, ((EmployeeData)Read(Data("CharacterData/ed_worker.json"))).hireValue);
             Assert.Equal("worker", Database<CharacterData>.GetInstance().GetItem("worker").key);
 
             Brush("charactersToggle", "player", "ed_worker");
-            Play.Run("call " + panel + " OnRemove", "click " + Bar + "charactersToggle");
+            Play.Run("click " + panel + "/removeButton", "click " + Bar + "charactersToggle");
 
             Assert.False(File.Exists(Data("CharacterData/ed_worker.json")));
         }
