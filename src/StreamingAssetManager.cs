@@ -9,7 +9,8 @@ using UnityEngine;
 /// Data/&lt;DatabaseType&gt;/**/*.json under Application.streamingAssetsPath goes into
 /// Database&lt;DatabaseType&gt; (the folder name is the database's type name), and
 /// GetSettings&lt;T&gt;() reads &lt;T&gt;.json (GlobalSettings.json) from the same folder.
-/// SaveData, RewriteData and RemoveAsset are the editor's writes, in the same format.
+/// SaveData, RewriteData and RemoveAsset are the editor's writes, in the same format. An EventChain
+/// or BuildingSettings read from or saved into a location's subfolder is location-bound.
 /// </summary>
 public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManager>
 {
@@ -68,6 +69,7 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 				{
 					(item as StreamedSettings).path = file;
 				}
+				MarkLocationBound(item, file, database.ItemType);
 				database.AddSettings(item, false);
 			}
 		}
@@ -139,7 +141,25 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 			path = Path.Combine(folder, data.key + ".json");
 		}
 		WriteFile(data, path);
+		MarkLocationBound(data, path, databaseType);
 		database.AddSettings(data, true);
+	}
+
+	/// <summary>
+	/// An EventChain or BuildingSettings in a subfolder of its data folder (Data/&lt;DatabaseType&gt;/&lt;location key&gt;/)
+	/// belongs to that location, as the editor saves a main quest or a level's own buildings.
+	/// </summary>
+	private static void MarkLocationBound(Settings item, string path, Type databaseType)
+	{
+		bool bound = Path.GetFileName(Path.GetDirectoryName(path)) != databaseType.Name;
+		if (item is EventChain)
+		{
+			(item as EventChain).is_location_bound = bound;
+		}
+		else if (item is BuildingSettings)
+		{
+			(item as BuildingSettings).is_location_bound = bound;
+		}
 	}
 
 	/// <summary>

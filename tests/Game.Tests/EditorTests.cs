@@ -53,8 +53,12 @@ namespace Game.Tests
                     db.Remove(item.key);
                     continue;
                 }
+                Settings current = db.GetSettings(item.key);
                 item = Read(file);
                 ((StreamedSettings)item).path = file;
+                // The location-bound mark is not in the file: the entry read again keeps it.
+                if (item is EventChain) ((EventChain)item).is_location_bound = ((EventChain)current).is_location_bound;
+                if (item is BuildingSettings) ((BuildingSettings)item).is_location_bound = ((BuildingSettings)current).is_location_bound;
                 db.AddSettings(item, true);
             }
             foreach (string folder in Directory.GetDirectories(Assets, "*", SearchOption.AllDirectories).Except(folders).OrderByDescending(f => f.Length))
@@ -372,6 +376,21 @@ namespace Game.Tests
             }
             // Only LaunchRandomEvent has no panel.
             Assert.Equal(keys.Count - 2, panels);
+        }
+
+        [Fact]
+        public void LocationBoundChainsAndBuildingsAreLeftOutOfTheLists()
+        {
+            const string window = "Canvas/WorldEditorEventChainSetupWindow";
+            Play.Run("click " + Bar + "eventsToggle");
+            string chains = Play.Run("print " + window + "/eventChainListGo");
+            Assert.Contains("rand_cash", chains);
+            Assert.DoesNotContain("main_quest", chains);
+            Assert.DoesNotContain("sandbox_random_day", chains);
+
+            Play.Run("click " + window + "/closeButton", "click Canvas/ModalWindow/secondButton");
+            Brush("buildingToggle", "General", "sb_main_1");
+            Assert.DoesNotContain("level_1_building_0", Play.Run("print " + Bar + "subtypeContainer"));
         }
 
         [Fact]
