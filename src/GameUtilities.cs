@@ -170,6 +170,7 @@ public class GameUtilities : SingletonMonoBehaviour<GameUtilities>
         Time.timeScale = 1;
         // Cleared so the reload starts the level fresh instead of from a save.
         StreamedSaves.Set("FromSave", false);
+        StreamedSaves.Set("LevelStarted", true);
         StreamedSaves.Save();
         SceneFadeInOut.Instance.StartSceneEnding();
         AudioController.StopAll(0.5f);

@@ -230,12 +230,16 @@ namespace Game.Tests
         public void LastLevelHasNoNextAndAFailRestartsTheLevel()
         {
             Level("level_2");
+            // The pause saves the level (at most one save in 5 s), which Continue would bring back.
+            Play.Run("seconds 4.5", "key Start", "frames 2", "key Start", "frames 2");
+            Assert.True(StreamedSaves.HasKey("LocationSettings"));
             RunChain("lf_win", new EventObjectEndLevel { isWin = true });
             Assert.True(IsOpen<EndLevelWinWindow>());
             Assert.False(Commands.Find("Canvas/EndLevelWinWindow/nextLevelButton").activeInHierarchy);
             Assert.True(StreamedSaves.Get<bool>("level_2"));
             Play.Run("click Canvas/EndLevelWinWindow/backToMenuButton", "seconds 1");
-            Assert.NotNull(Commands.Find("Canvas/MainMenuScreen"));
+            // The won level is not offered again.
+            Assert.False(Commands.Find("Canvas/MainMenuScreen/continueButton").activeSelf);
 
             Play.Run("call Canvas/MainMenuScreen LoadLevel level_1", "seconds 1", "click Canvas/PlotDialogWindow/skipButton", "seconds 1");
             Wallet.Instance.TryProcessTransaction(-500);
@@ -313,7 +317,7 @@ namespace Game.Tests
         [Fact]
         public void ContinueGivesTheSavedRoomToItsHoldersNotToIdleStaffSavedBeforeThem()
         {
-            Play.Scene(Boot.GameScene);
+            Level("default_location");
             const string Home = "Location/BuildingView(Clone)[0]/";
             // Both workers leave the shop idle; the two hired then take production_green.
             Play.Run("touch " + Home + "CharacterView(Clone)[1]", "touch " + Home + "EmptyRoomCell",

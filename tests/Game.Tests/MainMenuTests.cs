@@ -105,6 +105,7 @@ namespace Game.Tests
             StreamedSaves.Set(SaveKey.SavedVersion, "0.9");
             Assert.False(MainMenuScreen.HasSavedGame());
             StreamedSaves.Set(SaveKey.SavedVersion, ProjectInfo.Version);
+            StreamedSaves.Set("LevelStarted", true);
             Assert.True(MainMenuScreen.HasSavedGame());
             StreamedSaves.Set("newGameStarted", true);
             Assert.False(MainMenuScreen.HasSavedGame());

@@ -33,19 +33,21 @@ namespace Torretix.UI
             // A level started after a progress reset makes its own saves, which Continue may offer
             // again.
             StreamedSaves.Set("newGameStarted", false);
+            StreamedSaves.Set("LevelStarted", true);
             StreamedSaves.Save();
             LoadLevelScene();
         }
 
         /// <summary>
-        /// A game saved by this version of the game, and not dropped by the pause menu's progress
-        /// reset.
+        /// A game saved by this version of the game, not dropped by the pause menu's progress
+        /// reset, and of a level that is not won yet.
         /// </summary>
         public static bool HasSavedGame()
         {
             return StreamedSaves.HasKey("LocationSettings") &&
                 StreamedSaves.Get<string>(SaveKey.SavedVersion) == ProjectInfo.Version &&
-                !StreamedSaves.Get<bool>("newGameStarted");
+                !StreamedSaves.Get<bool>("newGameStarted") &&
+                StreamedSaves.Get<bool>("LevelStarted");
         }
 
         private static void LoadLevelScene()
