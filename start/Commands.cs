@@ -32,7 +32,8 @@ namespace Start
 
         private static bool quit;
 
-        // The last click's object, real time and count: a click on that object within 0.3 s counts one more, as Unity's input module counts.
+        // The last click's object, real time and count: a click on that object within 0.3 s counts
+        // one more, as Unity's input module counts.
         private static GameObject lastClicked;
         private static float lastClickTime;
         private static int clickCount;
