@@ -195,12 +195,8 @@ namespace Start.Scenes
             if (editorPanel != null)
             {
                 // The panel's two actions: remove the selected preset or entity, save it as a preset.
-                Button remove = Kit.Child<Button>(panel.gameObject, "removeButton");
-                Button favorite = Kit.Child<Button>(panel.gameObject, "favoriteButton");
-                Kit.Wire(editorPanel, "removeButton", remove);
-                Kit.Wire(editorPanel, "favoriteButton", favorite);
-                UnityEventTools.AddPersistentListener(remove.onClick, editorPanel.OnRemove);
-                UnityEventTools.AddPersistentListener(favorite.onClick, editorPanel.OnSavePreset);
+                UnityEventTools.AddPersistentListener(Ui.Button(editorPanel, "removeButton", null).onClick, editorPanel.OnRemove);
+                UnityEventTools.AddPersistentListener(Ui.Button(editorPanel, "favoriteButton", null).onClick, editorPanel.OnSavePreset);
             }
             return panel;
         }
