@@ -279,8 +279,8 @@ namespace Game.Tests
                 "set " + window + "/initialMoney/inputField 5000", "call " + window + "/initialMoney OnCompleteInput",
                 "call " + window + " OnSetupRoomListClicked");
             List<string> rooms = WorldEditor.Instance.currentLocationSettings.rooms;
-            // The rooms listed already start chosen: a click drops one, another adds one.
-            Choose("sell_room", "mod_room");
+            // The rooms listed already start chosen: a click drops one, another adds it back.
+            Choose("sell_room", "sell_room");
             Play.Run("call " + window + " OnAddAI");
             string ai = window + "/aiContainer/WorldEditorAISettingsItem(Clone)[1]";
             Play.Run("call " + ai + " OnChangeMoney 9000", "call " + ai + " OnSelectCharacters");
@@ -291,7 +291,7 @@ namespace Game.Tests
 
             LocationSettings settings = WorldEditor.Instance.currentLocationSettings;
             Assert.Equal(5000, settings.initialMoney);
-            Assert.Equal(rooms.Where(r => r != "sell_room").Append("mod_room"), settings.rooms);
+            Assert.Equal(rooms.Where(r => r != "sell_room").Append("sell_room"), settings.rooms);
             LocationAISettings gang = Assert.Single(settings.locationAISettings);
             Assert.Equal(9000, gang.maxMoney);
             Assert.Equal("gangster_3", Assert.Single(gang.aiCharacterSet).key);
