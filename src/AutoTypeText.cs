@@ -45,6 +45,7 @@ public class AutoTypeText : MonoBehaviour
         }
         else
         {
+            letters = null;
             textView.text = text;
         }
     }
