@@ -171,8 +171,8 @@ public class BuildingLayout
     public GarageRoom GetGarageRoom()
     {
         // Returns the first garage registered. The list may exist but be empty after RemoveRoom,
-        // and then the indexer throws.
-        return roomBase.ContainsKey(typeof(GarageRoom)) ? roomBase[typeof(GarageRoom)][0] as GarageRoom : null;
+        // and then null is returned.
+        return roomBase.ContainsKey(typeof(GarageRoom)) && roomBase[typeof(GarageRoom)].Count > 0 ? roomBase[typeof(GarageRoom)][0] as GarageRoom : null;
     }
 
     public bool IsImmediateModeActive()
@@ -356,7 +356,7 @@ public class BuildingLayout
 
     /// <summary>
     /// Picks the usable room with the fewest path points from currentCell. An unreachable room
-    /// gives an empty path of length 0, so it counts as the nearest.
+    /// gives an empty path of length 0 and is skipped.
     /// </summary>
     public Room GetClosestRoomOfType<T>(Cell currentCell, Employee employee) where T : UnityEngine.Component
     {
@@ -367,7 +367,7 @@ public class BuildingLayout
             if (room.GetComponent<T>() != null && !room.IsBuilding() && room.HasNotPreassignedSpace())
             {
                 int candidate = GetPath(currentCell, room.GetSpace(employee)).Count;
-                if (candidate < resultLength || result == null)
+                if (candidate > 0 && (candidate < resultLength || result == null))
                 {
                     resultLength = candidate;
                     result = room;
@@ -737,7 +737,7 @@ public class BuildingLayout
 
     /// <summary>
     /// Nearest storage room that can take quantity of type, or null. Distance uses the same
-    /// path-length measure, so unreachable rooms count as 0.
+    /// path-length measure, and unreachable rooms are skipped.
     /// </summary>
     public Room FindNearestDropStorageRoom(Employee employee, StoragableType type, int quantity)
     {
@@ -759,14 +759,14 @@ public class BuildingLayout
             foreach (var validRoom in validStorageRooms)
             {
                 int candidate = GetPath(currentCandidate, validRoom.GetRoom().GetSpace(employee)).Count;
-                if (resultLength > candidate || resultRoom == null)
+                if (candidate > 0 && (resultLength > candidate || resultRoom == null))
                 {
                     resultRoom = validRoom;
                     resultLength = candidate;
                 }
             }
 
-            return resultRoom.GetComponent<Room>();
+            return resultRoom != null ? resultRoom.GetComponent<Room>() : null;
         }
 
         return null;
@@ -818,14 +818,14 @@ public class BuildingLayout
                 foreach (var validRoom in candidateRooms)
                 {
                     int candidate = GetPath(currentCandidate, validRoom.GetRoom().GetSpace(employee)).Count;
-                    if (resultLength > candidate || resultRoom == null)
+                    if (candidate > 0 && (resultLength > candidate || resultRoom == null))
                     {
                         resultRoom = validRoom;
                         resultLength = candidate;
                     }
                 }
 
-                return resultRoom.GetRoom();
+                return resultRoom != null ? resultRoom.GetRoom() : null;
             }
         }
 
