@@ -37,11 +37,14 @@ public class BuildingPreview : MonoBehaviour
             {
                 // A room's first cell loads its cell count. When the countdown reaches 0, the walk
                 // moves on to the next room. This assumes rooms appear in roomData order.
-                currRoomCellCount = settings.layout.roomData[currRoomIndex].size;
-            }
-            if (--currRoomCellCount == 0)
-            {
-                currRoomIndex++;
+                if (currRoomCellCount <= 0)
+                {
+                    currRoomCellCount = settings.layout.roomData[currRoomIndex].size;
+                }
+                if (--currRoomCellCount == 0)
+                {
+                    currRoomIndex++;
+                }
             }
         }
         return rectTransform.transform;
