@@ -178,8 +178,9 @@ public class BuildingView : MonoBehaviour, IFocusable
     {
         // The move button appears only on own buildings that are not fighting. The attack button
         // appears only on other buildings, which also have their fog removed.
-        moveButton.SetActive(building.fraction == 1 && !building.fightingManager.IsFighting());
-        attackButton.gameObject.SetActive(building.fraction != 1);
+        moveButton.SetActive(building.fraction == 1 && !building.fightingManager.IsFighting() &&
+            LockManager.Instance.GetLockState("FuncMoveEmployees"));
+        attackButton.gameObject.SetActive(building.fraction != 1 && LockManager.Instance.GetLockState("FuncAttackBuilding"));
 
         if (building.fraction != 1)
         {
@@ -224,6 +225,10 @@ public class BuildingView : MonoBehaviour, IFocusable
     public void OnDestroy()
     {
         LockManager.LockChanged -= UpdateMoveAttackState;
+        if (building != null)
+        {
+            building.OnAuthorityChanged -= OnAuthorityChanged;
+        }
 
         LocalizationManager.Instance.OnLanguageChanged -= Localize;
     }
