@@ -258,7 +258,9 @@ public class CameraController : SingletonMonoBehaviour<CameraController> {
 				// between it and the current plane hit, keeping the grabbed spot under the cursor.
 				mouseDownPos = GetComponent<Camera>().ScreenPointToRay(Input.mousePosition).GetPoint(hit);
 				drag = true;
+				Array.Clear(mouseDeltas, 0, mouseDeltas.Length);
 				DOTween.Kill("7");
+				selectionOnMoveAllowed = true;
 
 			}
 			else if ( Input.GetMouseButton(0) ) {
@@ -273,9 +275,10 @@ public class CameraController : SingletonMonoBehaviour<CameraController> {
 				}
 
 			} else if ( Input.GetMouseButtonUp(0) ) {
+				bool wasDragging = drag;
 				drag = false;
 
-				if ( !UIInputFilter.IsPointerOverUI() ) {
+				if ( wasDragging && !UIInputFilter.IsPointerOverUI() ) {
 					BreakInertia();
 
 					// Example: deltas (1,0), (2,0), (3,0) with inertiaCompenstion 0.5 give an
