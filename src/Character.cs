@@ -84,6 +84,10 @@ public class Character : MonoBehaviour {
     }
 
     void OnDisable () {
+        if (this.isAppearingFXPlaying) {
+            this.isAppearingFXPlaying = false;
+            this.GetComponent<Collider>().enabled = true;
+        }
         data.OnItemEquiped -= OnItemEquiped;
         ClearTargetReachedInvocationList();
     }
