@@ -273,7 +273,7 @@ public class CharacterData : StreamedSettings {
             switch (prop.type) {
             case UpgradePropertyChangeType.Add:
                 // Add is undone by subtraction and Mul by division, so the value must be non-zero.
-                this.currentHealth -= prop.val;
+                this.currentHealth = this.currentHealth > prop.val ? this.currentHealth - prop.val : Mathf.Min(this.currentHealth, health.currentValue);
                 break;
             case UpgradePropertyChangeType.Mul:
                 this.currentHealth /= prop.val;

@@ -258,6 +258,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WoundedEmployeeSwappingAHealthItemForAnotherLivesOn()
+        {
+            Play.Scene(Boot.GameScene);
+            LockManager.Instance.ChangeLockState("UnlockArmor", true);
+            EmployeeData data = Data(Seller);
+            const string Vest = Shop + "containerObject/CategoryItemGrid(Clone)[0]/container/CharacterItemShopItem(Clone)[0]";
+            Play.Run("touch " + Seller, "click " + Panel + "/itemsAction", "click " + Vest,
+                "click " + Shop + "buyButton", "click " + Shop + "submitButton");
+            Assert.Equal(new[] { "vest" }, data.currentItems);
+
+            // Equipping the knife takes the vest's +50 health off a worker left with 30.
+            data.currentHealth = 30;
+            Play.Run("click " + Panel + "/itemsAction", "click " + Knife,
+                "click " + Shop + "buyButton", "click " + Shop + "submitButton");
+            Assert.Equal(new[] { "knife" }, data.currentItems);
+            Assert.Equal(30, data.currentHealth);
+            Assert.True(data.IsAlive());
+        }
+
+        [Fact]
         public void BuyingWithoutMoneyLeavesStockAndWallet()
         {
             Play.Scene(Boot.GameScene);
