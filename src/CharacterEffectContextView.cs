@@ -42,7 +42,7 @@ public class CharacterEffectContextView : MonoBehaviour, IUIContainerItem
         slider.value = effect.timed ? effect.timer / effect.duration : 1;
 
         // Removes the row when the effect runs out.
-        if (effect.timer <= 0)
+        if (effect.timed && effect.timer <= 0)
         {
             container.RemoveItem(this);
         }
