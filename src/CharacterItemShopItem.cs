@@ -23,6 +23,8 @@ public class CharacterItemShopItem : ShopItem<CharacterItem>
     [SerializeField]
     private Material unavailableItemMaterial;
 
+    private Color? defaultBackgroundColor;
+
     /// <summary>
     /// The sprite is set and natively sized before UpdateState, which only tints it.
     /// </summary>
@@ -55,11 +57,16 @@ public class CharacterItemShopItem : ShopItem<CharacterItem>
 
         var window = SingletonMonoBehaviour<UIManager>.Instance.GetWindow<CharacterItemShopWindow>();
         var character = window.GetTargetCharacter();
-        // The equipped tint is only ever added here, never reset, so an item unequipped later
-        // keeps the colour until something else repaints it.
+        if (defaultBackgroundColor == null)
+            defaultBackgroundColor = backgroundImage.color;
+        // The equipped tint is applied here and the original colour is restored otherwise.
         if (character != null && character.currentItems.Contains(GetData().key))
         {
             backgroundImage.color = equipedColor;
+        }
+        else
+        {
+            backgroundImage.color = defaultBackgroundColor.Value;
         }
 
     }
