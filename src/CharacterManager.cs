@@ -113,11 +113,11 @@ public class CharacterManager {
     }
 
     /// <summary>
-    /// The list is rebuilt only when no character is selected, so cycling keeps its order while a
-    /// selection exists.
+    /// The list is rebuilt when no character is selected or it was never built, so cycling keeps
+    /// its order while a selection exists.
     /// </summary>
     void SelectCharacter(int i) {
-        if (!CharacterSelection.Instance.IsCharacterSelected()) {
+        if (tempCharactersList == null || !CharacterSelection.Instance.IsCharacterSelected()) {
             PrepareCharacterSelectionList();
         }
         if (tempCharactersList.Count > 0) {
