@@ -309,7 +309,7 @@ public class Employee : MonoBehaviour, ISelectable, ITouchable, IContextual
         // trip.
         if (Time.timeSinceLevelLoad > nextTimeToCheck)
         {
-            if (isClearingStorage)
+            if (isClearingStorage || GetStorage().GetTotalCount() > 0)
             {
                 if (TryClearStorage())
                 {
@@ -365,7 +365,7 @@ public class Employee : MonoBehaviour, ISelectable, ITouchable, IContextual
     public void CheckLocalStorageDelayed()
     {
         // Only clearing is retried here. The delayed update may try filling if isClearingStorage
-        // is already false.
+        // is already false and storage is empty.
         checkLocalStorageDelayed = !TryClearStorage();
     }
 
