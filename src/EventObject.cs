@@ -91,7 +91,7 @@ public abstract class EventObject : StreamedSettings
             clone.exitNamesArray = new string[exitNodes.Length];
             for (int i = 0; i < exitNodes.Length; i++)
             {
-                clone.exitNodes[i] = exitNodes[i].Clone();
+                clone.exitNodes[i] = exitNodes[i] != null ? exitNodes[i].Clone() : null;
                 clone.exitNamesArray[i] = exitNamesArray[i];
             }
         }

@@ -131,6 +131,12 @@ namespace Game.Tests
             Assert.Single(EmployeeManager.Instance.GetEmployees(e => e.key == "bruiser"));
             Assert.Equal(trucks + 1, TruckManager.Instance.GetDeliveryTruckViews().Count);
             Assert.Equal(9f, Location.Instance.currentLocationSettings.locationAISettings[0].attackDelay);
+
+            // A change of AI settings may leave its exit unconnected; such a chain still runs.
+            RunChain("lf_open", new EventObjectChangeAISettings { fraction = 0,
+                newAISettings = new LocationAISettings { key = "lf_ai_open", attackDelay = 5f, aiCharacterSet = ai.aiCharacterSet } });
+            Play.Run("seconds 1");
+            Assert.Equal(5f, Location.Instance.currentLocationSettings.locationAISettings[0].attackDelay);
         }
 
         [Fact]
