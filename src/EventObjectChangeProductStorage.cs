@@ -18,6 +18,7 @@ public class EventObjectChangeProductStorage : EventObject
     protected override void OnEnter()
 	{
 		base.OnEnter();
+		int[] remaining = (int[]) products.Clone();
 
 		// Only fraction 1 buildings are touched.
 		List<Building> buildings = Location.Instance.layout.GetBuildings(
@@ -32,27 +33,27 @@ public class EventObjectChangeProductStorage : EventObject
 			for (int productNum = 0; productNum < 4; ++productNum)
 			{
 				StoragableType type = (StoragableType) (productNum + 1);
-				if (products[productNum] > 0)
+				if (remaining[productNum] > 0)
 				{
 					// Adds only what fits and carries the rest to the next building, e.g. 30
 					// requested with 10 free leaves 20.
-					int needSpaceForAdd = Mathf.Min(building.storageManager.GetAvailableSpace(type), products[productNum]);
+					int needSpaceForAdd = Mathf.Min(building.storageManager.GetAvailableSpace(type), remaining[productNum]);
 					if (needSpaceForAdd > 0)
 					{
-						// This decrements the node's own array, so a second entry of the same
-						// instance starts from the leftover amounts.
-						products [productNum] -= needSpaceForAdd;
+						// This decrements a per-entry copy, so each entry of the same
+						// instance starts from the configured amounts.
+						remaining [productNum] -= needSpaceForAdd;
 						building.storageManager.TryAddItem(type, needSpaceForAdd);
 					}
 				}
-				else if (products[productNum] < 0)
+				else if (remaining[productNum] < 0)
 				{
 					// Removal is capped by current stock; the shortfall stays in the array for the
 					// next building.
-					int needSpaceForRemove = Mathf.Min(building.storageManager.GetCount(type), -products[productNum]);
+					int needSpaceForRemove = Mathf.Min(building.storageManager.GetCount(type), -remaining[productNum]);
 					if (needSpaceForRemove > 0)
 					{
-						products [productNum] += needSpaceForRemove;
+						remaining [productNum] += needSpaceForRemove;
 						building.storageManager.TryGetItem(type, needSpaceForRemove);
 						// Removed stock is recorded as sold.
 						StatisticsTracker.TrackEvent("sell_" + type, needSpaceForRemove, EventTrackingStrategy.Add);
