@@ -132,6 +132,8 @@ public class EventObjectRaid : EventObject
 			NavigationBar.Instance.SetCopAlarm (building, false);
 			truck.Remove();  
             NotificationManager.RemoveInteractiveNotification(copCarSpawnedNotification);
+            if (stopExec)
+                return;
 
             // Without a dialog, or for a non-player building, the raid goes straight to a fight on
             // the first exit.
