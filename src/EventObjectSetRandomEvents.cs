@@ -44,7 +44,7 @@ public class EventObjectSetRandomEvents : EventObject
     {
         EventObjectSetRandomEvents clone = base.Clone() as EventObjectSetRandomEvents;
         clone.randomEventsSet = new List<WeightedSettings>();
-        for (int i = 0; i < randomEventsSet.Count; ++i)
+        for (int i = 0; randomEventsSet != null && i < randomEventsSet.Count; ++i)
         {
             // Deep copy keeps clones independent of the template.
             clone.randomEventsSet.Add(randomEventsSet[i].Clone() as WeightedSettings);
