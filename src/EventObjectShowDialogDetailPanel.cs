@@ -35,9 +35,11 @@ public class EventObjectShowDialogDetailPanel : EventObjectDetailPanel {
             dialogIdDropdown.value = dialogIDs.IndexOf(currentEventObject.dialogId);
         } else {
             dialogIdDropdown.value = 0;
-            // With a missing or unknown dialog the first dialog is selected, but isSetting is
-            // still true here, so this call returns at once and writes nothing.
-            OnApply();
+            // With a missing or unknown dialog the first dialog is selected and applied,
+            // so the step keeps a valid id.
+            isSetting = false;
+            if(dialogIDs.Count > 0)
+                OnApply();
         }
 
         isSetting = false; 
