@@ -127,9 +127,10 @@ public class EventObjectShowNotification : EventObject
 		// Обязательный вызов родительской версии метода
         base.OnDestroy();
 
-		// notification exists only after OnEnter, so destroying a node that was never entered hits
-		// a null reference here.
-		notification.Remove();
+		// notification exists only after OnEnter, so a node that was never entered has nothing
+		// to remove here.
+		if (notification != null)
+			notification.Remove();
     }
 	
 	/// <summary>
