@@ -225,7 +225,7 @@ public class EventObjectTrack : EventObject
 
         // exitNode is set only by OnTrackComplete or OnTimeOver, which are the only paths into
         // OnExit.
-        exitNode.OnPreEnter(eventChainKeyTag);
+        exitNode?.OnPreEnter(eventChainKeyTag);
     }
 
     /// <summary>
