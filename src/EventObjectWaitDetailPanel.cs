@@ -54,11 +54,16 @@ public class EventObjectWaitDetailPanel : EventObjectDetailPanel {
 			return;
 		
 		currentEventObject.random = randomField.GetValue();
-		// double.Parse and float.Parse throw on empty or non-numeric text, so one bad field aborts
-		// the whole apply after the random flag is already written.
-		currentEventObject.time = double.Parse (timeField.GetValue ());
-		currentEventObject.minRange = float.Parse(minTimeField.GetValue ());
-		currentEventObject.maxRange = float.Parse (maxTimeField.GetValue ());
+		// Empty or non-numeric text leaves the previous value of that field in place.
+		double time;
+		if (double.TryParse (timeField.GetValue (), out time))
+			currentEventObject.time = time;
+		float minRange;
+		if (float.TryParse (minTimeField.GetValue (), out minRange))
+			currentEventObject.minRange = minRange;
+		float maxRange;
+		if (float.TryParse (maxTimeField.GetValue (), out maxRange))
+			currentEventObject.maxRange = maxRange;
 		UpdateView ();
 	}
 
