@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Runs the current state's Execute each Update. The CurrentState and PreviousState properties are
-/// separate from the fields this class uses.
+/// Runs the current state's Execute each Update. The CurrentState and PreviousState properties
+/// read and write the fields this class uses.
 /// </summary>
 public sealed class FSM<T> where T : new()
 {
@@ -16,9 +16,9 @@ public sealed class FSM<T> where T : new()
         this.entity = entity;
     }
 
-    public State<T> CurrentState { get; set; }
+    public State<T> CurrentState { get { return currentState; } set { currentState = value; } }
 
-    public State<T> PreviousState { get; set; }
+    public State<T> PreviousState { get { return previousState; } set { previousState = value; } }
 
     public void SetEntity(T entity)
     {
