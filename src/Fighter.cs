@@ -134,10 +134,10 @@ public class Fighter : MonoBehaviour
                             }
                             else
                             {
-                                // A target that died or is leaving is dropped, and the next update
-                                // in Idle looks for another.
+                                // A target that died or is leaving is dropped; the previous one is
+                                // resumed, or the next update in Idle looks for another.
                                 enemies.Pop();
-                                fighterState = FighterState.Idle;
+                                fighterState = enemies.Count > 0 ? FighterState.ReachingTarget : FighterState.Idle;
                             }
                         }
                         else
@@ -177,7 +177,7 @@ public class Fighter : MonoBehaviour
                             else
                             {
                                 enemies.Pop();
-                                fighterState = FighterState.Idle;
+                                fighterState = enemies.Count > 0 ? FighterState.ReachingTarget : FighterState.Idle;
                             }
                         }
                         else
