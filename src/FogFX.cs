@@ -34,6 +34,10 @@ public class FogFX : MonoBehaviour
     {
         // The texture is resized only when the size changes, so unchanged sizes are left as they
         // are.
+        if (renderTex.width != screenWidth || renderTex.height != screenHeight) {
+            renderTex.Release();
+        }
+
         if (renderTex.width != screenWidth) {
             renderTex.width = screenWidth;
         }

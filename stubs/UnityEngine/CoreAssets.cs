@@ -58,6 +58,10 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        /// <summary>Nothing is held on a GPU here, so there is nothing to free.</summary>
+        public void Release()
+        {
+        }
     }
 
     // Nothing plays: Play only accepts the call.
