@@ -41,7 +41,7 @@ public class HistogramChart : BaseChart {
 				imageItem.rectTransform.pivot = new Vector2(0, values[i] > 0 ? 0 : 1);
 				imageItem.rectTransform.anchoredPosition = size + new Vector2(0, negative ? 0 : -height/2);
 				imageItem.rectTransform.SetSizeWithCurrentAnchors( RectTransform.Axis.Horizontal, w);
-				imageItem.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (Mathf.Abs(values[i] / maxValue) * h));
+				imageItem.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, maxValue > 0 ? (Mathf.Abs(values[i] / maxValue) * h) : 0f);
 				size.x += w;
 
 				imageItem.color = values[i] > 0 ? positiveColor : negativeColor;
