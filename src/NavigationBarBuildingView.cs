@@ -87,7 +87,8 @@ public class NavigationBarBuildingView : MonoBehaviour
         }
 
         // Re-added on each authority change through ChageAuthority→Setup; ClearAll does not
-        // unsubscribe.
+        // unsubscribe, so any earlier subscription is removed first.
+        building.OnAuthorityChanged -= ChageAuthority;
         building.OnAuthorityChanged += ChageAuthority;
 
         int fraction = building.layout.GetFraction();
@@ -141,7 +142,7 @@ public class NavigationBarBuildingView : MonoBehaviour
 
         ColorizeCell(img, cell);
 
-        if (cell.building.fraction != 1)
+        if (cell.building.fraction != 1 && SingletonMonoBehaviour<NavigationBar>.Instance.IsFractionColoringEnabled())
         {
             // Dividing by authorityColorFall brightens the color. For example, 0.1 scales
             // brightness ×10, which HSB likely clamps.
