@@ -22,8 +22,8 @@ public class NavigationBarOffenderView : NavigationBarView
     private Vector2 CalcNavBarPosition(Vector3 globalPosition)
     {
         // Maps world x, with 1.4 units of slack each side of the city, onto 0..navBarWidth.
-        // xOffset then recentres it for a mid-anchored rect.
+        // Subtracting xOffset then recentres it for a mid-anchored rect.
         float x = MathExtensions.Remap(offenderTruckView.transform.position.x, -1.4f, cityWidth + 1.4f, 0, navBarWidth);
-        return new Vector2(x + xOffset, yOffset);
+        return new Vector2(x - xOffset, yOffset);
     }
 }
