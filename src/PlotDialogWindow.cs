@@ -25,6 +25,8 @@ public class PlotDialogWindow : BaseDialogWindow
 
     private CharacterAvatar ava;
 
+    private System.Collections.Hashtable pendingVars;
+
     private void Awake()
     {
         canvasGroup = GetComponent<CanvasGroup>();
@@ -33,6 +35,7 @@ public class PlotDialogWindow : BaseDialogWindow
     public override void StartStory(Ink.Runtime.Story dialogStory, System.Collections.Hashtable vars = null)
     {
         story = dialogStory;
+        pendingVars = vars;
         Debug.Log("[Dialog::PlotDialogWindow] start story: " + story);
 
         InitPortraits();
@@ -56,7 +59,7 @@ public class PlotDialogWindow : BaseDialogWindow
         // wait for portraits to refresh, so there are no blurry gaps when talking begins.
         yield return new WaitForEndOfFrame();
 
-        base.StartStory(story);
+        base.StartStory(story, pendingVars);
     }
 
     public override void RefreshView()
