@@ -6,9 +6,9 @@ public class RangedCurve
 {
 	public float GetValue(float x)
 	{
-		// Samples the curve at (x + minX) / maxX. For example, x 5, minX 0 and maxX 10 sample it
+		// Samples the curve at (x - minX) / (maxX - minX). For example, x 5, minX 0 and maxX 10 sample it
 		// at 0.5.
-		return Mathf.Lerp(this.minY, this.maxY, this.curve.Evaluate((x + this.minX) / this.maxX));
+		return Mathf.Lerp(this.minY, this.maxY, this.curve.Evaluate((x - this.minX) / (this.maxX - this.minX)));
 	}
 
 	public float minX;
