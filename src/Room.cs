@@ -638,6 +638,7 @@ public class Room : MonoBehaviour, ITouchable, ISelectable, UnityEngine.EventSys
 		ClearPresence ();
 
 		building.layout.rooms.Remove (this);
+		building.OnAuthorityChanged -= OnAuthorityChanged;
 
 		if (SelectionManager.IsCurrentlySelected(this))
 		{
