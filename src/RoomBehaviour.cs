@@ -10,7 +10,7 @@ public class RoomBehaviour : MonoBehaviour
 	protected Room room;
 
 	/// <summary>
-	/// Lifecycle events are subscribed once here, while per-cell events follow enable and disable.
+	/// Lifecycle events are subscribed here, while per-cell, lock and unlock events also follow enable and disable.
 	/// </summary>
 	protected virtual void Awake()
 	{
@@ -28,6 +28,10 @@ public class RoomBehaviour : MonoBehaviour
 		room.onEmployeeAssignesToRoomCell += OnEmployeeAssignesToRoomCell;
 		room.onEmployeeDisassignesFromRoomCell += OnEmployeeDisassignesFromRoomCell;
 
+		room.onRoomUnlock -= OnRoomUnlock;
+		room.onRoomUnlock += OnRoomUnlock;
+		room.onRoomLock -= OnRoomLock;
+		room.onRoomLock += OnRoomLock;
 	}
 
 	protected virtual void OnDisable()
