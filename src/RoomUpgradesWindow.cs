@@ -185,8 +185,11 @@ public class RoomUpgradesWindow : ShopWindow<RoomUpgrade>
 
     protected override void OnDoubleClick(object obj)
     {
-        // Double-click always buys, even on the installed upgrade; MeetsReq still guards it.
-        OnBuy();
+        // Double-click sells the installed upgrade and buys any other; MeetsReq still guards buying.
+        if (selectedItemData != null && roomData.currentUpgrade == selectedItemData.key)
+            OnRemove();
+        else
+            OnBuy();
     }
 
     public bool MeetsReq(RoomUpgrade upgrade)

@@ -229,6 +229,15 @@ namespace Game.Tests
             Assert.DoesNotContain(lab, layout.rooms);
             Assert.All(cells, id => Assert.IsType<EmptyRoomCell>(layout.cells[id]));
             Assert.Equal(1, StatisticsTracker.GetEventOccurancies("remove_production_green"));
+
+            // A double click on the installed upgrade's tile sells it, as its submit button does.
+            const string Tile = "click Canvas/RoomUpgradesWindow/containerObject/RoomUpgradeShopItem(Clone)";
+            money = Wallet.Instance.Money;
+            Select(dorm);
+            Play.Run(PanelButton("EmployeeRoomContextPanel", "upgradeAction"), Submit,
+                PanelButton("EmployeeRoomContextPanel", "upgradeAction"), Tile, Tile);
+            Assert.Null(data.currentUpgrade);
+            Assert.Equal(money - 100, Wallet.Instance.Money);
         }
 
         [Fact]
