@@ -14,7 +14,7 @@ public class SetScreenPosition : MonoBehaviour {
         Vector3 position = Vector3.zero;
         // With a 1920-wide screen, offset.x 100 and ppu 100, x = (960 - 100) / 100 = 8.6.
         position.x = (screenWidth / 2f - offset.x) / ppu;
-        position.y = (- screenHeight / 2f + offset.y) / ppu;
+        position.y = (screenHeight / 2f - offset.y) / ppu;
         transform.position = position;
     }
 }
