@@ -14,6 +14,7 @@ public class Shadow : MonoBehaviour {
 	/// </summary>
 	public void FadeIn() {
 		if (shadow != null) {
+			DOTween.Kill(shadow);
 			shadow.gameObject.SetActive(true);
 			DOTween.To(() => shadow.color, x => shadow.color = x, darkColor, 0.4f).SetUpdate(true).SetEase(Ease.OutCubic);
 		}
@@ -22,7 +23,7 @@ public class Shadow : MonoBehaviour {
 	public void FadeOut() {
 		if (shadow != null) {
 			// The image is deactivated only after the 0.2 s fade to clear has finished.
-			DOTween.To(() => shadow.color, x => shadow.color = x, Color.clear, 0.2f).SetUpdate(true).SetEase(Ease.Linear).OnComplete(() => { shadow.gameObject.SetActive(false); });
+			DOTween.To(() => shadow.color, x => shadow.color = x, Color.clear, 0.2f).SetTarget(shadow).SetUpdate(true).SetEase(Ease.Linear).OnComplete(() => { shadow.gameObject.SetActive(false); });
 		}
 	}
 }

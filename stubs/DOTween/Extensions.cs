@@ -1,6 +1,6 @@
 // Stand-in for DOTween (Demigiant): the shortcut and settings extension methods the game calls
-// (DOMove, DOPunchScale, DOColor, DOFade; SetUpdate, SetEase, SetId, SetDelay, OnComplete,
-// SetAutoKill, Append, Join; IsPlaying, Kill), written from the game's callers.
+// (DOMove, DOPunchScale, DOColor, DOFade; SetUpdate, SetEase, SetId, SetTarget, SetDelay,
+// OnComplete, SetAutoKill, Append, Join; IsPlaying, Kill), written from the game's callers.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -90,6 +90,12 @@ namespace DG.Tweening
         public static T SetId<T>(this T t, int intId) where T : Tween
         {
             t.id = intId;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
             return t;
         }
 
