@@ -105,6 +105,7 @@ public class WorldEditorBuildingView : MonoBehaviour
 		// horizontalSize + column; every layout edit in Expand relies on this order.
 		for (var i = 0; i < building.buildingSettings.verticalSize; i++)
 		{
+			prevCell = null;
 			for (var j = 0; j < building.buildingSettings.horizontalSize; j++)
 			{
 				// Centres the row on the building: with horizontalSize 4 the first cell sits at x
@@ -122,8 +123,8 @@ public class WorldEditorBuildingView : MonoBehaviour
 				if (prevCell != null)
 					prevCell.neighbours[1] = cell;
 
-				// The first cell of a row gets the last cell of the previous row as its left
-				// neighbour, because prevCell is not reset between rows.
+				// The first cell of a row has no left neighbour, because prevCell is reset at the
+				// start of each row.
 				cell.neighbours[3] = prevCell;
 				prevCell = cell;
 					
