@@ -147,6 +147,8 @@ public class WorldEditorCameraController : SingletonMonoBehaviour<WorldEditorCam
             if(EventSystem.current.currentSelectedGameObject == null || EventSystem.current.currentSelectedGameObject.GetComponent<InputField>() == null)
                 translation = new Vector2(Input.GetAxis("Horizontal") * keyboardSensitivity + InputManager.Instance.player.GetAxis("HorizontalMap") * gamepadSensitivity,
                                           Input.GetAxis("Vertical")* keyboardSensitivity + InputManager.Instance.player.GetAxis("VerticalMap") * gamepadSensitivity);
+            else
+                translation = Vector3.zero;
         }
 
         if(mouseScrollControll && !UIManager.Instance.IsAnyWindowOpen()) {
@@ -184,6 +186,7 @@ public class WorldEditorCameraController : SingletonMonoBehaviour<WorldEditorCam
                 panningPlane.Raycast(mouseRay, out dist);
                 mouseDownPos = mouseRay.GetPoint(dist);
                 drag = true;
+                Array.Clear(mouseDeltas, 0, mouseDeltas.Length);
                 // Kills the tween with this id without completing it, so it does not compete with
                 // the drag.
                 DOTween.Kill("7", false);
@@ -204,8 +207,9 @@ public class WorldEditorCameraController : SingletonMonoBehaviour<WorldEditorCam
             }
             else if (Input.GetMouseButtonUp(0))
             {
+                bool wasDragging = drag;
                 drag = false;
-                if (!UIInputFilter.IsPointerOverUI()) {
+                if (wasDragging && !UIInputFilter.IsPointerOverUI()) {
                     inertia = 0f;
                     for(int i = 0; i < framesToColletDelta; i++) {
                         // Inertia is the sum of the last three deltas times inertiaCompenstion.
