@@ -86,7 +86,7 @@ namespace Game.Tests
             Assert.True(Wallet.Instance.TryProcessTransaction(left - Wallet.Instance.Money));
         }
 
-        // ------------------------------------------------------------------ (4) dig
+        // ------------------------------------------------------------------ dig
 
         [Fact]
         public void DiggingPaysByDepthAndHollowsALadderUnderALadderOrARoomBesideAWalkway()
@@ -134,7 +134,7 @@ namespace Game.Tests
             Assert.IsType<GroundCell>(Play.Get<GroundCellView>(DigView).GetCell());
         }
 
-        // ------------------------------------------------------------------ (5) build
+        // ------------------------------------------------------------------ build
 
         [Fact]
         public void ShopListsTheLocationRoomsAndPlacesThePickedOneForItsPrice()
@@ -197,7 +197,7 @@ namespace Game.Tests
             Assert.Equal(100, Wallet.Instance.Money);
         }
 
-        // ------------------------------------------------------------------ (6) upgrade, sell, demolish
+        // ------------------------------------------------------------------ upgrade, sell, demolish
 
         [Fact]
         public void UpgradeIsBoughtSoldBackAtHalfAndADemolishedRoomLeavesEmptyCells()
@@ -258,7 +258,7 @@ namespace Game.Tests
             Assert.Equal("Error", Play.Text("Canvas/InfoMessage/message"));
         }
 
-        // ------------------------------------------------------------------ (19) electricity
+        // ------------------------------------------------------------------ electricity
 
         [Fact]
         public void FullElectricityRefusesRoomsAndUpgradesButAGeneratorIsBuiltAndRaisesIt()
@@ -292,7 +292,7 @@ namespace Game.Tests
             Assert.Equal(6, power.GetElectricityFreeSlots());
         }
 
-        // ------------------------------------------------------------------ (29) locks
+        // ------------------------------------------------------------------ locks
 
         [Fact]
         public void CountedLocksOpenAndCloseOnZeroAndTheirUpdaterShowsTheGatedButton()

@@ -120,7 +120,7 @@ namespace Game.Tests
             return "WorldEditor/WorldEditorBuildingView(Clone)[" + building + "]/WorldEditorCell[" + cell + "]";
         }
 
-        // ------------------------------------------------------------------ 31 create, load, save
+        // ------------------------------------------------------------------ create, load, save
 
         [Fact]
         public void LocationIsLoadedSavedAndLoadedBack()
@@ -159,7 +159,7 @@ namespace Game.Tests
             Assert.Equal(2, ((BuildingSettings)Read(Data("BuildingSettings/ed_sorted/" + saved.buildings[2] + ".json"))).horizontalSize);
         }
 
-        // ------------------------------------------------------------------ 32 buildings and layout
+        // ------------------------------------------------------------------ buildings and layout
 
         [Fact]
         public void BuildingIsPlacedPaintedDecoratedAndSavedAsPreset()
@@ -202,7 +202,7 @@ namespace Game.Tests
             Assert.Same(before, Play.Get<WorldEditorCell>(last).GetCellData());
         }
 
-        // ------------------------------------------------------------------ 33 presets
+        // ------------------------------------------------------------------ presets
 
         [Fact]
         public void RoomPresetIsSavedEditedAndRemoved()
@@ -269,7 +269,7 @@ namespace Game.Tests
             Assert.False(Commands.Find(Panels + "WorldEditorSellRoomContextPanel(Clone)").activeInHierarchy);
         }
 
-        // ------------------------------------------------------------------ 34 location settings
+        // ------------------------------------------------------------------ location settings
 
         [Fact]
         public void LocationSettingsListsAndAIGangsAreEdited()
@@ -302,7 +302,7 @@ namespace Game.Tests
             Assert.Equal(0, settings.initialMoney);
         }
 
-        // ------------------------------------------------------------------ 35 backgrounds
+        // ------------------------------------------------------------------ backgrounds
 
         [Fact]
         public void BackgroundIsCreatedLayeredAndSaved()
@@ -331,7 +331,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "citizen" }, saved.citizens);
         }
 
-        // ------------------------------------------------------------------ 36 event chains
+        // ------------------------------------------------------------------ event chains
 
         [Fact]
         public void MainQuestNodesAreEditedAndSaved()
@@ -420,7 +420,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Track", "Stub" }, shown());
         }
 
-        // ------------------------------------------------------------------ 37 play-test
+        // ------------------------------------------------------------------ play-test
 
         [Fact]
         public void PlayTestRunsTheLayoutAndComesBackToTheOrigin()
@@ -461,7 +461,7 @@ namespace Game.Tests
             Assert.NotEqual("00", Play.Text("HUD/TopPanel/minutesLabel"));
         }
 
-        // ------------------------------------------------------------------ 38 refresh
+        // ------------------------------------------------------------------ refresh
 
         [Fact]
         public void RefreshPutsPresetRoomsBackButKeepsStorages()
@@ -485,7 +485,7 @@ namespace Game.Tests
             Assert.Equal(999, rooms.First(r => r is StorageRoomData).price);
         }
 
-        // ------------------------------------------------------------------ 39 dialog editor
+        // ------------------------------------------------------------------ dialog editor
 
         [Fact]
         public void DialogEditorShowsDialogsAndCreatesNewOne()

@@ -55,7 +55,7 @@ namespace Game.Tests
             Database<EventChain>.GetInstance().GetItem(key).Clone().OnPreEnter(key);
         }
 
-        // ------------------------------------------------------------------ (22) event chains
+        // ------------------------------------------------------------------ event chains
 
         [Fact]
         public void Level1MainQuestWalksDialogLockTasksMoneyAndCheckToTheWin()
@@ -177,7 +177,7 @@ namespace Game.Tests
             Assert.DoesNotContain(EventManager.Instance.data.activeEventObjects, o => o.eventChainKeyTag.StartsWith("lf_"));
         }
 
-        // ------------------------------------------------------------------ (23) dialogs
+        // ------------------------------------------------------------------ dialogs
 
         [Fact]
         public void DialogNodeGoesOnByTheChosenEndingOfADialogThatWaitedItsTurn()
@@ -207,7 +207,7 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // ------------------------------------------------------------------ (25) win and fail
+        // ------------------------------------------------------------------ win and fail
 
         [Fact]
         public void WinShowsTheStatsMarksTheLevelDoneAndLoadsTheNext()
@@ -283,7 +283,7 @@ namespace Game.Tests
             Assert.False(StreamedSaves.Get<bool>("level_2"));
         }
 
-        // ------------------------------------------------------------------ (26) save and load
+        // ------------------------------------------------------------------ save and load
 
         [Fact]
         public void PausedLevelIsSavedAndTheContinuePathReadsEveryManagerBack()
@@ -386,7 +386,7 @@ namespace Game.Tests
             Assert.False(System.IO.File.Exists(SaveFile));
         }
 
-        // ------------------------------------------------------------------ (21) pause and time
+        // ------------------------------------------------------------------ pause and time
 
         [Fact]
         public void PauseSavesAndFreezesTheClockUntilCancelAndItsButtonsLeaveTheLevel()
@@ -433,7 +433,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.QuitRequested);
         }
 
-        // ------------------------------------------------------------------ (24) notifications
+        // ------------------------------------------------------------------ notifications
 
         [Fact]
         public void RaidNotificationsMoveTheCameraToTheCarAndTheDoorAndTheBribeEndsTheRaid()
@@ -510,7 +510,7 @@ namespace Game.Tests
             Assert.False(Commands.Find("Canvas/InfoMessage/view").activeSelf);
         }
 
-        // ------------------------------------------------------------------ (28) navigation
+        // ------------------------------------------------------------------ navigation
 
         [Fact]
         public void CameraGoesBuildingToBuildingByKeysTheMapAndTheBuildingList()

@@ -37,7 +37,7 @@ namespace Game.Tests
             Play.Run("touch " + Bld + "employee_room", "click Canvas/RoomActionButton");
         }
 
-        // ------------------------------------------------------------------ (7) hire
+        // ------------------------------------------------------------------ hire
 
         [Fact]
         public void HireFromEmployeeRoomPaysAndSpawnsAtEntrance()
@@ -91,7 +91,7 @@ namespace Game.Tests
             Assert.Equal(10, Wallet.Instance.Money);
             Assert.Equal(1, EmployeeManager.Instance.GetAvailableSlots());
         }
-            // ------------------------------------------------------------------ (8) assign, rest, heal, train
+        // ------------------------------------------------------------------ assign, rest, heal, train
 
         [Fact]
         public void TouchedCellIsWhereTheSelectedEmployeeWalks()
@@ -184,7 +184,7 @@ namespace Game.Tests
             Assert.Equal(salary + data.salaryIncreasePerLeveledUpCharacteristics, data.salary);
             Assert.Equal(1, Stat("worker_level_damage"));
         }
-            // ------------------------------------------------------------------ (9) fire
+        // ------------------------------------------------------------------ fire
 
         [Fact]
         public void FiredFromPanelAndStaffWindowTheyLeave()
@@ -231,7 +231,7 @@ namespace Game.Tests
             Assert.Equal(2, EmployeeManager.Instance.GetEmployeeCount());
         }
 
-        // ------------------------------------------------------------------ (15) items, loot
+        // ------------------------------------------------------------------ items, loot
 
         [Fact]
         public void ItemShopBuysSellsAndEquipsFromStock()
