@@ -13,3 +13,11 @@ public static class FRACTIONS
 
 	public const int AI_3 = 4;
 }
+
+/// <summary>
+/// Fraction ids as an enum, cast to int where compared (same values as FRACTIONS).
+/// </summary>
+public enum Fractions
+{
+	Player = FRACTIONS.PLAYER
+}
