@@ -5,8 +5,7 @@ using UnityEngine;
 /// The "Editor" scene's root: holds the location being edited (currentLocationSettings, a copy of
 /// the database entry) and its layout, which it builds under its own GameObject. On Start it loads
 /// the play-test location (the edits as played) under its origin key when coming back from a
-/// play-test ("loadPlayTest"), else the default location. (WorldEditor.cs holds the editor's top
-/// bar and pickers; this file the class itself.)
+/// play-test ("loadPlayTest"), else the default location.
 /// </summary>
 public class WorldEditor : SingletonMonoBehaviour<WorldEditor>
 {
