@@ -4,7 +4,7 @@ public class BaseContextPanel : UnityEngine.MonoBehaviour, Torretix.Input.IActio
     [UnityEngine.SerializeField]
     protected UnityEngine.GameObject view;
     protected System.Collections.Generic.Dictionary<int, Torretix.Input.ActionSetup> actions;
-    protected Torretix.Input.ActionSetup tipAction = new Torretix.Input.ActionSetup { name = 16 };
+    protected Torretix.Input.ActionSetup tipAction = new Torretix.Input.ActionSetup { name = RewiredConsts.Action.Help };
     public virtual Torretix.Input.ActionSetup GetActionSetup(int actionName) {
         // Unknown action names give null rather than throwing.
         return actions.ContainsKey(actionName) ? actions[actionName] : null;
@@ -34,7 +34,7 @@ public class BaseContextPanel : UnityEngine.MonoBehaviour, Torretix.Input.IActio
         }
     }
     protected virtual void UpdateActions() {
-        tipAction.name = 16;
+        tipAction.name = RewiredConsts.Action.Help;
         tipAction.action = new System.Action(ShowTip);
         tipAction.availability = Torretix.Input.ActionAvailability.AVAILABLE;
         tipAction.description = LocalizationExtensions.Localize("ui_help");

@@ -93,11 +93,11 @@ public class GamepadControls : SingletonMonoBehaviour<GamepadControls>
         base.Awake();
 
         // Keys are action ids matched against ActionSetup.name and passed to GetButtonDown.
-        controls.Add(4, submitControl);
-        controls.Add(12, option1Control);
-        controls.Add(13, option2Control);
-        controls.Add(5, cancelControl);
-        controls.Add(16, helpControl);
+        controls.Add(RewiredConsts.Action.Submit, submitControl);
+        controls.Add(RewiredConsts.Action.Option1, option1Control);
+        controls.Add(RewiredConsts.Action.Option2, option2Control);
+        controls.Add(RewiredConsts.Action.Cancel, cancelControl);
+        controls.Add(RewiredConsts.Action.Help, helpControl);
 
         if (InputManager.DoesInstanceExist())
         {

@@ -33,8 +33,8 @@ public class LocationBackground : MonoBehaviour {
 
     void Update() {
         if (skyGrad != null) {
-            // Time is taken modulo 1440, so the gradient repeats each 1440 units; 720 maps to 0.5.
-            RenderSettings.fogColor = skyGrad.Evaluate((float)(TimeManager.getTimeSinceBeginning() % (1440)) / 1440);
+            // Time is taken modulo a day of 1440 minutes, so the gradient repeats daily; 720 maps to 0.5.
+            RenderSettings.fogColor = skyGrad.Evaluate((float)(TimeManager.getTimeSinceBeginning() % TimeManager.minutesInDay) / TimeManager.minutesInDay);
         }
     }
 

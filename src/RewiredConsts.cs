@@ -1,9 +1,8 @@
 /// <summary>
 /// The Rewired action ids (as Rewired's constant exporter writes them into a game). One constant
 /// per action the scripts name; the Rewired stand-in reads the names from here
-/// (ReInput.DefineActions), so "D-up" is D_up. Submit 4, Cancel 5, Option1 12, Option2 13 and
-/// Help 16 are the ids GamepadControls, Room, TopPanel and BaseContextPanel use as numbers;
-/// TopPanel switches actions 24 and 25 (the building switch) off while it has focus.
+/// (ReInput.DefineActions), so "D-up" is D_up. TopPanel switches ToLeftBuilding and
+/// ToRightBuilding off while it has focus.
 /// </summary>
 public static class RewiredConsts
 {

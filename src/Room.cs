@@ -730,7 +730,7 @@ public class Room : MonoBehaviour, ITouchable, ISelectable, UnityEngine.EventSys
 		roomBehaviour = GetComponent<RoomBehaviour>();
 
 		action = new ActionSetup();
-		action.name = 4;
+		action.name = RewiredConsts.Action.Submit;
 		action.availability = ActionAvailability.AVAILABLE;
 	}
 

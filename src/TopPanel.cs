@@ -108,7 +108,7 @@ public class TopPanel : SingletonMonoBehaviour<TopPanel>, IFocusable, IHaveIndex
         // description is set on focus, not here.
         backToDistrict = new ActionSetup()
         {
-            name = 5,
+            name = InputCommands.back,
             action = Cancel,
             availability = ActionAvailability.AVAILABLE
         };
@@ -156,18 +156,18 @@ public class TopPanel : SingletonMonoBehaviour<TopPanel>, IFocusable, IHaveIndex
         // Length, the last element, not the first.
         NavigateToElement(0);
         GamepadControls.Instance.AddAction(backToDistrict);
-        // Actions 24 and 25 are disabled in every controller map while the panel has focus and
+        // The building switch actions are disabled in every controller map while the panel has focus and
         // re-enabled in OnFocusLost; both methods must keep the same id list.
         foreach (var map in InputManager.Input.controllers.maps.GetAllMaps())
         {
             foreach (var action in map.AllMaps)
             {
-                if (action.actionId == 25)
+                if (action.actionId == RewiredConsts.Action.ToRightBuilding)
                 {
                     action.enabled = false;
                 }                
 
-                if (action.actionId == 24)
+                if (action.actionId == RewiredConsts.Action.ToLeftBuilding)
                 {
                     action.enabled = false;
                 }                
@@ -184,12 +184,12 @@ public class TopPanel : SingletonMonoBehaviour<TopPanel>, IFocusable, IHaveIndex
         {
             foreach (var action in map.AllMaps)
             {
-                if (action.actionId == 25)
+                if (action.actionId == RewiredConsts.Action.ToRightBuilding)
                 {
                     action.enabled = true;
                 }
 
-                if (action.actionId == 24)
+                if (action.actionId == RewiredConsts.Action.ToLeftBuilding)
                 {
                     action.enabled = true;
                 }

@@ -21,7 +21,7 @@ public class UISelectionSign : MonoBehaviour, ISelectHandler, IDeselectHandler {
 		container = GetComponentInParent<IHaveIndexElements>();
 		button = GetComponent<Button>();
 		action = new ActionSetup {
-			name = 4,
+			name = RewiredConsts.Action.Submit,
 			availability = ActionAvailability.AVAILABLE,
 			description = actionString.Localize()
 		};
