@@ -135,7 +135,7 @@ public class CharacterData : StreamedSettings {
         }
         this.currentItems.Clear();
         if (OnItemEquiped != null) {
-            OnItemEquiped((CharacterItem) this.currentWeapon);
+            OnItemEquiped(this.currentWeapon);
         }
     }
 

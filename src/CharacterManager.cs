@@ -172,7 +172,7 @@ public class CharacterManager {
 			buildChardata.charData.Add(character.GetData());
 			buildChardata.charPositions.Add(character.transform.localPosition);
 
-			Employee gov =  character.GetComponent<Employee>() as Employee;
+			Employee gov = character.GetComponent<Employee>();
 			if (gov != null && gov.HasAssignment() && gov.GetCurrentAssignment().GetSpace(gov) != null) {
 				buildChardata.charAssignments.Add(gov.GetCurrentAssignment().GetSpace(gov).id);
 			}

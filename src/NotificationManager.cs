@@ -67,7 +67,7 @@ public class NotificationManager : MonoBehaviour
             }
         }
         // Position is set before parenting; SetParent keeps the world position.
-        GameObject obj = Instantiate(instance.notificationPrefab, pos, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(instance.notificationPrefab, pos, Quaternion.identity);
         obj.GetComponent<Notification>().Setup(text, textColor);
         obj.transform.SetParent(instance.worldUICanvas.transform);
     }
@@ -77,7 +77,7 @@ public class NotificationManager : MonoBehaviour
     /// </summary>
     public static void ShowUINotification(string text, Vector3 pos, Color textColor)
     {
-        GameObject newNotif = Instantiate(instance.UINotificationPrefab, pos, Quaternion.identity) as GameObject;
+        GameObject newNotif = Instantiate(instance.UINotificationPrefab, pos, Quaternion.identity);
         newNotif.transform.parent = instance.canvas.transform;
         newNotif.GetComponent<UINotification>().Setup(text, textColor);
         newNotif.transform.SetParent(instance.parentObject);

@@ -96,7 +96,7 @@ public class RoomUpgradesWindow : ShopWindow<RoomUpgrade>
                 {
                     // Without a gamepad the first tile is clicked so its description fills in
                     // straight away.
-                    OnClick((object)(container as BaseContainer).items[0] as RoomUpgradeShopItem); 
+                    OnClick((container as BaseContainer).items[0] as RoomUpgradeShopItem); 
                 }
             }
 

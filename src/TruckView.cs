@@ -77,7 +77,7 @@ public class TruckView : MonoBehaviour, ITouchable, ISelectable, IContextual
         truck = t;
         t.truckView = this;
         // Expects an override controller registered under the truck's sprite name.
-        animator.runtimeAnimatorController = (RuntimeAnimatorController)Database<NamedAnimationOverrideController>.GetInstance().GetItem(truck.spriteName).controller;
+        animator.runtimeAnimatorController = Database<NamedAnimationOverrideController>.GetInstance().GetItem(truck.spriteName).controller;
     }
 
     public void MoveTo(float x)

@@ -41,7 +41,7 @@ public class WorldEditorGarageRoomContextPanel : WorldEditorBaseRoomContextPanel
     public void OnTruckSelectClicked() {
         // Only delivery trucks are offered.
         UIManager.Instance.OpenModalWindow<WorldEditorSettingSelectionWindow>().ListSettings(
-            Database<Truck>.GetInstance().GetAll((t) => (t as Truck) is DeliveryTruck),
+            Database<Truck>.GetInstance().GetAll((t) => t is DeliveryTruck),
             (s) => {
                 // The callback runs later, so default presets are checked again and their
                 // selection is ignored.
