@@ -16,7 +16,7 @@ public class AttackWindow : BaseCharactersTransitionWindow {
 			SingletonMonoBehaviour<NavigationBar>.Instance.SetRaidAlarm(targetBuilding, true);
 			// The callback turns the raid alarm off again, so the alarm set just above stays on
 			// until the movement finishes.
-			CharacterMovementTransaction transac = new CharacterMovementTransaction(charactersList, targetBuilding, false, () => { SingletonMonoBehaviour<NavigationBar>.Instance.SetRaidAlarm(targetBuilding, false); });
+			new CharacterMovementTransaction(charactersList, targetBuilding, false, () => { SingletonMonoBehaviour<NavigationBar>.Instance.SetRaidAlarm(targetBuilding, false); });
 
 			SingletonMonoBehaviour<UIManager>.Instance.CloseActiveWindow();
 		} else {

@@ -201,10 +201,9 @@ public class HireWindow : BaseManagementWindow<EmployeeData> {
         // The price is read on each open, so a settings change is picked up the next time the
         // window opens.
         rerollPrice = StreamingAssetManager.Instance.GetSettings<GlobalSettings>().hireRerollCost;
-        var newRerollLabel = rerollButtonLabel;
         var newRerollLabelText = "ui_reroll".Localize() + ": $" + rerollPrice;
         rerollGamepadLabel.text = newRerollLabelText;
-        newRerollLabel.text = newRerollLabelText;
+        rerollButtonLabel.text = newRerollLabelText;
         Sort(lastSort);
     }
 

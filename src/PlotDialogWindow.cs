@@ -42,8 +42,7 @@ public class PlotDialogWindow : BaseDialogWindow
         
         randomEmployeeData = EmployeeManager.Instance.GetRandomEmployee();
 
-        var uiManager = UIManager.Instance;
-        uiManager.ToggleWindow<PlotDialogWindow>();
+        UIManager.Instance.ToggleWindow<PlotDialogWindow>();
 
         // 'as' gives null if "first_opponent" is not a string.
         string secondOpponent = story.variablesState["first_opponent"] as string;

@@ -132,15 +132,13 @@ public class SandboxSettingsWindow : BlockInteractionWindow
 
     public void OnAISliderValueChange()
     {
-        int value = Mathf.FloorToInt(sliderAI.value);
-        aiVal = value;
+        aiVal = Mathf.FloorToInt(sliderAI.value);
         UpdateSliderValues();
     }
 
     public void OnAIComplexitySliderValueChange()
     {
-        int value = Mathf.FloorToInt(aiComplexitySlider.value);
-        aiComplexity = value;
+        aiComplexity = Mathf.FloorToInt(aiComplexitySlider.value);
         UpdateSliderValues();
     }
 

@@ -19,8 +19,7 @@ public class SelectableCell : VisibleCell, ISelectable, IContextual, ITouchable 
         // A scale of 1 becomes 0.01.
         selection.transform.localScale *= .01f;
         selectionForCharacter = GameobjectHelpers.AttachGameObject(gameObject, "roomSelectionForCharacter");
-        var size = new Vector3(.4f, .4f, 0f);
-        gameObject.AddComponent<BoxCollider>().size = size;
+        gameObject.AddComponent<BoxCollider>().size = new Vector3(.4f, .4f, 0f);
     }
 
     private void OnEnable() {

@@ -79,14 +79,12 @@ public class SellRoomPriorityWindow : BlockInteractionWindow
             // Re-read from the current focus each press, because the gamepad may have moved the
             // selection since the last action.
             currSelected = EventSystem.current.currentSelectedGameObject.GetComponent<SellRoomPriorityItem>();
-            int index = currSelected.GetSortingIndex();
-            MoveUp(index);
+            MoveUp(currSelected.GetSortingIndex());
         }
         if (SingletonMonoBehaviour<InputManager>.Instance.player.GetButtonDown("Option1"))//Pause/Play.
         {
             currSelected = EventSystem.current.currentSelectedGameObject.GetComponent<SellRoomPriorityItem>();
-            int index = currSelected.GetSortingIndex();
-            ToggleSell(index);
+            ToggleSell(currSelected.GetSortingIndex());
         }
     }
 

@@ -15,8 +15,7 @@ public class SlicedProgressBar : MonoBehaviour {
 	/// </summary>
 	public void Setup(Vector2 size, Color color) {
 		progress = 0f;
-		RectTransform t = slider.GetComponent<RectTransform>();
-		t.sizeDelta = size;
+		slider.GetComponent<RectTransform>().sizeDelta = size;
 		fill.color = color;
 	}
 

@@ -49,8 +49,7 @@ public class Truck : StreamedSettings
 
     public override Settings Clone()
     {
-        var newTruck = MemberwiseClone() as Truck;
-        return newTruck;
+        return MemberwiseClone() as Truck;
     }
 
     public virtual void Update()

@@ -350,8 +350,7 @@ public class TruckManager
         var offlineTruckData = preset.CreateInstanceFromPreset();
         offlineTruckData.fraction = fraction;
 
-        var truckData = offlineTruckData as Truck;
-        return CreateTruck(truckData);
+        return CreateTruck(offlineTruckData);
     }
 
     public Truck CreateTruck(Truck newTruckData)

@@ -70,8 +70,7 @@ public class TruckShopWindow : BaseManagementWindow<DeliveryTruck>
     public bool CanBuy(DeliveryTruck truck)
     {
         // Needs both enough money and a free slot: available slots must exceed the active trucks.
-        bool b = Wallet.Instance.CanProcessTransaction(-truck.price) && TruckManager.Instance.GetAvailableTruckSlots() > TruckManager.Instance.GetActiveTrucks().Count;
-        return b;
+        return Wallet.Instance.CanProcessTransaction(-truck.price) && TruckManager.Instance.GetAvailableTruckSlots() > TruckManager.Instance.GetActiveTrucks().Count;
     }
 
     public void Buy(DeliveryTruck truck)
