@@ -11,7 +11,7 @@ public class AIController
 {
     string targetCharacterId;
 
-    float dailyIncome;
+    float hourlyIncome;
     readonly int[] incomeModifier;
 
     readonly int fraction;
@@ -208,18 +208,18 @@ public class AIController
 
     /// <summary>
     /// Each building adds a 24th of its daily income. For example, AIDailyIncome 100 with modifier
-    /// 20 gives 5 per hour. dailyIncome holds only this hour's sum.
+    /// 20 gives 5 per hour.
     /// </summary>
     public void HourlyUpdate()
     {
-        dailyIncome = 0;
+        hourlyIncome = 0;
 
         foreach (Building bld in Location.Instance.layout.GetBuildings(b => b.fraction == fraction))
         {
-            dailyIncome += (bld.buildingSettings.ai.AIDailyIncome + incomeModifier[AIComplexity]) / hoursInDay;
+            hourlyIncome += (bld.buildingSettings.ai.AIDailyIncome + incomeModifier[AIComplexity]) / hoursInDay;
         }
 
-        AISettings.wallet += dailyIncome;
+        AISettings.wallet += hourlyIncome;
 
         CheckAIGoal();
     }
@@ -255,20 +255,20 @@ public class AIController
             EmployeeData unit = Database<CharacterData>.GetInstance().GetItem(targetCharacterId).CreateInstanceFromPreset() as EmployeeData;
             AISettings.wallet -= unit.HireCost;
 
-            Building spawnD = targetDefenceBuilding == null ? GetRandomAIBuilding() : targetDefenceBuilding;
+            Building spawnBuilding = targetDefenceBuilding == null ? GetRandomAIBuilding() : targetDefenceBuilding;
 
             Debug.Log($"[AI{fraction}] bought character: {unit.key}");
 
             // defence is prior
-            if (spawnD == null)
+            if (spawnBuilding == null)
                 return false;
 
-            CharacterFactory.EnqueueSpawnRequest(spawnD, delegate (GameObject go)
+            CharacterFactory.EnqueueSpawnRequest(spawnBuilding, delegate (GameObject go)
             {
-                go.GetComponent<Character>().Setup(spawnD, unit);
+                go.GetComponent<Character>().Setup(spawnBuilding, unit);
 
                 // Door animation plays once the spawned unit is set up in the building.
-                spawnD.layout.GetEntranceCell().ToggleDoor();
+                spawnBuilding.layout.GetEntranceCell().ToggleDoor();
             });
 
             targetCharacterId = AISettings.GetRandomCharacter();

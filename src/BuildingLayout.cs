@@ -301,26 +301,26 @@ public class BuildingLayout
                 if (cellsToUpdate.Count == room.size)
                 {
                     List<RoomCell> updatedCells = new List<RoomCell>();
-                    foreach (Cell csh in cellsToUpdate)
+                    foreach (Cell freeCell in cellsToUpdate)
                     {
                         // Vertical links of cells that become a room are cut on both sides, so no
                         // path can go up or down through a room. The neighbour recomputes its
                         // connection after losing the link.
-                        if (csh.topNeighbour && csh.topNeighbour.bottomNeighbour)
+                        if (freeCell.topNeighbour && freeCell.topNeighbour.bottomNeighbour)
                         {
-                            csh.topNeighbour.bottomNeighbour = null;
-                            csh.topNeighbour.UpdateConnection();
-                            csh.topNeighbour = null;
+                            freeCell.topNeighbour.bottomNeighbour = null;
+                            freeCell.topNeighbour.UpdateConnection();
+                            freeCell.topNeighbour = null;
                         }
 
-                        if (csh.bottomNeighbour && csh.bottomNeighbour.topNeighbour)
+                        if (freeCell.bottomNeighbour && freeCell.bottomNeighbour.topNeighbour)
                         {
-                            csh.bottomNeighbour.topNeighbour = null;
-                            csh.bottomNeighbour.UpdateConnection();
-                            csh.bottomNeighbour = null;
+                            freeCell.bottomNeighbour.topNeighbour = null;
+                            freeCell.bottomNeighbour.UpdateConnection();
+                            freeCell.bottomNeighbour = null;
                         }
 
-                        RoomCell newRoomCell = CellFactory.UpgradeCell<RoomCell>(csh, Database<CellSettings>.GetInstance().GetItem("room_cell"), false);
+                        RoomCell newRoomCell = CellFactory.UpgradeCell<RoomCell>(freeCell, Database<CellSettings>.GetInstance().GetItem("room_cell"), false);
                         updatedCells.Add(newRoomCell);
                     }
                     // The room is centred between its first and last cells. Cloning by default
@@ -441,7 +441,7 @@ public class BuildingLayout
             }
         }
 
-        CellSettings csh = Database<CellSettings>.GetInstance().GetItem("ground_cell");
+        CellSettings groundSettings = Database<CellSettings>.GetInstance().GetItem("ground_cell");
 
         for (int i = 0; i < building.buildingSettings.verticalSize; i++)
         {
@@ -450,7 +450,7 @@ public class BuildingLayout
             cellPos = pos + new Vector3(-building.buildingSettings.horizontalSize * 0.5f * 0.4f + 0.2f,
                 (building.buildingSettings.upperFloors - i - 1) * 0.42000002f + 0.2f, 0);
 
-            var create = CellFactory.CreateCell<GroundCell>(csh, building, id, cellPos);
+            var create = CellFactory.CreateCell<GroundCell>(groundSettings, building, id, cellPos);
             prev = create;
             cells.Add(prev);
             if (i > 0)
@@ -461,12 +461,12 @@ public class BuildingLayout
                 prev.neighbours[0] = cells[id - building.buildingSettings.horizontalSize];
             }
             id++;
-            create.Init(csh);
+            create.Init(groundSettings);
 
             for (int j = 1; j < building.buildingSettings.horizontalSize; j++)
             {
                 cellPos += Vector3.right * 0.4f;
-                create = CellFactory.CreateCell<GroundCell>(csh, building, id, cellPos);
+                create = CellFactory.CreateCell<GroundCell>(groundSettings, building, id, cellPos);
                 prev.neighbours[1] = create;
                 create.neighbours[3] = prev;
                 prev = create;
@@ -477,7 +477,7 @@ public class BuildingLayout
                     prev.neighbours[0] = cells[id - building.buildingSettings.horizontalSize];
                 }
                 id++;
-                create.Init(csh);
+                create.Init(groundSettings);
             }
         }
 
@@ -750,7 +750,7 @@ public class BuildingLayout
             }
         }
 
-        Cell currentCandidate = employee.GetComponent<Character>().GetCurrentCell();
+        Cell currentCell = employee.GetComponent<Character>().GetCurrentCell();
         StorageRoom resultRoom = null;
         int resultLength = 0;
 
@@ -758,7 +758,7 @@ public class BuildingLayout
         {
             foreach (var validRoom in validStorageRooms)
             {
-                int candidate = GetPath(currentCandidate, validRoom.GetRoom().GetSpace(employee)).Count;
+                int candidate = GetPath(currentCell, validRoom.GetRoom().GetSpace(employee)).Count;
                 if (candidate > 0 && (resultLength > candidate || resultRoom == null))
                 {
                     resultRoom = validRoom;
@@ -811,13 +811,13 @@ public class BuildingLayout
 
             if (candidateRooms.Count > 0)
             {
-                Cell currentCandidate = employee.GetComponent<Character>().GetCurrentCell();
+                Cell currentCell = employee.GetComponent<Character>().GetCurrentCell();
                 StorageRoom resultRoom = null;
                 int resultLength = 0;
 
                 foreach (var validRoom in candidateRooms)
                 {
-                    int candidate = GetPath(currentCandidate, validRoom.GetRoom().GetSpace(employee)).Count;
+                    int candidate = GetPath(currentCell, validRoom.GetRoom().GetSpace(employee)).Count;
                     if (candidate > 0 && (resultLength > candidate || resultRoom == null))
                     {
                         resultRoom = validRoom;

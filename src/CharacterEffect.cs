@@ -18,9 +18,9 @@ public class CharacterEffect : StreamedSettings
 
     public override Settings Clone()
     {
-        CharacterEffect ui = MemberwiseClone() as CharacterEffect;
-        ui.propertyChanges = HelperClass.CloneArray(propertyChanges);
-        return ui;
+        CharacterEffect clone = MemberwiseClone() as CharacterEffect;
+        clone.propertyChanges = HelperClass.CloneArray(propertyChanges);
+        return clone;
     }
 
     public virtual void ApplyEffect(CharacterData data)

@@ -52,17 +52,16 @@ public class CloudsGenerator : MonoBehaviour
     void CreateCloud()
     {
         Vector3 pos = new Vector3(Random.Range(topLeft.x, bottomRight.x), Random.Range(bottomRight.y, topLeft.y));
-        bool canGen = false;
+        bool tooClose = false;
         foreach (var item in generatedCloudList)
         {
             if (Mathf.Abs(item.transform.position.x - pos.x) < minXDistance || Mathf.Abs(item.transform.position.y - pos.y) < minYDistance)
             {
-                // canGen set to true means a conflict: a cloud closer than minXDistance on x OR
-                // minYDistance on y blocks creation.
-                canGen = true;
+                // A cloud closer than minXDistance on x OR minYDistance on y blocks creation.
+                tooClose = true;
             }
         }
-        if (!canGen)
+        if (!tooClose)
         {
             Cloud c = Instantiate(cloudPrefabs[Random.Range(0, cloudPrefabs.Length)]);
             c.Setup(this, pos, baseMoveSpeed + Random.Range(0f, speedRandomize), baseAppearSpeed + Random.Range(0f, appearSpeedRandomize));

@@ -61,14 +61,14 @@ public class DialogEditorWindow : MonoBehaviour
     /// <summary>
     /// Set by process callbacks, read in Update, so the UI text is changed only on the main thread.
     /// </summary>
-    private static bool flag = false;
+    private static bool outputReady = false;
 
     private void Update()
     {
-        if (flag)
+        if (outputReady)
         {
             UpdateView();
-            flag = false;
+            outputReady = false;
         }
     }
 
@@ -143,7 +143,7 @@ public class DialogEditorWindow : MonoBehaviour
         var s = p.StandardError.ReadToEnd();
         File.WriteAllText(strPath + "/outputto.txt", s);
         Debug.Log(s);
-        flag = true;
+        outputReady = true;
     }
 
     private static void OnCompileProcessComplete(object sender, EventArgs e)
@@ -153,6 +153,6 @@ public class DialogEditorWindow : MonoBehaviour
         var s = p.StandardOutput.ReadToEnd();
         File.WriteAllText(strPath + "/outputto.txt", s);
         Debug.Log(s);
-        flag = true;
+        outputReady = true;
     }
 }

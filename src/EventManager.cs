@@ -17,12 +17,12 @@ public class EventManager
         // any remaining wait.
         if (saveData != null)
         {
-            List<EventObject> chains = data.activeEventObjects;
+            List<EventObject> savedNodes = data.activeEventObjects;
             // The list is replaced before re-entry because OnPreEnter adds each node back to it.
             data.activeEventObjects = new List<EventObject>();
-            foreach(var chain in chains)
+            foreach(var node in savedNodes)
             {
-                chain.OnPreEnter(chain.eventChainKeyTag);
+                node.OnPreEnter(node.eventChainKeyTag);
             }
         }
         else if (!string.IsNullOrEmpty(Location.Instance.currentLocationSettings.mainQuest))

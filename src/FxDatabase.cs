@@ -26,9 +26,9 @@ public class FxDatabase : MonoBehaviour
         }
         else
         {
-            foreach (var sprite in fxBase)
+            foreach (var fxPrefab in fxBase)
             {
-                Database<NamedFxGameObject>.GetInstance().Add(new NamedFxGameObject(sprite), false);
+                Database<NamedFxGameObject>.GetInstance().Add(new NamedFxGameObject(fxPrefab), false);
             }
             
             DOTween.Init();

@@ -68,8 +68,8 @@ public class JunkieQueue {
 	public void Print() {
 		Debug.Log("Queue Count" + queue.Count);
 		for (int i = 0; i < queue.Count; ++i) {
-			JunkieData cIData = (queue[i] as Junkie).GetJunkieData();
-			Debug.Log(i + ":?" + (queue[i] == null) + " : " + cIData.characterSkin + " " + cIData.Name, queue[i] as Junkie);
+			JunkieData junkieData = (queue[i] as Junkie).GetJunkieData();
+			Debug.Log(i + ":?" + (queue[i] == null) + " : " + junkieData.characterSkin + " " + junkieData.Name, queue[i] as Junkie);
 		}
 	}
 }

@@ -45,8 +45,8 @@ public class PlotDialogWindow : BaseDialogWindow
         UIManager.Instance.ToggleWindow<PlotDialogWindow>();
 
         // 'as' gives null if "first_opponent" is not a string.
-        string secondOpponent = story.variablesState["first_opponent"] as string;
-        SetPortrait(secondOpponent, Side.Left, "talking");
+        string firstOpponent = story.variablesState["first_opponent"] as string;
+        SetPortrait(firstOpponent, Side.Left, "talking");
         SetPortrait("player", Side.Right, "talking");
 
         // handle the weird camera bug where sometimes when button is pressed the opponment avatar is messed up.

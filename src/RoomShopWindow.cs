@@ -123,9 +123,9 @@ public class RoomShopWindow : ShopWindow<RoomData>
         CategoryItemGrid supportGrid = container.CreateItem(supportKey, catPref) as CategoryItemGrid;
         supportList = supportGrid.GetContainer();
         
-        const string allKey = "ui_other_category";
-        CategoryItemGrid allGrid = container.CreateItem(allKey, catPref) as CategoryItemGrid;
-        otherList = allGrid.GetContainer();
+        const string otherKey = "ui_other_category";
+        CategoryItemGrid otherGrid = container.CreateItem(otherKey, catPref) as CategoryItemGrid;
+        otherList = otherGrid.GetContainer();
 
         // Reverse display order: SelectFirstItem walks from the end, so essentials are tried
         // first.
@@ -221,7 +221,7 @@ public class RoomShopWindow : ShopWindow<RoomData>
         }
         if (otherList.items.Count <= 0)
         {
-            container.RemoveItem(allGrid);
+            container.RemoveItem(otherGrid);
         }
 
         StartCoroutine(SelectFirstItem());

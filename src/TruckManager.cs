@@ -51,13 +51,13 @@ public class TruckManager
     {
         get
         {
-            int garageUpgrade = 0;
+            int totalSlots = 0;
             for (int i = 0; i < cachedGarageRooms.Count; i++)
             {
-                garageUpgrade += cachedGarageRooms[i].garageRoomData.truckSlots;
+                totalSlots += cachedGarageRooms[i].garageRoomData.truckSlots;
             }
 
-            return garageUpgrade;
+            return totalSlots;
         }
     }
 
@@ -263,10 +263,10 @@ public class TruckManager
             {
                 // A sell building only counts as a source for half its stock, rounded down, e.g. 7
                 // becomes 3, so it keeps the rest for selling.
-                int minData = Mathf.FloorToInt(dstBuildings[0].storageManager.GetCount((StoragableType) (j + 1)) * 0.5f);
-                if (minData > maxAmounts[j])
+                int halfStock = Mathf.FloorToInt(dstBuildings[0].storageManager.GetCount((StoragableType) (j + 1)) * 0.5f);
+                if (halfStock > maxAmounts[j])
                 {
-                    maxAmounts[j] = minData;
+                    maxAmounts[j] = halfStock;
                     maxSrcs[j] = dstBuildings[0];
                 }
             }
@@ -275,10 +275,10 @@ public class TruckManager
             {
                 for (int j = 0; j < PROD_TYPES_COUNT; j++)
                 {
-                    int minData = Mathf.FloorToInt(dstBuildings[i].storageManager.GetCount((StoragableType) (j + 1)) * 0.5f);
-                    if (minData > maxAmounts[j])
+                    int halfStock = Mathf.FloorToInt(dstBuildings[i].storageManager.GetCount((StoragableType) (j + 1)) * 0.5f);
+                    if (halfStock > maxAmounts[j])
                     {
-                        maxAmounts[j] = minData;
+                        maxAmounts[j] = halfStock;
                         maxSrcs[j] = dstBuildings[i];
                     }
                 }

@@ -109,8 +109,8 @@ public class Wallet
         }
         bool processedSucsessfully = false;
         if (amount > 0) {
-            int tempAmount = wallet.money + amount;
-            if (tempAmount <= MoneyCap && wallet.money >= 0) {
+            int newBalance = wallet.money + amount;
+            if (newBalance <= MoneyCap && wallet.money >= 0) {
                 if (playSound) {
                     AudioController.Play("Cash in");
                 }
@@ -121,16 +121,16 @@ public class Wallet
             }
             // When the balance is negative, only the part of the income that ends above zero goes
             // to the storages. A balance of -30 plus 50 sends 20.
-            if (tempAmount <= MoneyCap && tempAmount > 0 && wallet.money < 0) {
+            if (newBalance <= MoneyCap && newBalance > 0 && wallet.money < 0) {
                 if (playSound) {
                     AudioController.Play("Cash in");
                 }
-                if (!moneyStorageManager.TryProccessTransaction(tempAmount)) {
+                if (!moneyStorageManager.TryProccessTransaction(newBalance)) {
                     Debug.LogWarning("MT: ¯\\_(ツ)_/¯ Something went wrong! Can't add money to the money storages.");
                 }
                 processedSucsessfully = true;
             }
-            if (tempAmount > MoneyCap && wallet.money > 0){
+            if (newBalance > MoneyCap && wallet.money > 0){
                 if (playSound) {
                     AudioController.Play("Cash in");
                 }
@@ -142,7 +142,7 @@ public class Wallet
                 }
                 processedSucsessfully = true;
             }
-            if (tempAmount > MoneyCap && wallet.money <= 0){
+            if (newBalance > MoneyCap && wallet.money <= 0){
                 if (playSound) {
                     AudioController.Play("Cash in");
                 }
@@ -156,7 +156,7 @@ public class Wallet
             }
             // Income that still leaves the balance at or below zero only pays down the debt and
             // never touches the storages.
-            if (tempAmount <= 0) {
+            if (newBalance <= 0) {
                 processedSucsessfully = true;
             }
         }

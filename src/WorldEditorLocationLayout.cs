@@ -178,7 +178,7 @@ public class WorldEditorLocationLayout : LocationLayout
         // null check lets the first candidate of a pass reset the limit carried over from the
         // previous pass. For example, x = 5, 1, 3 gives 1, 3, 5. On equal x the later building
         // wins.
-        float mxValue = float.MaxValue;
+        float minX = float.MaxValue;
 
         while (buildingSequence.Count != buildingViews.Keys.Count)
         {
@@ -187,10 +187,10 @@ public class WorldEditorLocationLayout : LocationLayout
             {
                 if (!buildingSequence.Contains(building))
                 {
-                    if (mxValue >= buildingViews[building].transform.position.x || bld == null)
+                    if (minX >= buildingViews[building].transform.position.x || bld == null)
                     {
                         bld = building;
-                        mxValue = buildingViews[building].transform.position.x;
+                        minX = buildingViews[building].transform.position.x;
                     }
                 }
             }
