@@ -86,23 +86,23 @@ public class WorldEditorSettingSelectionWindow : BlockInteractionWindow
             {
                 // Preselection is applied by simulating clicks, which also fills selectedSettings
                 // through the click callback.
-                foreach (WeightedSettings item2 in selection)
+                foreach (WeightedSettings preselected in selection)
                 {
-                    (storedItems[item2.key] as WorldEditorSettingSelectionItem).OnClick();
+                    (storedItems[preselected.key] as WorldEditorSettingSelectionItem).OnClick();
                 }
             }
             return;
         }
-        foreach (Settings item3 in database)
+        foreach (Settings setting in database)
         {
-            storedItems.Add(item3.key, container.CreateItem(item3, itemPrefab));
+            storedItems.Add(setting.key, container.CreateItem(setting, itemPrefab));
         }
         if (selection != null)
         {
             // A preselected key that is absent from the database makes the lookup throw.
-            foreach (string item4 in selection)
+            foreach (string key in selection)
             {
-                (storedItems[item4] as WorldEditorSettingSelectionItem).OnClick();
+                (storedItems[key] as WorldEditorSettingSelectionItem).OnClick();
             }
         }
     }
@@ -190,12 +190,12 @@ public class WorldEditorSettingSelectionWindow : BlockInteractionWindow
         }
         else
         {
-            List<string> list2 = new List<string>();
-            foreach (Settings selectedSetting2 in selectedSettings)
+            List<string> keys = new List<string>();
+            foreach (Settings selectedSetting in selectedSettings)
             {
-                list2.Add(selectedSetting2.key);
+                keys.Add(selectedSetting.key);
             }
-            itemAction(list2);
+            itemAction(keys);
         }
         UIManager.Instance.CloseActiveWindow(true);
     }
@@ -412,24 +412,24 @@ public class WorldEditorTopBar : MonoBehaviour
         Reset();
         sideBar.SetActive(true);
         currentSelection = 0;
-        IEnumerable<IGrouping<string, CellSettings>> enumerable = from t in Database<CellSettings>.GetInstance().GetAll()
+        IEnumerable<IGrouping<string, CellSettings>> cellGroups = from t in Database<CellSettings>.GetInstance().GetAll()
                                             group t by t.groupSpriteName;
-        foreach (IGrouping<string, CellSettings> item in enumerable)
+        foreach (IGrouping<string, CellSettings> cellGroup in cellGroups)
         {
             // The group named "cell" is left out of the rooms side bar.
-            if (item.Key == "cell")
+            if (cellGroup.Key == "cell")
             {
                 continue;
             }
-            sideContainer.CreateItem(item.Key, typePrefab).GetGameObject().GetComponent<WorldEditorTypeSelector>()
-                .Init(item);
+            sideContainer.CreateItem(cellGroup.Key, typePrefab).GetGameObject().GetComponent<WorldEditorTypeSelector>()
+                .Init(cellGroup);
         }
-        IEnumerable<IGrouping<string, RoomData>> enumerable2 = from t in Database<RoomData>.GetInstance().GetAll()
+        IEnumerable<IGrouping<string, RoomData>> roomGroups = from t in Database<RoomData>.GetInstance().GetAll()
                                                group t by t.groupSpriteName;
-        foreach (IGrouping<string, RoomData> item2 in enumerable2)
+        foreach (IGrouping<string, RoomData> roomGroup in roomGroups)
         {
-            sideContainer.CreateItem(item2.Key, typePrefab).GetGameObject().GetComponent<WorldEditorTypeSelector>()
-                .Init(item2);
+            sideContainer.CreateItem(roomGroup.Key, typePrefab).GetGameObject().GetComponent<WorldEditorTypeSelector>()
+                .Init(roomGroup);
         }
     }
 
@@ -614,9 +614,9 @@ public class WorldEditorTopBar : MonoBehaviour
         }
         // Saving happens in a second pass, so no file is written until every building has been
         // updated.
-        foreach (BuildingSettings item2 in all)
+        foreach (BuildingSettings building in all)
         {
-            StreamingAssetManager.Instance.SaveData(item2, null, false, true, item2.path);
+            StreamingAssetManager.Instance.SaveData(building, null, false, true, building.path);
         }
     }
 
