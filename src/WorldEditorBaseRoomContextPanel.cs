@@ -61,12 +61,12 @@ public class WorldEditorBaseRoomContextPanel : WorldEditorBaseContextPanel
             return;
         }
 
-        int a;
-        GetData().price = int.TryParse(priceField.GetValue(), out a) ? a : 0;
-        GetData().electricityConsumption = int.TryParse(electricityConsumptionField.GetValue(), out a) ? a : 0;
+        int parsedInt;
+        GetData().price = int.TryParse(priceField.GetValue(), out parsedInt) ? parsedInt : 0;
+        GetData().electricityConsumption = int.TryParse(electricityConsumptionField.GetValue(), out parsedInt) ? parsedInt : 0;
 
-        float b;
-        GetData().staminaConsumption = float.TryParse(staminaConsumptionField.GetValue(), out b) ? b : 0;
+        float parsedFloat;
+        GetData().staminaConsumption = float.TryParse(staminaConsumptionField.GetValue(), out parsedFloat) ? parsedFloat : 0;
     }
     /// <summary>
     /// Called after data change if data is not default.

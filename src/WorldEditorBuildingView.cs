@@ -45,13 +45,13 @@ public class WorldEditorBuildingView : MonoBehaviour
 	{
 		settings.nameKey = nameKey.GetValue();
 		settings.fraction = fraction.GetValue();
-		settings.initialElectricity = int.TryParse(initialElectricity.GetValue(), out var iInit) ? iInit : 0;
-		settings.ai.AIDailyIncome = int.TryParse(aiDailyIncome.GetValue(), out var iDini) ? iDini : 0;
-		settings.ai.AIDefenceCount = int.TryParse(aiDefenceCount.GetValue(), out var iDef) ? iDef : 0;
-		settings.ai.AIDropChance = int.TryParse(aiDropChance.GetValue(), out var iDropch) ? iDropch : 0;
-		settings.ai.AIMinAttackCount = int.TryParse(aiMinAttackCount.GetValue(), out var iMina) ? iMina : 0;
-		settings.ai.AIMaxAttackCount = int.TryParse(aiMaxAttackCount.GetValue(), out var iMaxa) ? iMaxa : 0;
-		settings.ai.AIAttackTimeLimit = float.TryParse(aiAttackTimeLimit.GetValue(), out var fLimit) ? fLimit : 0;
+		settings.initialElectricity = int.TryParse(initialElectricity.GetValue(), out var electricity) ? electricity : 0;
+		settings.ai.AIDailyIncome = int.TryParse(aiDailyIncome.GetValue(), out var dailyIncome) ? dailyIncome : 0;
+		settings.ai.AIDefenceCount = int.TryParse(aiDefenceCount.GetValue(), out var defenceCount) ? defenceCount : 0;
+		settings.ai.AIDropChance = int.TryParse(aiDropChance.GetValue(), out var dropChance) ? dropChance : 0;
+		settings.ai.AIMinAttackCount = int.TryParse(aiMinAttackCount.GetValue(), out var minAttackCount) ? minAttackCount : 0;
+		settings.ai.AIMaxAttackCount = int.TryParse(aiMaxAttackCount.GetValue(), out var maxAttackCount) ? maxAttackCount : 0;
+		settings.ai.AIAttackTimeLimit = float.TryParse(aiAttackTimeLimit.GetValue(), out var attackTimeLimit) ? attackTimeLimit : 0;
 	}
 
 	public void PlaceExpandButtons()
@@ -145,22 +145,22 @@ public class WorldEditorBuildingView : MonoBehaviour
 		// layoutData must hold one cellSettings entry per cell and one roomData entry per room, in
 		// the same order the rooms appear, or this loop reads the wrong room or runs past the end.
 		var layout = building.layoutData;
-		var j1 = 0;
+		var roomIndex = 0;
 		for (var i = 0; i < cells.Count; i++)
 		{
 			if (layout.cellSettings[i].cellType == typeof(RoomCell))
 			{
-				cells[i].SetCellType(layout.roomData[j1]);
+				cells[i].SetCellType(layout.roomData[roomIndex]);
 
 				// A room of size n fills n cells in a row: the first gets the room data, the rest
 				// plain "room_cell", and the loop skips past them.
-				for (int j = 1; j < layout.roomData[j1].size; j++)
+				for (int j = 1; j < layout.roomData[roomIndex].size; j++)
 				{
 					cells[i + j].SetCellType(Database<CellSettings>.GetInstance().GetItem("room_cell"));
 				}
 
-				i += layout.roomData[j1].size - 1;
-				j1++;
+				i += layout.roomData[roomIndex].size - 1;
+				roomIndex++;
 			}
 			else
 			{

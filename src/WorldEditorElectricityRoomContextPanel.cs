@@ -34,8 +34,8 @@ public class WorldEditorElectricityRoomContextPanel : WorldEditorBaseRoomContext
         }
 
         base.ApplyDataChange();
-        int a;
+        int parsedInt;
         // Unparsable input gives 0 slots.
-        data.electricitySlots = int.TryParse(electricitySlots.GetValue(), out a) ? a : 0;
+        data.electricitySlots = int.TryParse(electricitySlots.GetValue(), out parsedInt) ? parsedInt : 0;
     }
 }

@@ -128,12 +128,12 @@ public class WorldEditorEmployeeContextPanel : WorldEditorBaseContextPanel
             return;
         }
 
-        int a;
+        int parsedInt;
         // Unparsable input becomes 0; for example, "abc" sets hireValue to 0.
-        data.hireValue = int.TryParse(hireValue.GetValue(), out a) ? a : 0;
-        data.initialSalary = int.TryParse(initialSalary.GetValue(), out a) ? a : 0;
-        float b;
-        data.lootDropChance = float.TryParse(lootDropChance.GetValue(), out b) ? b : 0;
+        data.hireValue = int.TryParse(hireValue.GetValue(), out parsedInt) ? parsedInt : 0;
+        data.initialSalary = int.TryParse(initialSalary.GetValue(), out parsedInt) ? parsedInt : 0;
+        float parsedFloat;
+        data.lootDropChance = float.TryParse(lootDropChance.GetValue(), out parsedFloat) ? parsedFloat : 0;
         data.autoAssignOnStart = autoAssignOnStart.GetValue();
     }
     /// <summary>

@@ -34,8 +34,8 @@ public class WorldEditorEmployeeRoomContextPanel : WorldEditorBaseRoomContextPan
         }
 
         base.ApplyDataChange();
-        int a;
+        int parsedInt;
         // Unparsable input gives 0 slots.
-        data.employeeSlots = int.TryParse(employeeSlots.GetValue(), out a) ? a : 0;
+        data.employeeSlots = int.TryParse(employeeSlots.GetValue(), out parsedInt) ? parsedInt : 0;
     }
 }

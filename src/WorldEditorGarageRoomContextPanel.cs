@@ -33,8 +33,8 @@ public class WorldEditorGarageRoomContextPanel : WorldEditorBaseRoomContextPanel
             return;
         }
         base.ApplyDataChange();
-        int a;
-        data.truckSlots = int.TryParse(truckSlots.GetValue(), out a) ? a : 0;
+        int parsedInt;
+        data.truckSlots = int.TryParse(truckSlots.GetValue(), out parsedInt) ? parsedInt : 0;
         data.spawnsTruck = spawnsTrucks.GetValue();
     }
 
