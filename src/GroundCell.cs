@@ -47,9 +47,9 @@ public class GroundCell : Cell
 		{
 			if (WorldEditor.Instance || LockManager.Instance.GetLockState("FuncMutable"))
 			{
-				GameObject gameObject = GameobjectHelpers.AttachGameObject(base.gameObject, "digTileView");
-				gameObject.GetComponent<SpriteRenderer>().sprite = Database<NamedSprite>.GetInstance().GetItem(Location.Instance.currentLocationSettings.background.groundDigTile).sprite;
-				gameObject.transform.localPosition = new Vector3(-0.325f, -0.325f, 0f);
+				GameObject digTileView = GameobjectHelpers.AttachGameObject(base.gameObject, "digTileView");
+				digTileView.GetComponent<SpriteRenderer>().sprite = Database<NamedSprite>.GetInstance().GetItem(Location.Instance.currentLocationSettings.background.groundDigTile).sprite;
+				digTileView.transform.localPosition = new Vector3(-0.325f, -0.325f, 0f);
 			}
 		}
 		action = new ActionSetup();

@@ -30,9 +30,9 @@ public class WalkableCell : Cell
 			}
 			if (WorldEditor.Instance || LockManager.Instance.GetLockState("FuncMutable"))
 			{
-				GameObject gameObject = GameobjectHelpers.AttachGameObject(this.gameObject, "digTileView");
-				gameObject.GetComponent<SpriteRenderer>().sprite = Database<NamedSprite>.GetInstance().GetItem(Location.Instance.currentLocationSettings.background.groundDigTile).sprite;
-				gameObject.transform.localPosition = new Vector3(-0.325f, -0.325f, 0f);
+				GameObject digTileView = GameobjectHelpers.AttachGameObject(this.gameObject, "digTileView");
+				digTileView.GetComponent<SpriteRenderer>().sprite = Database<NamedSprite>.GetInstance().GetItem(Location.Instance.currentLocationSettings.background.groundDigTile).sprite;
+				digTileView.transform.localPosition = new Vector3(-0.325f, -0.325f, 0f);
 			}
 		}
 	}
@@ -42,13 +42,13 @@ public class WalkableCell : Cell
 		base.UpdateConnection();
 		// The new door group is built before the old one is destroyed, so doorGroup always ends up
 		// pointing at the latest group.
-		GameObject gameObject = this.PlaceDoors();
+		GameObject newDoorGroup = this.PlaceDoors();
 		if (this.doorGroup != null)
 		{
 			UnityEngine.Object.Destroy(this.doorGroup);
 			this.doorGroup = null;
 		}
-		this.doorGroup = gameObject;
+		this.doorGroup = newDoorGroup;
 		if (this.roof != null)
 		{
 			UnityEngine.Object.Destroy(this.roof);
@@ -57,15 +57,15 @@ public class WalkableCell : Cell
 
 	public GameObject PlaceDoors()
 	{
-		GameObject gameObject = GameobjectHelpers.AttachEmpty(this.gameObject);
-		gameObject.name = "DoorGroup";
+		GameObject group = GameobjectHelpers.AttachEmpty(this.gameObject);
+		group.name = "DoorGroup";
 		// A door goes on the right edge only, so each shared wall gets one door; two cells of the
 		// same room get none between them.
 		if (this.rightNeighbour is WalkableCell && !(this is RoomCell && this.rightNeighbour is RoomCell && (this as RoomCell).GetRoom() == (this.rightNeighbour as RoomCell).GetRoom()))
 		{
-			GameobjectHelpers.AttachGameObject(gameObject, "slideDoorView").transform.localPosition = new Vector3(0.2f, 0f, 0f);
+			GameobjectHelpers.AttachGameObject(group, "slideDoorView").transform.localPosition = new Vector3(0.2f, 0f, 0f);
 		}
-		return gameObject;
+		return group;
 	}
 
 	public void EnableFog()
