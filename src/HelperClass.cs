@@ -30,12 +30,12 @@ public static class HelperClass
 		{
 			return null;
 		}
-		List<T> list2 = new List<T>();
+		List<T> clones = new List<T>();
 		foreach (T item in list)
 		{
-			list2.Add(item.Clone() as T);
+			clones.Add(item.Clone() as T);
 		}
-		return list2;
+		return clones;
 	}
 
 	public static List<T> Clone<T>(this List<T> list)
@@ -57,20 +57,20 @@ public static class HelperClass
 
 	public static string WeightedRandom(this List<WeightedSettings> list)
 	{
-		float num = 0f;
+		float totalWeight = 0f;
 		foreach (WeightedSettings item in list)
 		{
-			num += item.weight;
+			totalWeight += item.weight;
 		}
 		// Walks the weights down until the draw is used up: weights 1 and 3 give the first key for
 		// draws in 0 to 1, the second up to 4.
-		float num2 = UnityEngine.Random.Range(0f, num);
-		foreach (WeightedSettings item2 in list)
+		float draw = UnityEngine.Random.Range(0f, totalWeight);
+		foreach (WeightedSettings item in list)
 		{
-			num2 -= item2.weight;
-			if (num2 <= 0f)
+			draw -= item.weight;
+			if (draw <= 0f)
 			{
-				return item2.key;
+				return item.key;
 			}
 		}
 		// Reached only when the draws and weights leave something over, such as an empty list.
@@ -79,14 +79,14 @@ public static class HelperClass
 
 	public static List<string> WeightedRandomSet(this List<WeightedSettings> list, int min, int max)
 	{
-		List<string> list2 = new List<string>();
+		List<string> keys = new List<string>();
 		// Integer Range excludes max, so the count runs from min to max minus one.
-		int num = UnityEngine.Random.Range(min, max);
-		for (int i = 0; i < num; i++)
+		int count = UnityEngine.Random.Range(min, max);
+		for (int i = 0; i < count; i++)
 		{
-			list2.Add(list.WeightedRandom());
+			keys.Add(list.WeightedRandom());
 		}
-		return list2;
+		return keys;
 	}
 
 	public static bool IsInRange(this float v, float left, float right)
@@ -104,8 +104,8 @@ public static class HelperClass
 		{
 			return Mathf.FloorToInt(v);
 		}
-		int num = Mathf.FloorToInt(Mathf.Pow(10f, signs));
-		return Mathf.Floor(v * (float)num) / (float)num;
+		int factor = Mathf.FloorToInt(Mathf.Pow(10f, signs));
+		return Mathf.Floor(v * (float)factor) / (float)factor;
 	}
 
 	public static float FloorToSpecificInt(this float v, int baseV)
