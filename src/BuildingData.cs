@@ -94,15 +94,15 @@ public class BuildingDecorData
 	{
 		if (index > 0)
 		{
-			Vector3 item = this.decorPos[index];
+			Vector3 pos = this.decorPos[index];
 			this.decorPos.RemoveAt(index);
-			this.decorPos.Insert(index - 1, item);
-			string item2 = this.decorId[index];
+			this.decorPos.Insert(index - 1, pos);
+			string id = this.decorId[index];
 			this.decorId.RemoveAt(index);
-			this.decorId.Insert(index - 1, item2);
-			bool item3 = this.decorFlip[index];
+			this.decorId.Insert(index - 1, id);
+			bool flip = this.decorFlip[index];
 			this.decorFlip.RemoveAt(index);
-			this.decorFlip.Insert(index - 1, item3);
+			this.decorFlip.Insert(index - 1, flip);
 		}
 	}
 
@@ -112,15 +112,15 @@ public class BuildingDecorData
 		// throws.
 		if (index < this.decorPos.Count - 1)
 		{
-			Vector3 item = this.decorPos[index];
+			Vector3 pos = this.decorPos[index];
 			this.decorPos.RemoveAt(index);
-			this.decorPos.Insert(index + 1, item);
-			string item2 = this.decorId[index];
+			this.decorPos.Insert(index + 1, pos);
+			string id = this.decorId[index];
 			this.decorId.RemoveAt(index);
-			this.decorId.Insert(index + 1, item2);
-			bool item3 = this.decorFlip[index];
+			this.decorId.Insert(index + 1, id);
+			bool flip = this.decorFlip[index];
 			this.decorFlip.RemoveAt(index);
-			this.decorFlip.Insert(index + 1, item3);
+			this.decorFlip.Insert(index + 1, flip);
 		}
 	}
 

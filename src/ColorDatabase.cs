@@ -11,17 +11,17 @@ public class ColorDatabase : MonoBehaviour
 			UnityEngine.Object.Destroy(this);
 			return;
 		}
-		foreach (KeyColorPair value in this.colors)
+		foreach (KeyColorPair colorPair in this.colors)
 		{
-			Database<KeyColorPair>.GetInstance().Add(value, false);
+			Database<KeyColorPair>.GetInstance().Add(colorPair, false);
 		}
-		foreach (KeyGradientPair value2 in this.gradients)
+		foreach (KeyGradientPair gradientPair in this.gradients)
 		{
-			Database<KeyGradientPair>.GetInstance().Add(value2, false);
+			Database<KeyGradientPair>.GetInstance().Add(gradientPair, false);
 		}
-		foreach (KeyMaterialPair value3 in this.materials)
+		foreach (KeyMaterialPair materialPair in this.materials)
 		{
-			Database<KeyMaterialPair>.GetInstance().Add(value3, false);
+			Database<KeyMaterialPair>.GetInstance().Add(materialPair, false);
 		}
 		// Set only after all three arrays are added, so a failure midway leaves loading open for a
 		// later instance.
