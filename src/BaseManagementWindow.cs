@@ -251,13 +251,13 @@ public class BaseManagementWindow<T> : BlockInteractionWindow
 
     private void Populate(IEnumerable<T> data)
     {
-        foreach (var job in data)
+        foreach (var itemData in data)
         {
-            BaseManagementItem<T> items =
+            BaseManagementItem<T> item =
                 Instantiate(itemPrefab).GetComponent<BaseManagementItem<T>>();
-            items.Setup(job);
-            items.transform.SetParent(container.transform, false);
-            itemsList.Add(items);
+            item.Setup(itemData);
+            item.transform.SetParent(container.transform, false);
+            itemsList.Add(item);
         }
 
         // Placeholder goes under the container's parent, so it does not scroll along with the

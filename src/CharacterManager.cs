@@ -102,8 +102,8 @@ public class CharacterManager {
         }
 
         foreach (Character character in chars) {
-            Employee govCharacter = character.GetComponent<Employee>();
-            if (govCharacter != null && !govCharacter.IsLeavingBuilding()) {
+            Employee employee = character.GetComponent<Employee>();
+            if (employee != null && !employee.IsLeavingBuilding()) {
                 tempCharactersList.Add(character);
             }
         }
@@ -172,9 +172,9 @@ public class CharacterManager {
 			buildChardata.charData.Add(character.GetData());
 			buildChardata.charPositions.Add(character.transform.localPosition);
 
-			Employee gov = character.GetComponent<Employee>();
-			if (gov != null && gov.HasAssignment() && gov.GetCurrentAssignment().GetSpace(gov) != null) {
-				buildChardata.charAssignments.Add(gov.GetCurrentAssignment().GetSpace(gov).id);
+			Employee employee = character.GetComponent<Employee>();
+			if (employee != null && employee.HasAssignment() && employee.GetCurrentAssignment().GetSpace(employee) != null) {
+				buildChardata.charAssignments.Add(employee.GetCurrentAssignment().GetSpace(employee).id);
 			}
 			else {
 				// -1 marks an employee with no assigned space so the three lists stay the same

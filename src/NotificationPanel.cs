@@ -132,10 +132,10 @@ public class NotificationPanel : SingletonMonoBehaviour<NotificationPanel>, IFoc
     /// Wraps in both directions; adding Count keeps the sum non-negative for a step of -1, e.g.
     /// Count 3, index 0, step -1 gives (3+0-1)%3 = 2.
     /// </summary>
-    public void NavigateToNotification(int index)
+    public void NavigateToNotification(int step)
     {
         if (container.items.Count <= 0) return;
-        currSelectedIndex = (container.items.Count + currSelectedIndex + index) % container.items.Count;
+        currSelectedIndex = (container.items.Count + currSelectedIndex + step) % container.items.Count;
         currSelectedNotification = container.items[currSelectedIndex].GetGameObject().GetComponent<BasicNotification>();
         InputManager.Select(currSelectedNotification.gameObject);
     }
