@@ -262,21 +262,21 @@ public class WorldEditorCameraController : SingletonMonoBehaviour<WorldEditorCam
     Vector2 CalculateOffset(Vector2 delta)
     {
         Vector2 offset = Vector2.zero;
-        Vector2 screenMin = cityMapBounds.min;
-        Vector2 ScreenMax = cityMapBounds.max;
-        screenMin.x += delta.x;
-        ScreenMax.x += delta.x;
+        Vector2 mapMin = cityMapBounds.min;
+        Vector2 mapMax = cityMapBounds.max;
+        mapMin.x += delta.x;
+        mapMax.x += delta.x;
 
-        if (screenMin.x > screenBounds.min.x)
-            offset.x = screenBounds.min.x - screenMin.x;
-        else if(ScreenMax.x < screenBounds.max.x)
-            offset.x = screenBounds.max.x - ScreenMax.x;
-        screenMin.y += delta.y;
-        ScreenMax.y += delta.y;
-        if (ScreenMax.y < screenBounds.max.y)
-            offset.y = screenBounds.max.y - ScreenMax.y;
-        else if(screenMin.y > screenBounds.min.y)
-            offset.y = screenBounds.min.y - screenMin.y;
+        if (mapMin.x > screenBounds.min.x)
+            offset.x = screenBounds.min.x - mapMin.x;
+        else if(mapMax.x < screenBounds.max.x)
+            offset.x = screenBounds.max.x - mapMax.x;
+        mapMin.y += delta.y;
+        mapMax.y += delta.y;
+        if (mapMax.y < screenBounds.max.y)
+            offset.y = screenBounds.max.y - mapMax.y;
+        else if(mapMin.y > screenBounds.min.y)
+            offset.y = screenBounds.min.y - mapMin.y;
 
         return offset;
     }
