@@ -79,8 +79,8 @@ public class EventObjectRaidDetailPanel : EventObjectDetailPanel {
     }
 
     private void UpdateView() {
-        // The building picker only matters when the target mode is BuildingKey, which is index 0.
-        buildingIdDropdown.gameObject.SetActive(raidTargetDropdown.value == 0);
+        // The building picker only matters when the target mode is BuildingKey.
+        buildingIdDropdown.gameObject.SetActive((RaidTargetType)raidTargetDropdown.value == RaidTargetType.BuildingKey);
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ public class EventObjectSpawnCharacterDetailPanel : EventObjectDetailPanel {
 
 
     private void UpdateView() {
-        buildingIdDropdown.gameObject.SetActive(raidTargetDropdown.value == 0);
+        buildingIdDropdown.gameObject.SetActive((RaidTargetType)raidTargetDropdown.value == RaidTargetType.BuildingKey);
     }
 
     /// <summary>

@@ -90,7 +90,7 @@ public class EventObjectSpawnTruckDetailPanel : EventObjectDetailPanel {
     }
 
     private void UpdateView() {
-        buildingIdDropdown.gameObject.SetActive(raidTargetDropdown.value == 0);
+        buildingIdDropdown.gameObject.SetActive((RaidTargetType)raidTargetDropdown.value == RaidTargetType.BuildingKey);
     }
 
 
