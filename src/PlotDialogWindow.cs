@@ -25,7 +25,7 @@ public class PlotDialogWindow : BaseDialogWindow
 
     private CharacterAvatar ava;
 
-    private System.Collections.Hashtable pendingVars;
+    private Hashtable pendingVars;
 
     private void Awake()
     {
