@@ -176,11 +176,8 @@ public class BuildingView : MonoBehaviour, IFocusable
 
     public void OnAuthorityChanged()
     {
-        // The move button appears only on own buildings that are not fighting. The attack button
-        // appears only on other buildings, which also have their fog removed.
-        moveButton.SetActive(building.fraction == 1 && !building.fightingManager.IsFighting() &&
-            LockManager.Instance.GetLockState("FuncMoveEmployees"));
-        attackButton.gameObject.SetActive(building.fraction != 1 && LockManager.Instance.GetLockState("FuncAttackBuilding"));
+        // Other buildings also have their fog removed.
+        ShowMoveAttackButtons();
 
         if (building.fraction != 1)
         {
@@ -246,10 +243,19 @@ public class BuildingView : MonoBehaviour, IFocusable
     {
         if (updatedLockKey == "FuncMoveEmployees" || updatedLockKey == "FuncAttackBuilding")
         {
-            moveButton.SetActive(building.fraction == 1 && !building.fightingManager.IsFighting() &&
-                LockManager.Instance.GetLockState("FuncMoveEmployees"));
-            attackButton.gameObject.SetActive(building.fraction != 1 && LockManager.Instance.GetLockState("FuncAttackBuilding"));
+            ShowMoveAttackButtons();
         }
+    }
+
+    /// <summary>
+    /// The move button appears only on own buildings that are not fighting, the attack button only
+    /// on other buildings, each while its function is unlocked.
+    /// </summary>
+    private void ShowMoveAttackButtons()
+    {
+        moveButton.SetActive(building.fraction == 1 && !building.fightingManager.IsFighting() &&
+            LockManager.Instance.GetLockState("FuncMoveEmployees"));
+        attackButton.gameObject.SetActive(building.fraction != 1 && LockManager.Instance.GetLockState("FuncAttackBuilding"));
     }
 
     public void MoveHereClicked()
