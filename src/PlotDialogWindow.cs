@@ -25,8 +25,6 @@ public class PlotDialogWindow : BaseDialogWindow
 
     private CharacterAvatar ava;
 
-    private Hashtable pendingVars;
-
     private void Awake()
     {
         canvasGroup = GetComponent<CanvasGroup>();
@@ -35,7 +33,6 @@ public class PlotDialogWindow : BaseDialogWindow
     public override void StartStory(Ink.Runtime.Story dialogStory, System.Collections.Hashtable vars = null)
     {
         story = dialogStory;
-        pendingVars = vars;
         Debug.Log("[Dialog::PlotDialogWindow] start story: " + story);
 
         InitPortraits();
@@ -50,15 +47,15 @@ public class PlotDialogWindow : BaseDialogWindow
         SetPortrait("player", Side.Right, "talking");
 
         // handle the weird camera bug where sometimes when button is pressed the opponment avatar is messed up.
-        StartCoroutine(DelayedStartStoryCoroutine(story));
+        StartCoroutine(DelayedStartStoryCoroutine(story, vars));
     }
 
-    private IEnumerator DelayedStartStoryCoroutine(Story story)
+    private IEnumerator DelayedStartStoryCoroutine(Story story, Hashtable vars)
     {
         // wait for portraits to refresh, so there are no blurry gaps when talking begins.
         yield return new WaitForEndOfFrame();
 
-        base.StartStory(story, pendingVars);
+        base.StartStory(story, vars);
     }
 
     public override void RefreshView()
