@@ -66,7 +66,7 @@ public class ProductionRoomContextPanel : BaseRoomContextPanel {
 		poisoningChanceLabel.text = HelperClass.Round(productData.poisoningChance*100, 1) + "%";
 		poisoningDamageLabel.text = productData.poisoningDamage.ToString();
 		panicChanceLabel.text = HelperClass.Round(productData.panicChance*100, 1) + "%";
-        healingValueLabel.text = productData.poisoningDamage.ToString();
+        healingValueLabel.text = productData.healingValue.ToString();
 		
 		base.Show(contextual);
 	}

@@ -219,6 +219,9 @@ namespace Game.Tests
             Assert.Equal(1, StatisticsTracker.GetEventOccurancies("research_Green"));
             // green_plus (+$10) stacked on default_green ($20).
             Assert.Equal(30, ProductManager.Instance.GetProductData(StoragableType.Green).productPrice);
+            // The room's panel shows its healing value (0), not its poisoning damage (5).
+            Play.Run("key Cancel", "touch " + Hideout + "production_green", "click HUD/TopPanel/researchButton");
+            Assert.Equal("0", Play.Text("Canvas/ContextPanelController/view/ProductionRoomContextPanel(Clone)/healingValueLabel"));
 
             // Revert takes it back out as a pending result; cancel drops it (the cost stays paid).
             Play.Run("click " + Research + "revertResearchButton");
