@@ -117,9 +117,6 @@ public class TopPanel : SingletonMonoBehaviour<TopPanel>, IFocusable, IHaveIndex
 
     void Start()
     {
-        ProductManager.Instance.productUpdated += UpdateProductsInfo;
-        Wallet.Instance.walletUpdated += UpdateMoneyInfo;
-
         // The back-to-editor button only exists when the current location key is "playTest".
         backToEdior.gameObject.SetActive(Location.Instance.currentLocationSettings.key == "playTest");
 
@@ -128,9 +125,14 @@ public class TopPanel : SingletonMonoBehaviour<TopPanel>, IFocusable, IHaveIndex
     }
 
 	/// <summary>
-	/// Handlers are subscribed in Start but removed here, so re-enabling the panel does not
-	/// subscribe them again.
+	/// Handlers are subscribed while the panel is enabled, so a re-enabled panel updates again.
 	/// </summary>
+	void OnEnable ()
+	{
+        ProductManager.Instance.productUpdated += UpdateProductsInfo;
+        Wallet.Instance.walletUpdated += UpdateMoneyInfo;
+	}
+
 	void OnDisable ()
 	{
         ProductManager.Instance.productUpdated -= UpdateProductsInfo;

@@ -554,6 +554,11 @@ namespace Game.Tests
             Assert.Contains("daysLabel: 1", said);
             Assert.Contains("employeeCapacityLabel: 2 / 4", said);
             Assert.Contains("buildingLabel: 1 / 3", said);
+            // Hidden and shown again, the panel still follows the money.
+            Commands.Find("HUD/TopPanel").SetActive(false);
+            Commands.Find("HUD/TopPanel").SetActive(true);
+            Wallet.Instance.TryProcessTransaction(-50);
+            Assert.Equal("$1800", Play.Text("HUD/TopPanel/moneyView"));
             said = Play.Run("click HUD/TopPanel/staffButton", "print Canvas/StaffManagementWindow/scroll");
             Assert.Equal(2, said.Split("nameLabel: ").Length - 1);
             said = Play.Run("click Canvas/StaffManagementWindow/closeButton", "click HUD/TopPanel/trucksButton", "tree Canvas/TruckManagementWindow/scroll");
