@@ -50,7 +50,7 @@ public class CameraController : SingletonMonoBehaviour<CameraController> {
 
 	[SerializeField] private float pixelsPerUnit = 100.0f;
 	[SerializeField] private float zoomFactor = 2.0f;
-	[SerializeField] private float _pixelLockedPPU = 1;
+	[SerializeField] private float _pixelLockedPPU = 100;
 
 	[SerializeField] private bool cameraInertion = true;
 	[SerializeField] private float inertiaFalloff;
@@ -322,8 +322,8 @@ public class CameraController : SingletonMonoBehaviour<CameraController> {
 			myTransform.localPosition += offset;
 		}
 
-		// Snaps x to a 1/_pixelLockedPPU grid; with 1 the camera x is always a whole unit. Runs
-		// after clamping, so it can step up to half a grid cell past a bound.
+		// Snaps x to a 1/_pixelLockedPPU grid; at 100, as pixelsPerUnit, x is a whole sprite
+		// pixel. Runs after clamping, so it can step up to half a grid cell past a bound.
 		SubPixelMovementCompensation();
 
 		if ( SingletonMonoBehaviour<NavigationBar>.DoesInstanceExist() ) {

@@ -20,7 +20,7 @@ public class WorldEditorCameraController : SingletonMonoBehaviour<WorldEditorCam
     [SerializeField] float screenBordersSize = 20;
     [SerializeField] float pixelsPerUnit = 100f;
     [SerializeField] float zoomFactor = 2f;
-    [SerializeField] float _pixelLockedPPU = 1.0f;
+    [SerializeField] float _pixelLockedPPU = 100f;
     [SerializeField] Vector3 cameraBuildingOffset;
     [SerializeField] GameObject cityView;
     [SerializeField] Bounds cityMapBounds;
@@ -284,7 +284,7 @@ public class WorldEditorCameraController : SingletonMonoBehaviour<WorldEditorCam
     void SubPixelMovementCompensation()
     {
         var temp = transform.position;
-        // Only x is snapped, to multiples of 1 / _pixelLockedPPU. At 1.0, x = 3.6 becomes 4.
+        // Only x is snapped, to multiples of 1 / _pixelLockedPPU. At 100, x = 3.604 becomes 3.6.
         float x = Mathf.Round(_pixelLockedPPU * transform.position.x);
         transform.position = new Vector3(x / _pixelLockedPPU, temp.y, temp.z);
     }

@@ -452,6 +452,7 @@ namespace Game.Tests
             // Following the car: the camera goes its way (as far as the city's edge).
             Play.Run("click Canvas/NotificationPanel/container/DistrictTargetNotification(Clone)/interactionObject", "seconds 1");
             Assert.True(camera.position.x > 1f);
+            Assert.Equal(CameraController.Instance.MaxX(), camera.position.x);
             Play.Run("seconds 20");
             Assert.Contains("Police at the door Hideout", Notifications());
             Assert.Equal(money, Wallet.Instance.Money);
