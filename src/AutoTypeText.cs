@@ -52,12 +52,11 @@ public class AutoTypeText : MonoBehaviour
 
     void Update()
     {
-        // One letter is added per frame at most, once letterPause has passed since the start. The
-        // start time is never moved forward, so after the first pause the letters appear one per
-        // frame.
+        // One letter is added each time letterPause has passed since the last one.
         if (letters != null && currLetter < letters.Length && Time.realtimeSinceStartup - animStartTime >= letterPause)
         {
             textView.text += letters[currLetter++];
+            animStartTime = Time.realtimeSinceStartup;
             if (withSound)
             {
                 AudioController.Play("NewLetter");   

@@ -205,6 +205,12 @@ namespace Game.Tests
             // The unknown id was never queued; the level's clock runs again.
             Assert.False(UIManager.Instance.IsAnyWindowOpen());
             Assert.Equal(1f, Time.timeScale);
+
+            // A line that types itself out shows one more letter each letterPause (0.2 s).
+            AutoTypeText typer = new GameObject("line").AddComponent<AutoTypeText>();
+            typer.SetText("abc", true);
+            Play.Run("seconds 0.3");
+            Assert.Equal("a", typer.GetComponent<UnityEngine.UI.Text>().text);
         }
 
         // ------------------------------------------------------------------ win and fail
