@@ -61,11 +61,11 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 
     void Start()
     {
-        // The relative folder name is checked against the working directory, not against the
-        // streaming assets path.
-        if (Directory.Exists(portraitsFolder))
+        // The portraits folder lies in the streaming assets, as the dialogs folder does.
+        string portraitsPath = string.Concat(Application.streamingAssetsPath, "/", portraitsFolder);
+        if (Directory.Exists(portraitsPath))
         {
-            StreamingAssetManager.Instance.LoadSprites(portraitsFolder);
+            StreamingAssetManager.Instance.LoadSprites(portraitsPath);
         }
     }
 
@@ -116,7 +116,6 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
             return;
         }
 
-        // An unknown type still marks the dialog active and has no window to end it.
         isDialogActive = true;
         activeDialogID = id;
         DialogFinished = dialogFinishedHandler;
@@ -137,6 +136,8 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
         else
         {
             Debug.LogWarningFormat("[Dialog::DialogManager] unknown dialog type \"{0}\". Return.", dialogType);
+            // No window opens to end it, so the dialog is not left active.
+            isDialogActive = false;
         }
     }
 
@@ -223,9 +224,8 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
 
     public string GetDialogContent(string id, string lang, string type = ".ink")
     {
-        // Existence is checked for the compiled .json, but the file read uses the requested type,
-        // .ink by default.
-        if(DialogExists(id, lang, ".json"))
+        // Existence is checked for the requested type, .ink by default, which is the file read.
+        if(DialogExists(id, lang, type))
         {
             return File.ReadAllText(GetDialogPath(id, lang, type));
         }

@@ -183,8 +183,8 @@ public class StreamingAssetManager : SingletonMonoBehaviour<StreamingAssetManage
 	}
 
 	/// <summary>
-	/// Adds one blank NamedSprite per image file in folder (relative to the working directory),
-	/// keyed by the file name without extension; the folder's name is the sprites' subName.
+	/// Adds one blank NamedSprite per image file in the folder at that path, keyed by the file
+	/// name without extension; the folder's name is the sprites' subName.
 	/// </summary>
 	public void LoadSprites(string folder)
 	{

@@ -499,6 +499,7 @@ namespace Game.Tests
 
             // Without an id nothing is created.
             Play.Run("click " + window + "_newButton");
+            File.WriteAllText(Path.Combine(Assets, "Dialogs", "English", "dg_ed_02.json"), "{}");
             Play.Run("set " + window + "_newDialogId dg_ed_01", "click " + window + "_newButton");
             Assert.True(File.Exists(Path.Combine(Assets, "Dialogs", id, "dg_ed_01.ink")));
             Assert.Equal(new[] { "dg_ed_01.ink" }, Directory.GetFiles(Path.Combine(Assets, "Dialogs"), "dg_ed_01*", SearchOption.AllDirectories).Select(Path.GetFileName));
@@ -511,6 +512,12 @@ namespace Game.Tests
                 Play.Run("frames 1");
             }
             Assert.Equal(File.ReadAllText(Path.Combine(Assets, "outputto.txt")), Play.Text(window + "_text"));
+
+            // A dialog compiled to .json with no .ink in that language shows no text.
+            int english = Array.IndexOf(LocalizationManager.Instance.GetSupportedLanguages(), "English");
+            Play.Run("set " + window + "_langSelection " + (1 - english),
+                "set " + window + "_dialogSelection " + Array.IndexOf(DialogManager.Instance.GetDialogIDs(), "dg_ed_02"), "set " + window + "_langSelection " + english);
+            Assert.Equal("", Play.Get<InputField>(window + "_dialogTextView").text);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Start;
 using Torretix.UI;
@@ -183,6 +184,23 @@ namespace Game.Tests
         public void DialogNodeGoesOnByTheChosenEndingOfADialogThatWaitedItsTurn()
         {
             Play.Scene(Boot.GameScene);
+            // A portrait in the streaming assets, and a dialog whose type has no window.
+            string portraits = Path.Combine(Application.streamingAssetsPath, "StoryCharacters");
+            string memo = Path.Combine(Application.streamingAssetsPath, "Dialogs", "English", "lf_memo.json");
+            Directory.CreateDirectory(portraits);
+            File.WriteAllBytes(Path.Combine(portraits, "lf_boss.png"), new byte[0]);
+            File.WriteAllText(memo, "{ \"tags\": [\"memo\"] }");
+            try
+            {
+                Play.Scene(Boot.GameScene);
+                Play.Run("call Canvas/DialogManager StartDialog lf_memo");
+            }
+            finally
+            {
+                Directory.Delete(portraits, true);
+                File.Delete(memo);
+            }
+            Assert.True(Database<NamedSprite>.GetInstance().HasItem("lf_boss"));
             int money = Wallet.Instance.Money;
             Play.Run("call Canvas/DialogManager StartDialog dg_intro_01");
             RunChain("lf_dialog", new EventObjectShowDialog { dialogId = "dg_call_01", exitNamesArray = new[] { "accept", "decline" },
