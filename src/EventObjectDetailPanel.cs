@@ -33,8 +33,8 @@ public class EventObjectDetailPanel: MonoBehaviour, IContextual
 
     public virtual void OnApply()
     {
-        // float.Parse throws on bad delay text, so nothing else is applied.
-        this.currentObject.wait = float.Parse(this.wait.GetValue());
+        // Empty or non-numeric delay text sets the delay to 0.
+        this.currentObject.wait = float.TryParse(this.wait.GetValue(), out var parsedWait) ? parsedWait : 0f;
         this.currentObject.description = desc.GetValue();
         // Refreshes the chain window after each change.
         UIManager.Instance.GetWindow<WorldEditorEventChainSetupWindow>().UpdateState();

@@ -342,6 +342,10 @@ namespace Game.Tests
             int wait = Database<EventObject>.GetInstance().GetAllKeys().IndexOf("Wait");
             Play.Run("set " + picker + wait, "set " + picker + "0");
             Assert.Equal("Wait", Play.Text(window + "/eventDetailsLabel"));
+            // A delay that is no number does not keep the wait's own fields from applying.
+            Play.Run("set " + window + "/paramsParent/EventObjectWaitDetailPanel(Clone)/wait/inputField x",
+                "set " + window + "/paramsParent/EventObjectWaitDetailPanel(Clone)/timeField/inputField 2",
+                "call " + window + "/paramsParent/EventObjectWaitDetailPanel(Clone)/timeField OnCompleteInput");
             Play.Run("set " + window + "/paramsParent/EventObjectWaitDetailPanel(Clone)/wait/inputField 3",
                 "call " + window + "/paramsParent/EventObjectWaitDetailPanel(Clone)/wait OnCompleteInput",
                 "call " + window + " OnInsertAbove", "call " + window + " ZoomIn");
@@ -356,6 +360,7 @@ namespace Game.Tests
             Assert.Equal("Wait", (string)inserted["key"]);
             Assert.Equal("Wait", (string)inserted["exitNodes"][0]["key"]);
             Assert.Equal(3f, (float)inserted["exitNodes"][0]["wait"]);
+            Assert.Equal(2.0, (double)inserted["exitNodes"][0]["time"]);
         }
 
         [Fact]
