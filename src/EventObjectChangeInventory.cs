@@ -13,6 +13,7 @@ public class EventObjectChangeInventory : EventObject
 		key = "ChangeInventory";
 		exitNamesArray = new string[] { "Exited" };
 		exitNodes = new EventObject[exitNamesArray.Length];
+		items = new List<WeightedSettings>();
 	}
 
     protected override void OnEnter()

@@ -44,6 +44,7 @@ public class EventObjectRaid : EventObject
 		exitNamesArray = new string[] { "OnRaidEnded" };
 		exitNodes = new EventObject[exitNamesArray.Length];
 		this.buildingKey = buildingKey;
+		characters = new string[0];
 
 		key = "Raid";
 	}

@@ -28,11 +28,11 @@ public class EventObjectSpawnCharacter : EventObject
         exitNamesArray = new[] { "OnCharSpawned" };
 
         exitNodes = new EventObject[exitNamesArray.Length];
+        characters = new string[0];
 	}
 	
 	/// <summary>
-	/// The characters array is copied so that editing the clone's list does not change this node;
-	/// characters must not be null.
+	/// The characters array is copied so that editing the clone's list does not change this node.
 	/// </summary>
 	public override EventObject Clone()
 	{

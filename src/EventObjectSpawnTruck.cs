@@ -27,11 +27,11 @@ public class EventObjectSpawnTruck : EventObject
 		exitNamesArray = new[] { "OnTruckSpawned" };
 
         exitNodes = new EventObject[exitNamesArray.Length];
+        trucks = new string[0];
 	}
 	
 	/// <summary>
-	/// The trucks array is copied so that the clone and the original do not share it; trucks must
-	/// not be null.
+	/// The trucks array is copied so that the clone and the original do not share it.
 	/// </summary>
 	public override EventObject Clone()
 	{

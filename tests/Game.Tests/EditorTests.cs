@@ -374,6 +374,8 @@ namespace Game.Tests
             {
                 Play.Run("set " + window + "/eventDetailsActionPicker " + i);
                 Assert.Equal(keys[i], Play.Text(window + "/eventDetailsLabel"));
+                // A level clones its chain as it starts.
+                Database<EventChain>.GetInstance().GetItem(WorldEditor.Instance.currentLocationSettings.mainQuest).Clone();
                 EventObjectDetailPanel panel = Commands.Find(window + "/paramsParent").GetComponentsInChildren<EventObjectDetailPanel>(false).FirstOrDefault();
                 if (panel == null) continue;
                 Play.Run("call " + Commands.PathOf(panel.gameObject) + " OnApply");
