@@ -123,7 +123,11 @@ public class WorldEditorBackgroundSettingsWindow : BlockInteractionWindow {
 				ModalWindow.InformationType.INFO,
 				() => {
 					StreamingAssetManager.Instance.RemoveAsset (settings);
-					ReloadBackgroundList ();
+					// The location's background falls back to the default, and the window opens it
+					// in place of the removed preset, so a later Save can't write that back.
+					if (WorldEditor.Instance.currentLocationSettings.backgroundKey == settings.key)
+						WorldEditor.Instance.currentLocationSettings.backgroundKey = null;
+					SetupDefault ();
 				},
 				"Yes",
 				null,

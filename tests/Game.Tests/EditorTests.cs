@@ -329,6 +329,11 @@ namespace Game.Tests
             var saved = (LocationBackgroundSettings)Read(Data("LocationBackgroundSettings/ed_bg.json"));
             Assert.Equal(new[] { "near", "far" }, saved.layers.Select(l => l.key));
             Assert.Equal(new[] { "citizen" }, saved.citizens);
+
+            // Set on the location and removed, it stays removed when the window closes saving.
+            Play.Run("call " + window + " SetAsCurrent", "call " + window + " OnRemoveBackgrounClicked", "click Canvas/ModalWindow/firstButton",
+                "call " + window + " CloseBackgroundSettingsWindow", "click Canvas/ModalWindow/firstButton");
+            Assert.False(File.Exists(Data("LocationBackgroundSettings/ed_bg.json")));
         }
 
         // ------------------------------------------------------------------ event chains
