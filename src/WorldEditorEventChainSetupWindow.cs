@@ -177,6 +177,8 @@ public class WorldEditorEventChainSetupWindow : BlockInteractionWindow
                                                          {
                                                              StreamingAssetManager.Instance.RemoveAsset(eventChain);
                                                              ReloadEventChainList();
+                                                             // The removed chain is no longer edited, so a later Save can't write it back.
+                                                             OnMainQuestClicked();
                                                          }, "Yes", null, "No");
     }
 

@@ -417,6 +417,10 @@ namespace Game.Tests
 
             Assert.Equal("ed_chain", Read(Data("EventChain/ed_chain.json")).key);
             Assert.Equal(quest, File.ReadAllText(Data("EventChain/default_location/default_location_main_quest.json")));
+
+            // Removed, it stays removed when the window saves.
+            Play.Run("call " + window + " OnRemoveEventChainClicked", "click Canvas/ModalWindow/firstButton", "click " + window + "/saveButton");
+            Assert.False(File.Exists(Data("EventChain/ed_chain.json")));
         }
 
         [Fact]
