@@ -29,14 +29,15 @@ public class LocationSettings : StreamedSettings
     }
 
     /// <summary>
-    /// Pixel art settings.
+    /// Pixel art settings: default_location's when the key is empty or names no preset (one
+    /// removed in the editor).
     /// </summary>
     [Newtonsoft.Json.JsonIgnore]
     public LocationBackgroundSettings background
     {
         get
         {
-            return Database<LocationBackgroundSettings>.GetInstance().GetItem(string.IsNullOrEmpty(backgroundKey) ? "default_location" : backgroundKey);
+            return Database<LocationBackgroundSettings>.GetInstance().GetItem(backgroundKey) ?? Database<LocationBackgroundSettings>.GetInstance().GetItem("default_location");
         }
     }
 

@@ -123,10 +123,8 @@ public class WorldEditorBackgroundSettingsWindow : BlockInteractionWindow {
 				ModalWindow.InformationType.INFO,
 				() => {
 					StreamingAssetManager.Instance.RemoveAsset (settings);
-					// The location's background falls back to the default, and the window opens it
-					// in place of the removed preset, so a later Save can't write that back.
-					if (WorldEditor.Instance.currentLocationSettings.backgroundKey == settings.key)
-						WorldEditor.Instance.currentLocationSettings.backgroundKey = null;
+					// The window opens the location's background in place of the removed preset (the
+					// default one if that was it), so a later Save can't write that back.
 					SetupDefault ();
 				},
 				"Yes",
